@@ -1,8 +1,6 @@
-using DevExpress.XtraEditors;
 using IdeaBlade.Persistence;
 using IdeaBlade.Persistence.Rdb;
 using QBDCls;
-using QBDCls.Models;
 using RT_QbDesktopLink.QBDesktopClasses.BAL;
 using RT_QbDesktopLink.QBDesktopClasses.HelperClass;
 using RT2_5.Models;
@@ -15,7 +13,6 @@ using System.Windows.Forms;
 using RT_QbDesktopLink.Properties;
 using EntityServices.Services;
 using EntityServices.ViewModels;
-using RT2_5.Models.Interfaces;
 
 namespace RT_QbDesktopLink
 {

@@ -5,19 +5,13 @@ using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using EntityServices.DTO;
-using EntityServices.Models;
 using EntityServices.Services;
-using EntityServices.Utilities;
 using EntityServices.ViewModels;
 using IdeaBlade.Persistence;
 using IdeaBlade.Persistence.Rdb;
 using libQBdll;
 using QBDCls;
-using QBDCls.Models;
 using RT2_5.Models;
-using RT2_5.Models.DataTransmissionObjects;
-using RT2_5.Models.Enums;
-using RT2_5.Models.Interfaces;
 // ReSharper disable FieldCanBeMadeReadOnly.Local
 // ReSharper disable LocalizableElement
 // ReSharper disable InconsistentNaming

@@ -8,7 +8,6 @@ using EntityServices.Services;
 using EntityServices.ViewModels;
 using IdeaBlade.Persistence;
 using IdeaBlade.Persistence.Rdb;
-using IdeaBlade.Util;
 using QBDCls;
 using RT_QbDesktopLink.QBDesktopClasses;
 using RT_QbDesktopLink.QBDesktopClasses.HelperClass;

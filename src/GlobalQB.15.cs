@@ -1,27 +1,12 @@
 using System;
 using System.Windows.Forms;
-using IALH = IdeaBlade.Application.IdeaBladeApplicationLogicHost;
-using SLH = EntityServices.ServiceLogicHost;
-using EntityServices.ViewModels;
-using DataServiceCs;
 using RT2_5.Models;
-using RT2_5;
-using JalleliaUI.Entity;
 using RT_QbDesktopLink.ViewModels;
 using DevExpress.XtraEditors;
 using RT_QbDesktopLink.Enums;
 using RT_QbDesktopLink.QBDesktopClasses.HelperClass;
-using JalleliaApplicationLogic;
-using SoapConnModel;
 using System.Data.SqlClient;
-using RtIntegrationApplication.RtIntAppDataServices;
-using RT_QbDesktopLink.RT_QBD;
-using RT2_5.Server.QB.Json;
 using RT_QbDesktopLink.QBDesktopClasses;
-using EntityServices;
-using QBNonBanCls;
-using RT_QbDesktopLink.QBDesktopClasses.QBD_CoreClasses;
-using RT_QbDesktopLink.RT_QBPayroll;
 
 namespace RT_QbDesktopLink
 {

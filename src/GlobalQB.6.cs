@@ -376,7 +376,7 @@ namespace RT_QbDesktopLink
         catch (Exception ex) {
 
           // checkpoint records the last step reached, which locates the failure within this pass.
-          LogDebug(nameof(SyncInvoice), $"SyncInvoice Exception Checkpoint: {checkpoint}", Settings.Default.LoggingLevel);
+          LogDebug(nameof(QBDCls.SyncInvoice), $"SyncInvoice Exception Checkpoint: {checkpoint}", Settings.Default.LoggingLevel);
           LoggingService.Instance.LogException(ex, globalPM.ExCoreInfo);
           strMessage += $@"{Environment.NewLine}SyncARInvoice Exception: {ex.Message}";
           QB_ErrorLog er = QB_ErrorLog.Create(globalPM.PersistenceManager, Instance.QbCredential.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);

@@ -11,29 +11,19 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using DevExpress.XtraEditors;
-using DevExpress.XtraVerticalGrid;
 using IdeaBlade.Persistence;
 using IdeaBlade.Persistence.Rdb;
-using IdeaBlade.Util;
 using QBDCls;
-using QBDCls.QBDExport;
 using EntityServices.ViewModels;
 using EntityServices.Services;
-using EntityServices.Extensions;
-using RT_QbDesktopLink.QBDesktopClasses.Classes;
 using RT_QbDesktopLink.QBDesktopClasses.HelperClass;
 using RT_QbDesktopLink.ViewModels;
 using RT2_5.Models;
 using RT2_5.Models.Unmapped.QbXml;
-using e = RT2_5.Models.Enumerations;
 using RT_QbDesktopLink.Properties;
 using RT_QbDesktopLink.QBDesktopClasses;
 using RT2_5.Models.Adjustments;
 using Settings = RT_QbDesktopLink.Properties.Settings;
-using CoreUiPro.Services;
-using RT_QbDesktopLink.Services;
-using EntityServices.Utilities;
-using ListExtenstions = RT2_5.Models.Extensions.ListExtenstions;
 
 
 namespace RT_QbDesktopLink

@@ -1,11 +1,7 @@
-using EntityServices;
 using EntityServices.Services;
 using EntityServices.ViewModels;
 using IdeaBlade.Persistence;
-using IdeaBlade.Persistence.Rdb;
-using IdeaBlade.Util;
 using RT2_5.Models;
-using RT2_5.Models.Interfaces;
 using RT2_5.Models.Utilities;
 using RT_QbDesktopLink.Properties;
 using RT_QbDesktopLink.QBDesktopClasses;

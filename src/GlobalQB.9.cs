@@ -1,16 +1,7 @@
 using EntityServices.DTO;
-using EntityServices.Extensions;
 using EntityServices.Services;
-using EntityServices.Services.Interfaces;
-using EntityServices.Utilities;
-using EntityServices.Utilities.DataLoading;
-using EntityServices.ViewModels;
 using IdeaBlade.Persistence;
 using RT2_5.Models;
-using RT2_5.Models.DataLoaders;
-using RT2_5.Models.DataLoaders.LoadSets;
-using RT2_5.Models.ModelPartials.Support;
-using RT2_5.Models.Queries;
 using RT_QbDesktopLink.QBDesktopClasses.HelperClass;
 using System;
 using System.Data;

@@ -6,8 +6,6 @@ using IdeaBlade.Persistence;
 using libQBdll;
 using QBDCls;
 using RT2_5.Models;
-using RT2_5.Models.Interfaces;
-using RT_CoreUi;
 using RT_QbDesktopLink.QBDesktopClasses;
 using RT_QbDesktopLink.QBDesktopClasses.HelperClass;
 using RT_QbDesktopLink.ViewModels;

@@ -1,5 +1,4 @@
 using EntityServices.ViewModels;
-using QBDLL;
 using RT2_5.Models;
 using System;
 using System.Collections.Generic;
@@ -7,11 +6,8 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using RT_CoreUi.Common;
 
-using static QBDLL.AmountType;
 using DateTime = System.DateTime;
-using PositionType = QBDLL.PositionType;
 using EntityServices.Services;
 using EntityServices.DTO;
 using RT_QbDesktopLink.Enums;

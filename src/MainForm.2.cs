@@ -11,7 +11,6 @@ using EntityServices.ViewModels;
 using IdeaBlade.Persistence;
 using QBDCls;
 using RT2_5.Models;
-using RT_QbDesktopLink.Classes;
 using RT_QbDesktopLink.Properties;
 using RT_QbDesktopLink.ViewModels;
 using EntityServices.Services;

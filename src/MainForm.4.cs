@@ -5,15 +5,12 @@ using QBDCls;
 using EntityServices.DTO;
 using EntityServices.ViewModels;
 using IdeaBlade.Persistence;
-using IdeaBlade.Util;
 using RT_QbDesktopLink.QBDesktopClasses;
 using EntityServices.Services;
-using RT2_5.Models.Interfaces;
 using RT2_5.Models;
 using RT_QbDesktopLink.QBDesktopClasses.HelperClass;
 using System.Collections.Generic;
 using System.Linq;
-using DevExpress.XtraEditors;
 
 namespace RT_QbDesktopLink
 {
@@ -327,9 +324,9 @@ namespace RT_QbDesktopLink
 
 					functionReturnValue = "Finished retData";
 					//Now Send the Bill to QBD
-					HelpClass.retMessage = QBClass.QBDBill.Add_QBBill(retData);
+					HelpClass.retMessage = QBDCls.QBClass.QBDBill.Add_QBBill(retData);
 
-					LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBClass.QBDBill.QBRequest, Settings.Default.LoggingLevel);
+					LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBDCls.QBClass.QBDBill.QBRequest, Settings.Default.LoggingLevel);
 					string msgStatus = HelpClass.retMessage["Status"];
 
 					functionReturnValue = "Pushed To QB";

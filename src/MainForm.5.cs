@@ -2,14 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using IdeaBlade.Persistence;
 using EntityServices.Services;
-using IdeaBlade.Util;
-using IdeaBlade.Util.CodeTags.Utils;
 using RT2_5.Models;
 using RT_QbDesktopLink.Properties;
 using QBDCls;
-using DevExpress.XtraGrid.Views.Base;
 using RT_CoreUi.Forms;
 using RT_QbDesktopLink.ViewModels;
 
@@ -373,61 +369,6 @@ namespace RT_QbDesktopLink
 
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                LoggingService.Instance.LogException(ex, GlobalPM.Instance.ExCoreInfo);
-            }
-        }
-
-        /// <summary>
-        /// Being async void, exceptions after the await reach only the catches here. The first
-        /// block loads connection and config; the second requires an open QuickBooks session.
-        /// </summary>
-        private async void MainForm_Load(object sender, EventArgs e)
-        {
-            try
-            {
-                await ApplicationArguments.CheckPMConnectIniAsync();
-                LogStartupDone();
-                LoadQBDConfig();
-            }
-            catch (Exception ex)
-            {
-                LoggingService.Instance.LogException(ex, GlobalPM.Instance.ExCoreInfo);
-            }
-            try
-            {
-                this.Text = "QB Desktop Link v" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-                //make sure QuickBooks Desktop is running***********************
-                bool SessOpen = false;
-                
-
-                // The loop repeats until SessBegin succeeds. Initialize and _loadDone are reached
-                // only after a session opens.
-                do
-                {
-                    if (DevExpress.XtraEditors.XtraMessageBox.Show("Verify QuickBooks Desktop Is Running and Click Ok to Continue or No To Exit Application",
-                                        "Can't Connect To A QuickBooks Company File", MessageBoxButtons.OKCancel) == DialogResult.Cancel)
-                    {
-                        Application.Exit();
-                    }
-                    else
-                    {
-                        Cursor = Cursors.WaitCursor;
-                        // DoEvents lets the wait cursor appear before the blocking SessBegin call.
-                        Application.DoEvents();
-                        SessOpen = HelpClass.SessBegin();
-                        Cursor = Cursors.Default;
-                    }
-
-                } while (!SessOpen);
-
-
-                Initialize();
-                // Set last, so Resize and FormClosing leave the tray icon alone until startup has
-                // finished.
-                _loadDone = true;
             }
             catch (Exception ex)
             {

@@ -16,6 +16,7 @@ namespace RT_QbDesktopLink
             try
             {
                 //Setup
+                this.Text = "QB Desktop Link v" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
                 this._startUpResult = await RT_CoreUi.Services.StartupValidation.RunStartupProcess(Properties.Settings.Default.RT_Web_Api_Uri, this._licenseDir, Properties.Settings.Default.Key, EncryptionKey, true, false, EntityServices.Services.LoggingService.Instance, GlobalPM.Instance.ExCoreInfo, GlobalPM.Instance.GetQueryStrategy());
                 if (this._startUpResult.ShowMessage)

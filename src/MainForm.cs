@@ -6,15 +6,10 @@ using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using IdeaBlade.Persistence;
-using IdeaBlade.Persistence.Rdb;
-using EntityServices.Models;
 using IdeaBlade.Util;
 using QBDCls;
 using RT2_5.Models;
 using DevExpress.XtraEditors;
-using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraEditors.DXErrorProvider;
-using DevExpress.XtraEditors.Registrator;
 using EntityServices.Services;
 using RT2_5.Models.Unmapped;
 using RT_QbDesktopLink.Enums;
@@ -211,6 +206,7 @@ namespace RT_QbDesktopLink
 					{
 						configForm.ShowDialog();
 					}
+					LoadQBDConfig();
 				}
 				else
 				{
@@ -302,10 +298,10 @@ namespace RT_QbDesktopLink
 			}
 		}
 
-		public void LogTrace(string prepend, string message, string loggingLevel)
+		public void LogTrace(string methodName, string message, string setting)
 		{
-				LoggingService.Instance.LogTrace(prepend, message, loggingLevel);
-				HelpClass.WriteErrorLogs(prepend + " - " + message);
+				LoggingService.Instance.LogTrace(methodName, message, setting);
+				HelpClass.WriteErrorLogs(methodName + " - " + message);
 		}
 
 		/// <summary>

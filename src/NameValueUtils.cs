@@ -9,7 +9,7 @@ namespace RT_QbDesktopLink
         /// Returns an empty string for a null collection, a missing name, a blank value or any
         /// exception. Otherwise it returns the value untrimmed.
         /// </summary>
-        public static string GetValue(NameValueCollection collection, string name)
+        public static string GetValue(this NameValueCollection collection, string name)
         {
             try
             {

@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using System.Threading;
-using DevExpress.LookAndFeel;
 using DevExpress.XtraEditors;
 using EntityServices.Services;
-using RT2_5.Helpers;
 
 namespace RT_QbDesktopLink
 {

@@ -1,4 +1,3 @@
-using QBDCls.Models;
 using System.Collections.Generic;
 
 namespace RT_QbDesktopLink.Config

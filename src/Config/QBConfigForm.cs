@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using DevExpress.XtraVerticalGrid;
 using EntityServices.Services;
 using RT_QbDesktopLink.QBDesktopClasses;
 using static QBDCls.HelpClass;
-using RT_QbDesktopLink;
 
 namespace RT_QbDesktopLink.Config
 {
@@ -86,6 +84,9 @@ namespace RT_QbDesktopLink.Config
                 cred.SyncPayments = _qBCredConfigProperties.SyncPayments;
                 cred.SyncFinanceCharges = _qBCredConfigProperties.SyncFinanceCharges;
                 cred.BillSyncInvoiceNumAsRefNum = _qBCredConfigProperties.BillSyncInvoiceNumAsRefNum;
+                // The bill pushes read the choice from this setting.
+                Properties.Settings.Default.Bill_PushInvoiceAsRefNum = cred.BillSyncInvoiceNumAsRefNum;
+                Properties.Settings.Default.Save();
                 cred.LastSyncArTime = _qBCredConfigProperties.LastSyncArTime;
                 cred.LastSyncBillTime = _qBCredConfigProperties.LastSyncBillTime;
                 cred.LastSyncInvoiceTime = _qBCredConfigProperties.LastSyncInvoiceTime;

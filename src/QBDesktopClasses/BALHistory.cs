@@ -1,4 +1,3 @@
-using RT2_5.Models;
 using System;
 using System.Data;
 using System.Data.SqlClient;

@@ -1,5 +1,4 @@
 using System;
-using DevExpress.XtraEditors.DXErrorProvider;
 
 namespace RT_QbDesktopLink.QBDesktopClasses
 {

@@ -1,8 +1,6 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using DevExpress.XtraEditors;
-using QBDCls;
 
 namespace RT_QbDesktopLink.QBDesktopClasses
 {

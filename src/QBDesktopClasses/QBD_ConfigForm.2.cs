@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using DevExpress.XtraEditors.Repository;
 using RT_QbDesktopLink.QBDesktopClasses.BAL;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
@@ -12,9 +11,7 @@ using IdeaBlade.Util;
 using EntityServices.DTO;
 using EntityServices.Services;
 using EntityServices.ViewModels;
-using QBDCls.Models;
 using RT2_5.Models;
-using RT_CoreUi.DesktopClasses;
 
 namespace RT_QbDesktopLink.QBDesktopClasses
 {

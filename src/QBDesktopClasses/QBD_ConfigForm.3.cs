@@ -15,7 +15,6 @@ namespace RT_QbDesktopLink.QBDesktopClasses
     using IdeaBlade.Persistence.Rdb;
 
     using QBDCls;
-    using QBDCls.Models;
 
     using RT_QbDesktopLink.Properties;
     using RT_QbDesktopLink.QBDesktopClasses.BAL;

@@ -1,4 +1,3 @@
-using DevExpress.XtraEditors;
 using System;
 using System.Linq;
 using EntityServices.ViewModels;
@@ -8,6 +7,20 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 {
     public partial class QBD_ConfigForm : DevExpress.XtraEditors.XtraForm
     {
+        // The integration object's lists and the records last picked in the lookups below.
+        private QbIntegration _qbint;
+        private QB_AccountMasterViewModel accMasterVM;
+        private QB_AccountMaster accountmaster;
+        private QB_CustomerMaster CustomerMasterVM;
+        private QB_VendorMasterViewModel vendorMasterVM;
+        private QB_VendorMaster vendormaster;
+        private QB_ClassMasterViewModel classMasterVM;
+        private QB_ClassMaster classmaster;
+        private QB_ItemMasterViewModel itemMasterVM;
+        private QB_ItemMaster itemmaster;
+        private QB_TaxCodeViewModel taxCodeVM;
+        private QB_TaxCode taxcodemaster;
+
         /// <summary>
         /// Both the view model and the cached data row for the chosen account are kept; each is
         /// looked up separately by the same QuickBookDId.

@@ -3,21 +3,13 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Text;
 using System.Windows.Forms;
-using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid;
 using DevExpress.XtraEditors;
 using RT_QbDesktopLink.QBDesktopClasses.BOL;
 using RT_QbDesktopLink.QBDesktopClasses.BAL;
-using DevExpress.XtraEditors.Repository;
-using DevExpress.Data.Filtering;
 using System.Linq.Expressions;
-using DevExpress.Utils;
 using RT2_5.Models;
 using RT_CoreUi.Utilities;
-using DevExpress.Data.Filtering.Helpers;
-using DevExpress.XtraEditors.Controls;
 using EntityServices.ViewModels;
-using EntityServices.Utilities;
 
 namespace RT_QbDesktopLink.QBDesktopClasses
 {

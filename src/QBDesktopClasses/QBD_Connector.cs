@@ -1,5 +1,3 @@
-using QBDCls;
-using System.Windows.Forms;
 using RT2_5.Models;
 
 namespace RT_QbDesktopLink.QBDesktopClasses

@@ -1,5 +1,4 @@
 using DevExpress.XtraEditors;
-using EntityServices;
 using EntityServices.DTO;
 using EntityServices.Services;
 using EntityServices.ViewModels;
@@ -285,8 +284,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                             retData.Add("TxnDate", HelperClass.clsCommon.ConvertDate_QBFormat(dr.ReceiveDateTime.Value.ToString()));
 
                         trackMe = "Finished retData";
-                        HelpClass.retMessage = QBClass.QBDBill.Add_QBBill(retData);
-                        LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBClass.QBDBill.QBRequest, Properties.Settings.Default.LoggingLevel);
+                        HelpClass.retMessage = QBDCls.QBClass.QBDBill.Add_QBBill(retData);
+                        LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBDCls.QBClass.QBDBill.QBRequest, Properties.Settings.Default.LoggingLevel);
                         var Status = HelpClass.retMessage["Status"];
                         trackMe = "Pushed To QB";
                         // Only the exact status "Add Bill" counts as success; any other status
@@ -481,8 +480,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                             retData.Add("TxnDate", HelperClass.clsCommon.ConvertDate_QBFormat(dr.ReceiveDateTime.Value.ToString()));
 
                         trackMe = "Finished retData";
-                        HelpClass.retMessage = QBClass.QBDVendorCredit.Add_QBBillCredit(retData);
-                        LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBClass.QBDBill.QBRequest, Properties.Settings.Default.LoggingLevel);
+                        HelpClass.retMessage = QBDCls.QBClass.QBDVendorCredit.Add_QBBillCredit(retData);
+                        LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBDCls.QBClass.QBDBill.QBRequest, Properties.Settings.Default.LoggingLevel);
                         var Status = HelpClass.retMessage["Status"];
                         trackMe = "Pushed To QB";
                         // Success here is judged by the same "Add Bill" status text as the bill

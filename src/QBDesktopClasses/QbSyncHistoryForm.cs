@@ -1,4 +1,3 @@
-using EntityServices;
 using EntityServices.DTO;
 using EntityServices.Services;
 using EntityServices.ViewModels;
@@ -8,7 +7,6 @@ using QBDCls;
 using QBDCls.QBClass;
 using RT_QbDesktopLink.Properties;
 using RT2_5.Models;
-using RT2_5.Models.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

@@ -1,5 +1,4 @@
 using EntityServices.ViewModels;
-using IdeaBlade.Persistence.Rdb;
 using RT2_5.Models;
 using System;
 
