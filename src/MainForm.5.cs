@@ -324,6 +324,7 @@ namespace RT_QbDesktopLink
                     {
                         f.ShowDialog();
                     }
+                    LoadQBDConfig();
                 }
             }
             catch (Exception ex)

@@ -366,6 +366,9 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 QBDConnection.Close_QBConnection();
                 LoggingService.Instance.LogException(ex, GlobalPM.Instance.ExCoreInfo);
             }
+
+            if (updatedEntities.Count > 0)
+                service.SaveEntitesSafely(updatedEntities, LoggingService.Instance, Settings.Default.LoggingLevel);
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace RT_QbDesktopLink.Tests
     /// <summary>
     /// The user at the screen: while an action runs, every window that opens is handed to the test's
     /// answer on its own thread (a dialog to fill in and close), and every message box is read and
-    /// answered with OK. The texts of the message boxes are returned in the order they showed.
+    /// answered with OK (Yes when it asks Yes or No). The texts of the message boxes are returned in the order they showed.
     /// </summary>
     internal static class Ui
     {
@@ -40,7 +40,8 @@ namespace RT_QbDesktopLink.Tests
                         if (text != null)
                         {
                             lock (messages) messages.Add(text);
-                            form.BeginInvoke((Action)(() => { form.DialogResult = DialogResult.OK; form.Close(); }));
+                            var yesNo = Equals(form.GetType().GetField("msgbox_buttons", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form), MessageBoxButtons.YesNo);
+                            form.BeginInvoke((Action)(() => { form.DialogResult = yesNo ? DialogResult.Yes : DialogResult.OK; form.Close(); }));
                         }
                         else if (answer != null)
                         {

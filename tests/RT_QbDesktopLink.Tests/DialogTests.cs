@@ -1,0 +1,206 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraGrid;
+using IdeaBlade.Persistence;
+using RT_CoreUi.Forms;
+using RT_QbDesktopLink.Config;
+using RT2_5.Models;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace RT_QbDesktopLink.Tests
+{
+    public class DialogTests
+    {
+        private readonly ITestOutputHelper _out;
+        public DialogTests(ITestOutputHelper o) { _out = o; }
+
+        static readonly DateTime Day = DateTime.Today.AddDays(-1);
+
+        [Fact]
+        public void ConfigDialogShowsSavesAndGetsAccessBehindTheSignIn()
+        {
+            using (var started = new Started(pm => pm.AddEntity(new viewQuickBooksReceiving { Id = 701, CompanyCode = 1, Vendor = "Acme Supply", StoreName = "Main Street", ReceivingNum = "R701", InvoiceNum = "INV7", TotalCost = 50m, ReceiveDateTime = Day })))
+            {
+                var denied = Ui.Run(() => started.Call("btnConfig_Click", null, EventArgs.Empty), form => Press(form, "Cancel"));
+                Assert.Equal(new[] { "This user does not have access to this function." }, denied);
+
+                var open = Path.Combine(started.Folder, "Data", "QBCompany.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(open));
+                File.Copy(started.CompanyFile, open);
+                var cwd = Environment.CurrentDirectory;
+                object[] shown = null, accessed = null;
+                try
+                {
+                    Environment.CurrentDirectory = started.Folder;
+                    var messages = Ui.Run(() => started.Call("btnConfig_Click", null, EventArgs.Empty), form =>
+                    {
+                        if (form is SecurityOverridePrompt) { Press(form, "OK"); return; }
+                        Shot("config");
+                        var props = Started.Field<QBCredConfigProperties>(form, "_qBCredConfigProperties");
+                        shown = new object[] { props.QbYear?.Name, props.Version, props.QbPath, props.LastSyncBillTime };
+                        Click(form, "btnGetAccess");
+                        accessed = new object[] { props.QbPath, props.Message };
+                        Edit(Started.Field<PropertyGrid>(form, "propQbCredConfig"), "BillSyncInvoiceNumAsRefNum", true);
+                        Edit(Started.Field<PropertyGrid>(form, "propQbCredConfig"), "LastSyncBillTime", (DateTime?)Day.AddDays(-1));
+                        Click(form, "btnSave");
+                    });
+                    Assert.Empty(messages);
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = cwd;
+                }
+
+                Assert.Equal(new object[] { "2019", "13.0", started.CompanyFile, null }, shown);
+                Assert.Equal(new object[] { open, "Done" }, accessed);
+                var saved = started.Saved<QBD_Config>().Single();
+                Assert.Equal(open, saved.Path);
+                Assert.True(saved.BillSyncInvoiceNumAsRefNum);
+                Assert.Equal(Day.AddDays(-1), saved.LastSyncBillTime);
+
+                started.Call("SyncBillStart");
+                var bill = CompanyRows(open, "Txn").Single(t => (string)t["TxnType"] == "Bill");
+                Assert.Equal("INV7", bill["RefNumber"]);
+            }
+        }
+
+        [Fact]
+        public void MappingDialogPullsListsKeepsTenderModesApartAndSavesForTheJournal()
+        {
+            using (var started = new Started(pm =>
+            {
+                pm.GetEntities<QB_AccountMaster>(QueryStrategy.DataSourceThenCache).Single(a => a.Name == "Store Card").Delete();
+                pm.AddEntity(new QB_VendorMaster { Id = 1, CompanyCode = 1, CustomerDId = "80000030-1001", DisplayName = "Acme Supply" });
+                pm.AddEntity(new viewQuickBooksStoreDailySummary { PkId = 501, CompanyCode = 1, EndDate = Day.ToString(), StoreName = "Main Street", TransactionSubTotal = 100m, Tax = 8.25m, CostOfGoodsSold = 40m, TransactionTotal = 108.25m });
+                pm.AddEntity(new viewQuickBooksTender { Id = 1, CompanyCode = 1, TenderTimeStamp = Day.AddHours(10), StoreName = "Main Street", TenderType = "CASH", Amount = 108.25m });
+                pm.GetEntities<QBD_Config>(QueryStrategy.CacheOnly).Single().LastSyncInvoiceTime = Day.AddDays(-1);
+            }))
+            {
+                string[] Lists() => new[] { MapAccountService.GetTypeList().Cast<QbFilterType>(), MapItemService.GetTypeList(), MapTaxCodeService.GetTypeList(), MapVendorService.GetTypeList() }
+                    .SelectMany(l => l.Select(i => i.Name)).ToArray();
+                string[] before = null, after = null;
+                object[] breakdownOn = null, lumpSumOn = null;
+                var messages = Ui.Run(() => started.Call("btnEditMappings_Click", null, EventArgs.Empty), form =>
+                {
+                    if (form is SecurityOverridePrompt) { Press(form, "OK"); return; }
+                    Shot("mapping");
+                    before = Lists();
+                    Click(form, "btnGetAccounts");
+                    Click(form, "btnGetItems");
+                    Click(form, "btnGetTaxCodes");
+                    after = Lists();
+                    var grid = Started.Field<PropertyGrid>(form, "propQbMappingConfig");
+                    var props = Started.Field<QBCredMappingProperties>(form, "_properties");
+                    Edit(grid, "TendersSendBreakdown", true);
+                    Edit(grid, "CashCreditAccount", "80000008-1001");
+                    Edit(grid, "CashDebitAccount", "80000001-1001");
+                    breakdownOn = new object[] { props.TendersSendLumpSum, props.TendersAccount, props.TendersDebitAccount, props.CashCreditAccount };
+                    Edit(grid, "TendersSendLumpSum", true);
+                    lumpSumOn = new object[] { props.TendersSendBreakdown, props.CashCreditAccount, props.CashDebitAccount };
+                    Edit(grid, "TendersSendBreakdown", true);
+                    Edit(grid, "CashCreditAccount", "80000008-1001");
+                    Edit(grid, "CashDebitAccount", "80000001-1001");
+                    Click(form, "btnSave");
+                });
+                Assert.Empty(messages);
+                Assert.Contains("Acme Supply", before);
+                Assert.Equal(new[] { "Store Card", "State Tax", "TAX" }, after.Except(before));
+                Assert.Equal(new object[] { false, "", "", "80000008-1001" }, breakdownOn);
+                Assert.Equal(new object[] { false, "", "" }, lumpSumOn);
+                var saved = started.Saved<QBD_Config>().Single();
+                Assert.Equal(new[] { "", "", "80000008-1001", "80000001-1001" }, new[] { saved.TendersAccountId, saved.TendersCounterAccountId, saved.CashCreditAccountId, saved.CashDebitAccountId });
+
+                // The next journal sync (from 5 AM on) posts the cash tenders to the new pair.
+                started.Call("StartProcessJournal");
+                var lines = CompanyRows(started.CompanyFile, "TxnLine").Select(r => $"{r["Side"]} {r["AccountRef"]} {r["Amount"]}").ToList();
+                if (DateTime.Now.Hour >= 5) Assert.Equal(new[] { "Credit 80000008-1001 108.25", "Debit 80000001-1001 108.25" }, lines.Skip(5));
+                else Assert.Empty(lines);
+            }
+        }
+
+        [Fact]
+        public void SyncHistoryListsTheDaysRowsAndResendsAJournalAndABill()
+        {
+            using (var started = new Started(pm =>
+            {
+                pm.AddEntity(new viewQuickBooksStoreDailySummary { PkId = 501, CompanyCode = 1, EndDate = Day.ToString(), StoreName = "Main Street", TransactionSubTotal = 100m, Tax = 8.25m, CostOfGoodsSold = 40m, TransactionTotal = 108.25m });
+                pm.AddEntity(new viewQuickBooksTender { Id = 1, CompanyCode = 1, TenderTimeStamp = Day.AddHours(10), StoreName = "Main Street", TenderType = "CASH", Amount = 108.25m });
+                pm.AddEntity(new viewQuickBooksReceiving { Id = 701, CompanyCode = 1, Vendor = "Acme Supply", StoreName = "Main Street", ReceivingNum = "R701", TotalCost = 50m, ReceiveDateTime = Day });
+                pm.AddEntity(new QB_SyncHistory { Id = 90, CompanyCode = 1, CreateDate = DateTime.Today.AddDays(-10), PkId = "OLD", Type = "Invoice" });
+                pm.GetEntities<QBD_Config>(QueryStrategy.CacheOnly).Single().LastSyncBillTime = Day.AddDays(-1);
+            }))
+            {
+                var summary = started.Pm.GetEntities<viewQuickBooksStoreDailySummary>(QueryStrategy.CacheOnly).Single();
+                started.Call("SyncJournal", new EntityServices.ViewModels.viewQuickBooksStoreDailySummaryViewModel(summary));
+                started.Call("SyncBillStart");
+                // The day and the receiving change after they were sent.
+                summary.TransactionSubTotal = 120m; summary.Tax = 9.90m; summary.TransactionTotal = 129.90m;
+                started.Pm.GetEntities<viewQuickBooksTender>(QueryStrategy.CacheOnly).Single().Amount = 129.90m;
+                started.Pm.GetEntities<viewQuickBooksReceiving>(QueryStrategy.CacheOnly).Single().TotalCost = 65m;
+                Assert.True(started.Pm.SaveChanges().Ok);
+
+                object[] listed = null;
+                var messages = Ui.Run(() => started.Call("btnSyncHistory_Click", null, EventArgs.Empty), form =>
+                {
+                    Shot("history");
+                    var grid = Started.Field<GridControl>(form, "gcSyncHistory");
+                    listed = Column(grid, "colPkId");
+                    Focus(grid, "colType", "JournalEntry");
+                    Click(form, "btnUpdateStoreSummary");
+                    Focus(grid, "colType", "Bill");
+                    Click(form, "btnQueryBill");
+                    form.Close();
+                });
+                Assert.Empty(messages);
+                Assert.Equal(new object[] { "501", "701" }, listed);
+                var sent = CompanyRows(started.CompanyFile, "Txn").Select(t => $"{t["TxnType"]} {t["TotalAmount"]}");
+                Assert.Equal(new[] { "JournalEntry 299.80", "Bill 65.00" }, sent);
+                Assert.Contains(CompanyRows(started.CompanyFile, "TxnLine"), l => $"{l["Side"]} {l["AccountRef"]} {l["Amount"]}" == "Credit 80000006-1001 120.00");
+                Assert.Equal(new[] { "Invoice", "JournalEntry", "Bill", "JournalEntry Modify", "Bill Update" }, started.Saved<QB_SyncHistory>().Select(h => h.Type));
+            }
+        }
+
+        // ---- helpers: the user at the dialogs ----
+
+        /// <summary>Presses the button of a dialog that has the given text (the sign-in prompt's OK or Cancel).</summary>
+        internal static void Press(Form form, string text) =>
+            form.Controls.OfType<Button>().Single(b => b.Text == text).PerformClick();
+
+        /// <summary>Clicks a dialog's button by its field name.</summary>
+        internal static void Click(Form form, string button) => Started.Field<Button>(form, button).PerformClick();
+
+        /// <summary>Edits a row of a property grid, as typing a value into it does.</summary>
+        internal static void Edit(PropertyGrid grid, string property, object value)
+        {
+            var rows = grid.SelectedObject;
+            TypeDescriptor.GetProperties(rows)[property].SetValue(rows, value);
+        }
+
+        /// <summary>Focuses the grid row whose cell in the column shows the value.</summary>
+        internal static void Focus(GridControl grid, string column, object value) =>
+            grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().First(r => Equals(r.Cells[column].Value, value)).Cells[column];
+
+        internal static object[] Column(GridControl grid, string column) =>
+            grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[column].Value).ToArray();
+
+        internal static DataRow[] CompanyRows(string file, string table)
+        {
+            var ds = new DataSet();
+            ds.ReadXml(file);
+            return ds.Tables[table]?.Rows.Cast<DataRow>().ToArray() ?? new DataRow[0];
+        }
+
+        internal static void Shot(string name)
+        {
+            if (Environment.GetEnvironmentVariable("DIALOG_SHOTS") == null) return;
+            for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+            System.Diagnostics.Process.Start("import", $"-window root /tmp/dialogs/{name}.png").WaitForExit();
+        }
+    }
+}
