@@ -111,6 +111,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     viewQuickBooksCustomerArViewModel rowData = _arData[dataIndex];
                     if (rowData != null)
                     {
+                        // The customer list is refreshed before the push, as in the AR sync.
+                        GlobalQB.Instance.RetrieveQBCustomers(false);
                         if (GlobalQB.Instance.StartQbSession("PushSelected"))
                         {
                             SyncAr(rowData);
@@ -198,6 +200,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         {
             int i = 0;
             int count = _resyncList.Count;
+            GlobalQB.Instance.RetrieveQBCustomers(false);
             foreach (viewQuickBooksCustomerArViewModel dr in _resyncList)
             {
                 i++;

@@ -11,21 +11,23 @@ using RT_CoreUi.Forms;
 using RT_QbDesktopLink.Config;
 using RT2_5.Models;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace RT_QbDesktopLink.Tests
 {
     public class DialogTests
     {
-        private readonly ITestOutputHelper _out;
-        public DialogTests(ITestOutputHelper o) { _out = o; }
-
         static readonly DateTime Day = DateTime.Today.AddDays(-1);
 
         [Fact]
         public void ConfigDialogShowsSavesAndGetsAccessBehindTheSignIn()
         {
-            using (var started = new Started(pm => pm.AddEntity(new viewQuickBooksReceiving { Id = 701, CompanyCode = 1, Vendor = "Acme Supply", StoreName = "Main Street", ReceivingNum = "R701", InvoiceNum = "INV7", TotalCost = 50m, ReceiveDateTime = Day })))
+            using (var started = new Started(pm =>
+            {
+                pm.AddEntity(new viewQuickBooksReceiving { Id = 701, CompanyCode = 1, Vendor = "Acme Supply", StoreName = "Main Street", ReceivingNum = "R701", InvoiceNum = "INV7", TotalCost = 50m, ReceiveDateTime = Day });
+                var config = pm.GetEntities<QBD_Config>(QueryStrategy.CacheOnly).Single();
+                config.SyncPayments = true;
+                config.LastSyncBillTime = Day.AddDays(-3);
+            }))
             {
                 var denied = Ui.Run(() => started.Call("btnConfig_Click", null, EventArgs.Empty), form => Press(form, "Cancel"));
                 Assert.Equal(new[] { "This user does not have access to this function." }, denied);
@@ -41,9 +43,8 @@ namespace RT_QbDesktopLink.Tests
                     var messages = Ui.Run(() => started.Call("btnConfig_Click", null, EventArgs.Empty), form =>
                     {
                         if (form is SecurityOverridePrompt) { Press(form, "OK"); return; }
-                        Shot("config");
                         var props = Started.Field<QBCredConfigProperties>(form, "_qBCredConfigProperties");
-                        shown = new object[] { props.QbYear?.Name, props.Version, props.QbPath, props.LastSyncBillTime };
+                        shown = new object[] { props.QbYear?.Name, props.Version, props.QbPath, props.SyncPayments, props.LastSyncBillTime };
                         Click(form, "btnGetAccess");
                         accessed = new object[] { props.QbPath, props.Message };
                         Edit(Started.Field<PropertyGrid>(form, "propQbCredConfig"), "BillSyncInvoiceNumAsRefNum", true);
@@ -57,7 +58,7 @@ namespace RT_QbDesktopLink.Tests
                     Environment.CurrentDirectory = cwd;
                 }
 
-                Assert.Equal(new object[] { "2019", "13.0", started.CompanyFile, null }, shown);
+                Assert.Equal(new object[] { "2019", "13.0", started.CompanyFile, true, Day.AddDays(-3) }, shown);
                 Assert.Equal(new object[] { open, "Done" }, accessed);
                 var saved = started.Saved<QBD_Config>().Single();
                 Assert.Equal(open, saved.Path);
@@ -89,7 +90,6 @@ namespace RT_QbDesktopLink.Tests
                 var messages = Ui.Run(() => started.Call("btnEditMappings_Click", null, EventArgs.Empty), form =>
                 {
                     if (form is SecurityOverridePrompt) { Press(form, "OK"); return; }
-                    Shot("mapping");
                     before = Lists();
                     Click(form, "btnGetAccounts");
                     Click(form, "btnGetItems");
@@ -148,7 +148,6 @@ namespace RT_QbDesktopLink.Tests
                 object[] listed = null;
                 var messages = Ui.Run(() => started.Call("btnSyncHistory_Click", null, EventArgs.Empty), form =>
                 {
-                    Shot("history");
                     var grid = Started.Field<GridControl>(form, "gcSyncHistory");
                     listed = Column(grid, "colPkId");
                     Focus(grid, "colType", "JournalEntry");
@@ -166,41 +165,143 @@ namespace RT_QbDesktopLink.Tests
             }
         }
 
+        [Fact]
+        public void ErrorLogListsTheErrorsOfTheChosenDates()
+        {
+            using (var started = new Started(pm =>
+            {
+                pm.AddEntity(new QB_ErrorLog { Id = 1, CompanyCode = 1, PkId = "R1", Operation = "Bill", Error = "Vendor Error: none", Date = DateTime.Now.AddHours(-1) });
+                pm.AddEntity(new QB_ErrorLog { Id = 2, CompanyCode = 1, PkId = "R2", Operation = "Bill", Error = "Item Error: none", Date = DateTime.Today.AddDays(-6) });
+            }))
+            {
+                object[] recent = null, week = null;
+                Ui.Run(() => started.Call("btnErrorLog_Click", null, EventArgs.Empty), form =>
+                {
+                    var grid = Started.Field<GridControl>(form, "gcErrorLog");
+                    recent = Column(grid, "colPkId");
+                    Started.Field<DateEdit>(form, "dateStart").DateTime = DateTime.Today.AddDays(-7);
+                    Click(form, "btnRefreshErrorLog");
+                    week = Column(grid, "colPkId");
+                    Click(form, "btnClose");
+                });
+                Assert.Equal(new object[] { "R1" }, recent);
+                Assert.Equal(new object[] { "R2", "R1" }, week);
+            }
+        }
+
+        [Fact]
+        public void ArRecordsPushTheSelectedOneOnceAndEveryVisibleOne()
+        {
+            using (var started = new Started(pm =>
+            {
+                pm.AddEntity(Ar(1, "INV1001", 0m, 75m, Day));
+                var payment = Ar(2, "PAY1002", 50m, 0m, Day);
+                payment.ArInvoiceBlob = "<QbArInvoice><ArInvoiceInfo><QbArInvoiceInfo><Id>INV1001</Id><Amount>50</Amount></QbArInvoiceInfo></ArInvoiceInfo></QbArInvoice>";
+                pm.AddEntity(payment);
+                pm.AddEntity(Ar(3, "INV0900", 0m, 20m, Day.AddDays(-20)));
+            }))
+            {
+                var form = started.Form;
+                Started.Field<CheckEdit>(form, "chkArDue30Days").Checked = true;
+                object[] listed = null, syncedShown = null;
+                string progress = null;
+                var messages = Ui.Run(() => started.Call("btnViewArRecords_Click", null, EventArgs.Empty), dialog =>
+                {
+                    var grid = Started.Field<GridControl>(dialog, "gcArData");
+                    Click(dialog, "btnApplyFilters");
+                    listed = Column(grid, "colTransactionNumber");
+                    Focus(grid, "colTransactionNumber", "INV1001");
+                    Click(dialog, "btnPushSelected");
+                    syncedShown = Column(grid, "colIsSynced");
+                    Click(dialog, "btnPushSelected");
+                    progress = PushVisible(dialog);
+                    Click(dialog, "btnClose");
+                });
+                Assert.Equal(new object[] { "INV1001", "PAY1002" }, listed);
+                Assert.Equal(new object[] { true, false }, syncedShown);
+                Assert.Equal("Item 2 of 2", progress);
+                Assert.Equal(new[] { "This Invoice for amount 75 is not recorded as synced. Sync Now?", "Invoice Sync Successful", "Invoice Update Sync Successful.",
+                    "Invoice Update Sync Successful.", "This Payment for amount 50 is not recorded as synced. Sync Now?", "Payment Sync Successful.", "Sync Complete" }, messages);
+                // Sent once, then updated; due 30 days out (AR Due 30 Days).
+                var sent = CompanyRows(started.CompanyFile, "Txn").Select(t => $"{t["TxnType"]} {t["Memo"]} {t["DueDate"]}");
+                Assert.Equal(new[] { $"Invoice INV1001 {Day.AddDays(30):yyyy-MM-dd}", "ReceivePayment PAY1002 " }, sent);
+                Assert.Equal(new[] { "Invoice", "Invoice Update", "Invoice Update", "Payment" }, started.Saved<QB_SyncHistory>().Select(h => h.Type));
+            }
+        }
+
+        static viewQuickBooksCustomerAr Ar(long id, string number, decimal payments, decimal charges, DateTime day) =>
+            new viewQuickBooksCustomerAr { Id = id, CompanyCode = 1, TransactionNumber = number, TransactionType = payments > 0 ? "Payment" : "Sale", StoreName = "Main Street",
+                EndDate = day.AddHours(10), ArPayments = payments, ArCharges = charges, CustomerFirstName = "Jane", CustomerLastName = "Doe", CustomerFullName = "Jane Doe", CustomerPhone = "555-0100" };
+
+        [Fact]
+        public void ReceivingsPushTheSelectedOneAndEveryVisibleOneAsBillsOrCredits()
+        {
+            using (var started = new Started(pm =>
+            {
+                pm.AddEntity(new viewQuickBooksReceiving { Id = 701, CompanyCode = 1, Vendor = "Acme Supply", StoreName = "Main Street", ReceivingNum = "R701", TotalCost = 50m, ReceiveDateTime = Day });
+                pm.AddEntity(new viewQuickBooksReceiving { Id = 702, CompanyCode = 1, Vendor = "Acme Supply", StoreName = "Main Street", ReceivingNum = "R702", TotalCost = -12m, ReceiveDateTime = Day });
+                pm.AddEntity(new viewQuickBooksReceiving { Id = 703, CompanyCode = 1, Vendor = "Acme Supply", StoreName = "Main Street", ReceivingNum = "R703", TotalCost = 30m, ReceiveDateTime = Day.AddDays(-20) });
+            }))
+            {
+                object[] listed = null;
+                string progress = null;
+                var messages = Ui.Run(() => started.Call("btnViewReceiving_Click", null, EventArgs.Empty), dialog =>
+                {
+                    var grid = Started.Field<GridControl>(dialog, "gcReceivingData");
+                    Click(dialog, "btnApplyFilters");
+                    listed = Column(grid, "colReceivingNum");
+                    Focus(grid, "colReceivingNum", "R701");
+                    Click(dialog, "btnPushSelected");
+                    progress = PushVisible(dialog);
+                    Click(dialog, "btnClose");
+                });
+                Assert.Equal(new object[] { "R701", "R702" }, listed);
+                Assert.Equal("Item 2 of 2", progress);
+                Assert.Equal(new[] { "This Bill for amount 50 is not recorded as synced. Sync Now?", "Bill Sync Successful", "Bill Already Synced",
+                    "This Bill for amount -12 is not recorded as synced. Sync Now?", "Bill Sync Successful", "Sync Complete" }, messages);
+                var sent = CompanyRows(started.CompanyFile, "Txn").Select(t => $"{t["TxnType"]} {t["RefNumber"]} {t["TotalAmount"]}");
+                Assert.Equal(new[] { "Bill R701 50.00", "VendorCredit R702 12.00" }, sent);
+                Assert.Equal(new[] { "701", "702" }, started.Saved<QB_SyncHistory>().Where(h => h.Type == "Bill").Select(h => h.PkId));
+            }
+        }
+
         // ---- helpers: the user at the dialogs ----
 
         /// <summary>Presses the button of a dialog that has the given text (the sign-in prompt's OK or Cancel).</summary>
-        internal static void Press(Form form, string text) =>
+        static void Press(Form form, string text) =>
             form.Controls.OfType<Button>().Single(b => b.Text == text).PerformClick();
 
         /// <summary>Clicks a dialog's button by its field name.</summary>
-        internal static void Click(Form form, string button) => Started.Field<Button>(form, button).PerformClick();
+        static void Click(Form form, string button) => Started.Field<Button>(form, button).PerformClick();
 
-        /// <summary>Edits a row of a property grid, as typing a value into it does.</summary>
-        internal static void Edit(PropertyGrid grid, string property, object value)
+        /// <summary>Edits a row of a property grid through the row the grid shows, as its editor does.</summary>
+        static void Edit(PropertyGrid grid, string property, object value)
         {
             var rows = grid.SelectedObject;
             TypeDescriptor.GetProperties(rows)[property].SetValue(rows, value);
         }
 
         /// <summary>Focuses the grid row whose cell in the column shows the value.</summary>
-        internal static void Focus(GridControl grid, string column, object value) =>
+        static void Focus(GridControl grid, string column, object value) =>
             grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().First(r => Equals(r.Cells[column].Value, value)).Cells[column];
 
-        internal static object[] Column(GridControl grid, string column) =>
+        /// <summary>Pushes every visible row and waits for the push to end; returns the last progress shown.</summary>
+        static string PushVisible(Form dialog)
+        {
+            Click(dialog, "btnPushVisible");
+            var worker = Started.Field<BackgroundWorker>(dialog, "bgwManualSync");
+            while (worker.IsBusy) Application.DoEvents();
+            return Started.Field<DevExpress.XtraWaitForm.ProgressPanel>(dialog, "progressPanel1").Description;
+        }
+
+        static object[] Column(GridControl grid, string column) =>
             grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[column].Value).ToArray();
 
-        internal static DataRow[] CompanyRows(string file, string table)
+        static DataRow[] CompanyRows(string file, string table)
         {
             var ds = new DataSet();
             ds.ReadXml(file);
             return ds.Tables[table]?.Rows.Cast<DataRow>().ToArray() ?? new DataRow[0];
-        }
-
-        internal static void Shot(string name)
-        {
-            if (Environment.GetEnvironmentVariable("DIALOG_SHOTS") == null) return;
-            for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-            System.Diagnostics.Process.Start("import", $"-window root /tmp/dialogs/{name}.png").WaitForExit();
         }
     }
 }

@@ -1,0 +1,90 @@
+using System;
+using System.ComponentModel;
+using System.Reflection;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using RT_QbDesktopLink.Properties;
+using Xunit;
+
+namespace RT_QbDesktopLink.Tests
+{
+    public class MainWindowTests
+    {
+        static EventHandler Handler(MainForm form, string name) =>
+            (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, typeof(MainForm).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic));
+
+        [Fact]
+        public void SettingsDriveTheTimerAndAreKeptForTheNextStart()
+        {
+            using (var started = new Started())
+            {
+                var form = started.Form;
+                var timer = Started.Field<Timer>(form, "timerSync");
+                Started.Field<CheckEdit>(form, "chkRunQbSync").Checked = true;
+                Assert.True(timer.Enabled);
+                Started.Field<SpinEdit>(form, "spinInterval").Value = 7.6m;
+                Assert.Equal(7 * 60 * 1000, timer.Interval);
+                Started.Field<CheckEdit>(form, "chkArDue30Days").Checked = true;
+                Started.Field<CheckEdit>(form, "chkEnabledHours").Checked = true;
+                Started.Field<LookUpEdit>(form, "lookupEnabledStart").EditValue = 22L;
+                Started.Field<LookUpEdit>(form, "lookupEnabledEnd").EditValue = 6L;
+
+                // Reloaded, the settings are what the next start reads.
+                Settings.Default.Reload();
+                Assert.Equal(new object[] { true, 7, true, true, 22L, 6L }, new object[] { Settings.Default.RunQbSync, Settings.Default.SyncIntervalMinutes,
+                    Settings.Default.ArDue30Days, Settings.Default.UseEnabledHours, Settings.Default.EnabledHoursStart, Settings.Default.EnabledHoursEnd });
+
+                Started.Field<CheckEdit>(form, "chkRunQbSync").Checked = false;
+                Assert.False(timer.Enabled);
+                Settings.Default.Reload();
+                Assert.False(Settings.Default.RunQbSync);
+            }
+        }
+
+        [Fact]
+        public void EnabledHoursGateTheSyncAndMinimizingHidesToTheTray()
+        {
+            using (var started = new Started())
+            {
+                var form = started.Form;
+                // What a finished Load leaves behind (Load itself stops at the licence): loading done.
+                form.Load -= Handler(form, "MainForm_Load");
+                typeof(MainForm).GetField("_loadDone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, true);
+
+                // Minimized, the window goes to the tray; a double-click on the icon brings it back. Xvfb runs no window
+                // manager to minimize and restore the window and raise Resize, so the test raises it where one would.
+                var resize = Handler(form, "MainForm_Resize");
+                form.Resize -= resize;
+                var tray = Started.Field<NotifyIcon>(form, "notifyIcon1");
+                form.WindowState = FormWindowState.Minimized;
+                resize(form, EventArgs.Empty);
+                Assert.True(tray.Visible);
+                Assert.False(form.Visible);
+                started.Call("notifyIcon1_MouseDoubleClick", tray, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0));
+                resize(form, EventArgs.Empty);
+                Assert.True(form.Visible);
+                Assert.False(tray.Visible);
+                form.Resize += resize;
+
+                var timer = Started.Field<Timer>(form, "timerSync");
+                var worker = Started.Field<BackgroundWorker>(form, "bgwQbSync");
+                var hour = DateTime.Now.Hour;
+
+                Started.Field<CheckEdit>(form, "chkEnabledHours").Checked = true;
+                Started.Field<LookUpEdit>(form, "lookupEnabledStart").EditValue = (long)((hour + 1) % 24);
+                Started.Field<LookUpEdit>(form, "lookupEnabledEnd").EditValue = (long)((hour + 2) % 24);
+                started.Call("timerSync_Tick", timer, EventArgs.Empty);
+                Assert.False(worker.IsBusy);
+                Assert.True(timer.Enabled);
+
+                Started.Field<LookUpEdit>(form, "lookupEnabledStart").EditValue = (long)hour;
+                Started.Field<LookUpEdit>(form, "lookupEnabledEnd").EditValue = (long)((hour + 1) % 24);
+                started.Call("timerSync_Tick", timer, EventArgs.Empty);
+                Assert.True(worker.IsBusy);
+                Assert.False(Started.Field<Button>(form, "btnConfig").Enabled);
+                while (worker.IsBusy) Application.DoEvents();
+                Assert.True(Started.Field<Button>(form, "btnConfig").Enabled);
+            }
+        }
+    }
+}
