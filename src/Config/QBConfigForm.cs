@@ -84,9 +84,6 @@ namespace RT_QbDesktopLink.Config
                 cred.SyncPayments = _qBCredConfigProperties.SyncPayments;
                 cred.SyncFinanceCharges = _qBCredConfigProperties.SyncFinanceCharges;
                 cred.BillSyncInvoiceNumAsRefNum = _qBCredConfigProperties.BillSyncInvoiceNumAsRefNum;
-                // The bill pushes read the choice from this setting.
-                Properties.Settings.Default.Bill_PushInvoiceAsRefNum = cred.BillSyncInvoiceNumAsRefNum;
-                Properties.Settings.Default.Save();
                 cred.LastSyncArTime = _qBCredConfigProperties.LastSyncArTime;
                 cred.LastSyncBillTime = _qBCredConfigProperties.LastSyncBillTime;
                 cred.LastSyncInvoiceTime = _qBCredConfigProperties.LastSyncInvoiceTime;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Text;
 using System.Windows.Forms;
-using DevExpress.XtraEditors;
 using RT_QbDesktopLink.QBDesktopClasses.BOL;
 using RT_QbDesktopLink.QBDesktopClasses.BAL;
 using System.Linq.Expressions;
