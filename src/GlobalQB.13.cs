@@ -30,7 +30,7 @@ namespace RT_QbDesktopLink
             var VendorListId = string.Empty;
 
             var loggingLevel = Properties.Settings.Default.LoggingLevel;
-            var PkID = dr.ReceivingNumOrdinal.ToString();
+            var PkID = dr.Id.ToString();
             var TxnID = string.Empty;
 
             using (var QbSyncService = new QB_SyncHistoryService())
@@ -226,7 +226,7 @@ namespace RT_QbDesktopLink
             var VendorListId = string.Empty;
 
             var loggingLevel = Properties.Settings.Default.LoggingLevel;
-            var PkID = dr.ReceivingNumOrdinal.ToString();
+            var PkID = dr.Id.ToString();
             var TxnID = string.Empty;
 
             using (var QbSyncService = new QB_SyncHistoryService())
