@@ -102,7 +102,7 @@ namespace RT_QbDesktopLink.Tests
                 foreach (var (id, receiving, type, amount) in new[] { (9001L, "301", 0, 40m), (9002L, "302", 1, 15m), (9003L, "303", 0, 5m) })
                     pm.AddEntity(new viewQuickBooksReceivingPayment
                     {
-                        Id = id, CompanyCode = 1, ReceivingNum = receiving, ReceivingNumOrdinal = 1, Vendor = "Acme Supply", StoreName = "Main Street",
+                        Id = id, CompanyCode = 1, ReceivingNum = receiving, Vendor = "Acme Supply", StoreName = "Main Street",
                         PaymentType = type, PaymentAmount = amount, PaymentTimeStamp = paid, ModifyDate = paid,
                     });
             }))
