@@ -97,7 +97,6 @@ namespace EntityServices.ViewModels
 
         public long Id => _e.Id;
         public int PaymentType => _e.PaymentType;
-        public long ReceivingNumOrdinal => _e.ReceivingNumOrdinal;
         public string ReceivingNum => _e.ReceivingNum;
         public string Vendor => _e.Vendor;
         public string StoreName => _e.StoreName;

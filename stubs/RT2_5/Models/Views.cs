@@ -72,7 +72,6 @@ namespace RT2_5.Models
     {
         public long Id { get => GetColumnValue<long>(); set => SetColumnValue(value); }
         public long CompanyCode { get => GetColumnValue<long>(); set => SetColumnValue(value); }
-        public long ReceivingNumOrdinal { get => GetColumnValue<long>(); set => SetColumnValue(value); }
         public string ReceivingNum { get => GetColumnValue<string>(); set => SetColumnValue(value); }
         public string Vendor { get => GetColumnValue<string>(); set => SetColumnValue(value); }
         public string StoreName { get => GetColumnValue<string>(); set => SetColumnValue(value); }
