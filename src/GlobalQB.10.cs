@@ -134,9 +134,9 @@ namespace RT_QbDesktopLink
                                     qbCustomerMaster.Other = qbRtId;
                                 }
 
-                                // Only keeps the local variable non-null. The view model is not
-                                // added to _qbCustomers.
+                                // The new customer joins the local list, so the AR sync finds it there.
                                 qbCustomerResult = new QB_CustomerMasterViewModel(qbCustomerMaster);
+                                _qbCustomers.Add(qbCustomerResult);
 
                                 customerEntities.Add(qbCustomerMaster);
                             }

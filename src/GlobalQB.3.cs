@@ -32,8 +32,9 @@ namespace RT_QbDesktopLink
             GlobalPM pm = RT_QbDesktopLink.GlobalPM.Instance;
             PersistenceManager manager = pm.PersistenceManager;
             var loggingLevel = Settings.Default.LoggingLevel;
-            // The sync history key drops the " (Void)" suffix, so "1042 (Void)" becomes "1042".
-            // This value is used for DocNumber, the private note and the exception log.
+            // The voided payment's key drops the " (Void)" suffix, so "1042 (Void)" becomes "1042".
+            // This value finds the payment's history and is used for DocNumber, the private note
+            // and the exception log.
             var pkId = dr.TransactionNumber.Replace(" (Void)", "");
 
             var customerDisplay = dr.CustomerFirstName + " " + dr.CustomerLastName;
@@ -49,8 +50,8 @@ namespace RT_QbDesktopLink
             // the break at the end.
             while (true)
             {
-                // The full transaction number, suffix included, is the key for the sync history
-                // lookup and for the logs written inside the loop.
+                // The full transaction number, suffix included, is the key of the void's own sync
+                // history and of the logs written inside the loop.
                 var transactionNumber = dr.TransactionNumber;
                 try
                 {
@@ -63,6 +64,11 @@ namespace RT_QbDesktopLink
                         var filter = new QB_SyncHistorySearchDTO(GlobalQB.Instance.QbCredential.CompanyCode);
                         filter.Type = dispType;
                         filter.PkId = transactionNumber;
+                        // A void already recorded is not sent again; the payment to void is found by
+                        // the history row its own sync wrote.
+                        if (s.SearchBy(manager, filter, EntityServices.Services.LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, loggingLevel)?.Any() == true) break;
+                        filter.Type = "Payment";
+                        filter.PkId = pkId;
 
                         // FirstOrDefault picks one row when several match. A null result from
                         // SearchBy counts as "not synced".

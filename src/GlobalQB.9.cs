@@ -258,6 +258,7 @@ namespace RT_QbDesktopLink
                         newQbCustomer.QbTerms = NameValueUtils.GetValue(QBDCls.HelpClass.retMessage, "Terms");  
                          var entities = new EntityList<Entity>();
                         entities.Add(newQbCustomer);
+                        _qbCustomers.Add(new EntityServices.ViewModels.QB_CustomerMasterViewModel(newQbCustomer));
                         // Only the new record is passed to the save.
                         GlobalPM.Instance.SaveEntitesSafely(entities, LoggingService.Instance, Default.LoggingLevel);
                 }

@@ -191,8 +191,8 @@ namespace RT_QbDesktopLink
                         history.SyncDate = dr.EndDate;
                         eList.Add(history);
 
-                        // The resume point of StartProcessJournal: the next run starts from this day.
-                        qbCredential.LastSyncInvoiceTime = dr.EndDate;
+                        // The resume point of StartProcessJournal: the next run starts from the latest day sent.
+                        if (!(qbCredential.LastSyncInvoiceTime >= dr.EndDate)) qbCredential.LastSyncInvoiceTime = dr.EndDate;
                         LogTrace("SyncJournal", $"Journal Entry Added For {dr.StoreName} {dr.EndDate}", _loggingLevel);
                     }
                     else
