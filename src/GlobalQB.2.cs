@@ -162,7 +162,7 @@ namespace RT_QbDesktopLink
                                 if (!string.IsNullOrWhiteSpace(ConfigVM.ArAccountId) && ((GlobalQB.Instance.ConfigVM.DepositType?.Equals("Accounts Receivable") ?? false) ||
                                     (GlobalQB.Instance.ConfigVM.DepositType?.Equals("AccountsReceivable") ?? false)))
                                 {
-                                    retData.Add("ARAccountRefId", GlobalQB.Instance.ConfigVM.ArAccountId);
+                                    retUpdateData.Add("ARAccountRefId", GlobalQB.Instance.ConfigVM.ArAccountId);
                                 }
 
                                 //ReceivePayment

@@ -223,9 +223,7 @@ namespace RT_QbDesktopLink
                                     }
                                     if (!string.IsNullOrWhiteSpace(this.ConfigVM.ArAccountId) && (Instance.ConfigVM.DepositType?.Equals("Accounts Receivable") == true || Instance.ConfigVM.DepositType?.Equals("AccountsReceivable") == true))
                                     {
-
-                                        // This targets retData, not retUpdateData.
-                                        retData.Add("ARAccountRefId", Instance.ConfigVM.ArAccountId);
+                                        retUpdateData.Add("ARAccountRefId", Instance.ConfigVM.ArAccountId);
                                     }
                                     // Sends the modify request. The raw request and response are
                                     // traced right after, whatever the outcome.

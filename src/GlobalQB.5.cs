@@ -194,7 +194,7 @@ namespace RT_QbDesktopLink
                                 // either of its two spellings. A null DepositType skips this step.
                                 if (!String.IsNullOrWhiteSpace(ConfigVM.ArAccountId) && (Instance.ConfigVM.DepositType?.Equals("Accounts Receivable") == true || Instance.ConfigVM.DepositType?.Equals("AccountsReceivable") == true))
                                 {
-                                    retData.Add("ARAccountRefId", Instance.ConfigVM.ArAccountId);
+                                    retUpdateData.Add("ARAccountRefId", Instance.ConfigVM.ArAccountId);
                                 }
 
                                 HelpClass.retMessage = QBDCreditMemo.Mod_CreditMemo(retUpdateData, retLines);

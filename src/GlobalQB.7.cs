@@ -179,7 +179,7 @@ namespace RT_QbDesktopLink
 
                                 if (!string.IsNullOrWhiteSpace(ConfigVM.ArAccountId))
                                 {
-                                    retData.Add("ARAccountRefId", Instance.ConfigVM.ArAccountId);
+                                    retUpdateData.Add("ARAccountRefId", Instance.ConfigVM.ArAccountId);
                                 }
 
                                 if (!string.IsNullOrWhiteSpace(isCustomer.QbTerms))
