@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
@@ -13,6 +12,7 @@ namespace RT_QbDesktopLink.Tests
         static EventHandler Handler(MainForm form, string name) =>
             (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, typeof(MainForm).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic));
 
+        /// <summary>The settings' effect on the timer; how a tick applies the enabled hours is SyncRunTests'.</summary>
         [Fact]
         public void SettingsDriveTheTimerAndAreKeptForTheNextStart()
         {
@@ -42,7 +42,7 @@ namespace RT_QbDesktopLink.Tests
         }
 
         [Fact]
-        public void EnabledHoursGateTheSyncAndMinimizingHidesToTheTray()
+        public void MinimizingHidesTheWindowToTheTrayAndADoubleClickBringsItBack()
         {
             using (var started = new Started())
             {
@@ -51,8 +51,8 @@ namespace RT_QbDesktopLink.Tests
                 form.Load -= Handler(form, "MainForm_Load");
                 typeof(MainForm).GetField("_loadDone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, true);
 
-                // Minimized, the window goes to the tray; a double-click on the icon brings it back. Xvfb runs no window
-                // manager to minimize and restore the window and raise Resize, so the test raises it where one would.
+                // Xvfb runs no window manager to minimize and restore the window and raise Resize, so the test raises it
+                // where one would.
                 var resize = Handler(form, "MainForm_Resize");
                 form.Resize -= resize;
                 var tray = Started.Field<NotifyIcon>(form, "notifyIcon1");
@@ -64,26 +64,6 @@ namespace RT_QbDesktopLink.Tests
                 resize(form, EventArgs.Empty);
                 Assert.True(form.Visible);
                 Assert.False(tray.Visible);
-                form.Resize += resize;
-
-                var timer = Started.Field<Timer>(form, "timerSync");
-                var worker = Started.Field<BackgroundWorker>(form, "bgwQbSync");
-                var hour = DateTime.Now.Hour;
-
-                Started.Field<CheckEdit>(form, "chkEnabledHours").Checked = true;
-                Started.Field<LookUpEdit>(form, "lookupEnabledStart").EditValue = (long)((hour + 1) % 24);
-                Started.Field<LookUpEdit>(form, "lookupEnabledEnd").EditValue = (long)((hour + 2) % 24);
-                started.Call("timerSync_Tick", timer, EventArgs.Empty);
-                Assert.False(worker.IsBusy);
-                Assert.True(timer.Enabled);
-
-                Started.Field<LookUpEdit>(form, "lookupEnabledStart").EditValue = (long)hour;
-                Started.Field<LookUpEdit>(form, "lookupEnabledEnd").EditValue = (long)((hour + 1) % 24);
-                started.Call("timerSync_Tick", timer, EventArgs.Empty);
-                Assert.True(worker.IsBusy);
-                Assert.False(Started.Field<Button>(form, "btnConfig").Enabled);
-                while (worker.IsBusy) Application.DoEvents();
-                Assert.True(Started.Field<Button>(form, "btnConfig").Enabled);
             }
         }
     }

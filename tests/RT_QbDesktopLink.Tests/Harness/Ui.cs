@@ -16,6 +16,8 @@ namespace RT_QbDesktopLink.Tests
     {
         public static List<string> Run(Action action, Action<Form> answer = null)
         {
+            // A quit an earlier Application.Exit left in the queue would end the next dialog at once.
+            Application.DoEvents();
             var messages = new List<string>();
             var seen = new HashSet<Form>(Application.OpenForms.Cast<Form>());
             var done = false;
