@@ -12,6 +12,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using HelperClass = RT_QbDesktopLink.QBDesktopClasses.HelperClass;
 
 namespace RT_QbDesktopLink
 {
@@ -127,7 +128,7 @@ namespace RT_QbDesktopLink
 
                 // PaymentTimeStamp must have a value. If it is null, .Value throws
                 // InvalidOperationException before anything is sent.
-                retData.Add("TxnDate", QBDesktopClasses.HelperClass.clsCommon.ConvertDate_QBFormat(dr.PaymentTimeStamp.Value.ToString()));
+                retData.Add("TxnDate", HelperClass.clsCommon.ConvertDate_QBFormat(dr.PaymentTimeStamp.Value.ToString()));
 
                 // With Bill_PushInvoiceAsRefNum on and an invoice number present, the invoice
                 // number goes to RefNumber and the receiving number to Memo. Otherwise this is
@@ -137,14 +138,14 @@ namespace RT_QbDesktopLink
                     : dr.ReceivingNum;
                 // Spaces are removed before the special-character filter, so "RCV 1001" is sent as
                 // "RCV1001".
-                retData.Add("RefNumber", QBDesktopClasses.HelperClass.clsCommon.RemoveSpecialCharacters(refNumberValue.Replace(" ", "").ToString(), "REFNUMBER"));
+                retData.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refNumberValue.Replace(" ", "").ToString(), "REFNUMBER"));
 
                 // This condition mirrors the RefNumber choice above. If either condition is
                 // edited, the other must change with it, or one number can appear in both fields.
                 var memoValue = !string.IsNullOrWhiteSpace(dr.InvoiceNum) && Properties.Settings.Default.Bill_PushInvoiceAsRefNum == false
                     ? dr.InvoiceNum
                     : dr.ReceivingNum;
-                retData.Add("Memo", QBDesktopClasses.HelperClass.clsCommon.RemoveSpecialCharacters(memoValue, "Memo"));
+                retData.Add("Memo", HelperClass.clsCommon.RemoveSpecialCharacters(memoValue, "Memo"));
 
                 // The TxnID is the one saved when the original bill was synced. It links this
                 // payment to that bill in the accounting file.
@@ -310,19 +311,19 @@ namespace RT_QbDesktopLink
                     retData.Add("BankAccountRefId", QbCredential.BillPaymentBankAccountId);
                 }
 
-                retData.Add("TxnDate", QBDesktopClasses.HelperClass.clsCommon.ConvertDate_QBFormat(dr.PaymentTimeStamp.Value.ToString()));
+                retData.Add("TxnDate", HelperClass.clsCommon.ConvertDate_QBFormat(dr.PaymentTimeStamp.Value.ToString()));
 
                 // RefNumber and Memo follow the same split as in the check path. Invoice number
                 // and receiving number swap places according to Bill_PushInvoiceAsRefNum.
                 var refNumberValue = !string.IsNullOrWhiteSpace(dr.InvoiceNum) && Properties.Settings.Default.Bill_PushInvoiceAsRefNum
                     ? dr.InvoiceNum
                     : dr.ReceivingNum;
-                retData.Add("RefNumber", QBDesktopClasses.HelperClass.clsCommon.RemoveSpecialCharacters(refNumberValue.Replace(" ", "").ToString(), "REFNUMBER"));
+                retData.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refNumberValue.Replace(" ", "").ToString(), "REFNUMBER"));
 
                 var memoValue = !string.IsNullOrWhiteSpace(dr.InvoiceNum) && Properties.Settings.Default.Bill_PushInvoiceAsRefNum == false
                     ? dr.InvoiceNum
                     : dr.ReceivingNum;
-                retData.Add("Memo", QBDesktopClasses.HelperClass.clsCommon.RemoveSpecialCharacters(memoValue, "Memo"));
+                retData.Add("Memo", HelperClass.clsCommon.RemoveSpecialCharacters(memoValue, "Memo"));
 
                 retData.Add("TxnID", TxnID);
 

@@ -9,6 +9,7 @@ using RT2_5.Models;
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using HelperClass = RT_QbDesktopLink.QBDesktopClasses.HelperClass;
 
 namespace RT_QbDesktopLink
 {
@@ -136,8 +137,8 @@ namespace RT_QbDesktopLink
                         // throws and ends up in the catch as an exception error log. The window
                         // spans EndDate plus or minus 15 minutes, for example 10:00 gives 09:45 to
                         // 10:15.
-                        retQueryData.Add("TxnDateRangeFilter_From", QBDesktopClasses.HelperClass.clsCommon.ConvertDate_QBFormat(dr.EndDate.Value.AddMinutes(-15).ToString()));    // subtract 15 minutes for comparison
-                        retQueryData.Add("TxnDateRangeFilter_To", QBDesktopClasses.HelperClass.clsCommon.ConvertDate_QBFormat(dr.EndDate.Value.AddMinutes(15).ToString()));	 // add 15 minutes for comparison
+                        retQueryData.Add("TxnDateRangeFilter_From", HelperClass.clsCommon.ConvertDate_QBFormat(dr.EndDate.Value.AddMinutes(-15).ToString()));    // subtract 15 minutes for comparison
+                        retQueryData.Add("TxnDateRangeFilter_To", HelperClass.clsCommon.ConvertDate_QBFormat(dr.EndDate.Value.AddMinutes(15).ToString()));	 // add 15 minutes for comparison
                         // Overwrites the shared HelpClass.retMessage, so its Status, StackTrace
                         // and TxnID entries must be read before any later QuickBooks call replaces
                         // them.
@@ -217,7 +218,7 @@ namespace RT_QbDesktopLink
                                 ItemInfo.Clear();
 
                                 // Customer check/add
-                                var ci = new QBDesktopClasses.HelperClass.QB_ApiCustomerInfo(dr);
+                                var ci = new HelperClass.QB_ApiCustomerInfo(dr);
                                 // May add the customer in the accounting file. It also fills
                                 // customerRefId and can rewrite customer through the ref
                                 // parameters. customerRefId is later sent as CustomerRefID and
@@ -292,15 +293,15 @@ namespace RT_QbDesktopLink
                                         // above has already required EndDate, so this guard never
                                         // skips in practice.
                                         if (dr.EndDate != null)
-                                            retData.Add("TxnDate", QBDesktopClasses.HelperClass.clsCommon.ConvertDate_QBFormat(dr.EndDate.Value.ToString()));
+                                            retData.Add("TxnDate", HelperClass.clsCommon.ConvertDate_QBFormat(dr.EndDate.Value.ToString()));
 
                                         // Use Store Name
-                                        string reformatStoreName = QBDesktopClasses.HelperClass.clsCommon.RemoveSpecialCharacters(dr.StoreName, "REFNUMBERSHORT");
+                                        string reformatStoreName = HelperClass.clsCommon.RemoveSpecialCharacters(dr.StoreName, "REFNUMBERSHORT");
                                         // The store name, with special characters removed, is used
                                         // as the DocNumber. The transaction number goes into Memo
                                         // instead.
                                         retData.Add("DocNumber", reformatStoreName);
-                                        retData.Add("Memo", QBDesktopClasses.HelperClass.clsCommon.RemoveSpecialCharacters(dr.TransactionNumber, "Memo"));
+                                        retData.Add("Memo", HelperClass.clsCommon.RemoveSpecialCharacters(dr.TransactionNumber, "Memo"));
                                         // The credit memo total is always sent as a positive
                                         // number. For example, ArCharges of -25.50 is sent as
                                         // "25.50", and a null value is sent as 0.

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Settings = RT_QbDesktopLink.Properties.Settings;
+using HelperClass = RT_QbDesktopLink.QBDesktopClasses.HelperClass;
 
 namespace RT_QbDesktopLink
 {
@@ -101,7 +102,7 @@ namespace RT_QbDesktopLink
                             retLines = retLinesCollection.Split(',').OrderBy(x => x)?.ToList() ?? new List<string>();
                         }
 
-                        var apiCustomerInfo = new QBDesktopClasses.HelperClass.QB_ApiCustomerInfo(dr);
+                        var apiCustomerInfo = new HelperClass.QB_ApiCustomerInfo(dr);
 
                         // CustomerRefID and CustomerName are passed by ref, and the resolved
                         // values are used below. On a retry they still hold whatever the previous
@@ -181,9 +182,9 @@ namespace RT_QbDesktopLink
                                 // Without an EndDate, TxnDate is left out, so the memo keeps its
                                 // current date.
                                 if (dr.EndDate.HasValue)
-                                    retUpdateData.Add("TxnDate", QBDesktopClasses.HelperClass.clsCommon.ConvertDate_QBFormat(dr.EndDate.Value.ToString()));
-                                retUpdateData.Add("DocNumber", QBDesktopClasses.HelperClass.clsCommon.RemoveSpecialCharacters(dr.StoreName, "REFNUMBERSHORT"));
-                                retUpdateData.Add("Memo", QBDesktopClasses.HelperClass.clsCommon.RemoveSpecialCharacters(dr.TransactionNumber, "Memo"));
+                                    retUpdateData.Add("TxnDate", HelperClass.clsCommon.ConvertDate_QBFormat(dr.EndDate.Value.ToString()));
+                                retUpdateData.Add("DocNumber", HelperClass.clsCommon.RemoveSpecialCharacters(dr.StoreName, "REFNUMBERSHORT"));
+                                retUpdateData.Add("Memo", HelperClass.clsCommon.RemoveSpecialCharacters(dr.TransactionNumber, "Memo"));
                                 // The memo total is sent as a positive value whatever the sign of
                                 // ArCharges. For example, -25.50 is sent as "25.50", and a null
                                 // ArCharges is sent as "0".

@@ -11,6 +11,7 @@ using RT2_5.Models;
 using RT_QbDesktopLink.QBDesktopClasses.HelperClass;
 using System.Collections.Generic;
 using System.Linq;
+using QBClass = QBDCls.QBClass;
 
 namespace RT_QbDesktopLink
 {
@@ -324,9 +325,9 @@ namespace RT_QbDesktopLink
 
 					functionReturnValue = "Finished retData";
 					//Now Send the Bill to QBD
-					HelpClass.retMessage = QBDCls.QBClass.QBDBill.Add_QBBill(retData);
+					HelpClass.retMessage = QBClass.QBDBill.Add_QBBill(retData);
 
-					LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBDCls.QBClass.QBDBill.QBRequest, Settings.Default.LoggingLevel);
+					LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBClass.QBDBill.QBRequest, Settings.Default.LoggingLevel);
 					string msgStatus = HelpClass.retMessage["Status"];
 
 					functionReturnValue = "Pushed To QB";

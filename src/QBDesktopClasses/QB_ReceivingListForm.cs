@@ -13,6 +13,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using QBDCls;
+using QBClass = QBDCls.QBClass;
 
 namespace RT_QbDesktopLink.QBDesktopClasses
 {
@@ -284,8 +285,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                             retData.Add("TxnDate", HelperClass.clsCommon.ConvertDate_QBFormat(dr.ReceiveDateTime.Value.ToString()));
 
                         trackMe = "Finished retData";
-                        HelpClass.retMessage = QBDCls.QBClass.QBDBill.Add_QBBill(retData);
-                        LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBDCls.QBClass.QBDBill.QBRequest, Properties.Settings.Default.LoggingLevel);
+                        HelpClass.retMessage = QBClass.QBDBill.Add_QBBill(retData);
+                        LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBClass.QBDBill.QBRequest, Properties.Settings.Default.LoggingLevel);
                         var Status = HelpClass.retMessage["Status"];
                         trackMe = "Pushed To QB";
                         // Only the exact status "Add Bill" counts as success; any other status
@@ -480,8 +481,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                             retData.Add("TxnDate", HelperClass.clsCommon.ConvertDate_QBFormat(dr.ReceiveDateTime.Value.ToString()));
 
                         trackMe = "Finished retData";
-                        HelpClass.retMessage = QBDCls.QBClass.QBDVendorCredit.Add_QBBillCredit(retData);
-                        LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBDCls.QBClass.QBDBill.QBRequest, Properties.Settings.Default.LoggingLevel);
+                        HelpClass.retMessage = QBClass.QBDVendorCredit.Add_QBBillCredit(retData);
+                        LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBClass.QBDBill.QBRequest, Properties.Settings.Default.LoggingLevel);
                         var Status = HelpClass.retMessage["Status"];
                         trackMe = "Pushed To QB";
                         // Success here is judged by the same "Add Bill" status text as the bill
