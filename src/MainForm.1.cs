@@ -311,133 +311,15 @@ namespace RT_QbDesktopLink
         }
 
         /// <summary>
-        /// The credit twin of SyncBill: pushes one receiving whose total is zero or less as a vendor
-        /// credit. History and error rows use the "Bill" labels, as the receiving list's credit push
-        /// does. Returns the last step reached.
+        /// The credit twin of SyncBill: a receiving whose total is zero or less goes the same way as
+        /// a bill, SyncBill sending it as a vendor credit. Returns the last step reached.
         /// </summary>
         private string SyncBillCredit(ref string logString, GlobalPM instance, string _loggingLevel, ref string CustomerID, EntityList<Entity> eList,
             QueryStrategy strategy, ref int count, ref int cExisting, ref int cSuccess, ref int cSyncFail, ref int cVendFail, ref int cItemFail,
             viewQuickBooksReceivingViewModel dr)
         {
-            string functionReturnValue = "Start new loop";
-            string pkId = dr.Id.ToString();
-            using (var service = new QB_SyncHistoryService())
-            {
-                instance.CheckIsConnected();
-                QB_SyncHistorySearchDTO qbHistory = new QB_SyncHistorySearchDTO(qbCredential.CompanyCode);
-                qbHistory.Type = "Bill";
-                qbHistory.PkId = pkId;
-                var history = service.SearchBy(instance.PersistenceManager, qbHistory, LoggingService.Instance, strategy, _loggingLevel);
-                if (history != null && history.Any())
-                {
-                    logString += Environment.NewLine + "QB Bill Credit PkId " + pkId + " already synced";
-                    cExisting++;
-                    if (eList.Count > 0)
-                    {
-                        instance.SaveEntitesSafely(eList, LoggingService.Instance, Settings.Default.LoggingLevel);
-                    }
-                    return functionReturnValue;
-                }
-            }
-
-            functionReturnValue = "Bill Credit is unprocessed";
-            retData.Clear();
-            ItemInfo.Clear();
-
-            string errorString = null;
-            QbCheckResult vendorResult = GlobalQB.Instance.CheckVendor((dr.Vendor?.ToUpper()?.Trim() ?? string.Empty), ref CustomerID);
-            logString += vendorResult.LogString;
-            if (!vendorResult.IsMatch)
-            {
-                errorString = "Vendor Error: " + vendorResult.ErrorMsg;
-                LogTrace("Sync Bill", $"Vendor Match Failed For '{dr.Vendor}', Receiving: {dr.ReceivingNum} ", _loggingLevel);
-                cVendFail++;
-            }
-            else
-            {
-                functionReturnValue = "Checked Vendor";
-                QbCheckResult result = GlobalQB.Instance.ItemBillInfo(dr, ref ItemInfo, qbCredential.ReceivingItemId);
-                logString += result.LogString;
-                if (!result.IsMatch)
-                {
-                    errorString = "Item Error: " + result.ErrorMsg;
-                    cItemFail++;
-                }
-                else
-                {
-                    functionReturnValue = "Built Bill Credit Info";
-                    LoggingService.Instance.LogTrace("ItemInfo Data: " + ItemInfo.ToString(), Settings.Default.LoggingLevel);
-
-                    retData.Add("VendorRefID", dr.Vendor);
-                    retData.Add("VendorListId", CustomerID);
-                    retData.Add("ItemsInfo", ItemInfo.ToString());
-                    string refNum = !string.IsNullOrWhiteSpace(dr.InvoiceNum) && Settings.Default.Bill_PushInvoiceAsRefNum ? dr.InvoiceNum : dr.ReceivingNum;
-                    retData.Add("RefNumber", clsCommon.RemoveSpecialCharacters(refNum.Replace(" ", ""), "REFNUMBER"));
-                    string memoText = !string.IsNullOrWhiteSpace(dr.InvoiceNum) && !Settings.Default.Bill_PushInvoiceAsRefNum ? dr.InvoiceNum : dr.ReceivingNum;
-                    retData.Add("Memo", clsCommon.RemoveSpecialCharacters(memoText, "Memo"));
-                    if (dr.ReceiveDateTime.HasValue)
-                        retData.Add("TxnDate", clsCommon.ConvertDate_QBFormat(dr.ReceiveDateTime.Value.ToString()));
-
-                    functionReturnValue = "Finished retData";
-                    HelpClass.retMessage = QBDVendorCredit.Add_QBBillCredit(retData);
-                    LoggingService.Instance.LogTrace("BILL CREDIT RAW REQUEST: " + QBDVendorCredit.QBRequest, Settings.Default.LoggingLevel);
-                    string msgStatus = HelpClass.retMessage["Status"];
-                    functionReturnValue = "Pushed To QB";
-
-                    // The credit add answers with the same status text as the bill add.
-                    if (msgStatus == "Add Bill")
-                    {
-                        QB_SyncHistory history = QB_SyncHistory.Create(instance.PersistenceManager, qbCredential.CompanyCode, LoggingService.Instance, _loggingLevel);
-                        history.PkId = pkId;
-                        history.TxnID = HelpClass.retMessage.GetValue("TxnID");
-                        history.SyncToken = null;
-                        history.Type = "Bill";
-                        history.SyncAmount = dr.TotalCost.GetValueOrDefault();
-                        history.StoreName = dr.StoreName;
-                        history.CustomerName = string.Empty;
-                        history.VendorName = dr.Vendor;
-                        history.DocNumber = dr.ReceivingNum;
-                        history.SyncDate = dr.ReceiveDateTime;
-                        eList.Add(history);
-
-                        qbCredential.LastSyncBillTime = dr.ReceiveDateTime;
-                        cSuccess++;
-                    }
-                    else
-                    {
-                        errorString = "Sync Error: " + msgStatus;
-                        cSyncFail++;
-                    }
-
-                    functionReturnValue = "Processed QB Response";
-                }
-            }
-
-            if (errorString != null)
-            {
-                if (errorString.Contains("The hostname could not be parsed"))
-                {
-                    errorString += ", HostName: " + HelpClass.QBCompanyFile;
-                }
-
-                var logData = QB_ErrorLog.Create(instance.PersistenceManager, qbCredential.CompanyCode, LoggingService.Instance, _loggingLevel);
-                logData.PkId = pkId;
-                logData.Operation = "Bill";
-                logData.SetError(errorString);
-                logData.Date = DateTime.Now;
-                logData.StoreName = dr.StoreName;
-                logData.CustomerName = string.Empty;
-                logData.VendorName = dr.Vendor;
-                logData.DocNumber = dr.ReceivingNum;
-                eList.Add(logData);
-            }
-
-            if (eList.Count > 0)
-            {
-                instance.SaveEntitesSafely(eList, LoggingService.Instance, Settings.Default.LoggingLevel);
-            }
-
-            return functionReturnValue;
+            return SyncBill(ref logString, instance, _loggingLevel, ref CustomerID, eList, strategy, ref count,
+                ref cExisting, ref cSuccess, ref cSyncFail, ref cVendFail, ref cItemFail, dr);
         }
 
         private void SyncBill_UpdateInvoiceNum(viewQuickBooksReceivingViewModel dr)

@@ -325,7 +325,8 @@ namespace RT_QbDesktopLink
 
 					functionReturnValue = "Finished retData";
 					//Now Send the Bill to QBD
-					HelpClass.retMessage = QBClass.QBDBill.Add_QBBill(retData);
+					// A receiving with no positive cost goes as a vendor credit (SyncBillCredit).
+					HelpClass.retMessage = dr.TotalCost > 0 ? QBClass.QBDBill.Add_QBBill(retData) : QBClass.QBDVendorCredit.Add_QBBillCredit(retData);
 
 					LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBClass.QBDBill.QBRequest, Settings.Default.LoggingLevel);
 					string msgStatus = HelpClass.retMessage["Status"];
