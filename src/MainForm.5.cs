@@ -381,19 +381,28 @@ namespace RT_QbDesktopLink
         {
             try
             {
-                // CurrentDeployment throws when the app was not launched through ClickOnce, so it
-                // is read only when IsNetworkDeployed is true.
-                bool embd = System.Deployment.Application.ApplicationDeployment.IsNetworkDeployed;
-                System.Deployment.Application.ApplicationDeployment cdeploy = null;
-                if (embd)
-                {
-                    cdeploy = System.Deployment.Application.ApplicationDeployment.CurrentDeployment;
-                    LogTrace(methodName:"Link General", message:$"Startup Done, Current Version: {cdeploy.CurrentVersion}", setting: Settings.Default.LoggingLevel);
-                }
+                LogDeployedVersion();
             }
             catch (Exception ex)
             {
                 LoggingService.Instance.LogException(ex, GlobalPM.Instance.ExCoreInfo);
+            }
+        }
+
+        /// <summary>
+        /// Apart from LogStartupDone's try: a runtime without ClickOnce (Mono) fails to compile this
+        /// method when it is called, and that failure is then caught there.
+        /// </summary>
+        private void LogDeployedVersion()
+        {
+            // CurrentDeployment throws when the app was not launched through ClickOnce, so it
+            // is read only when IsNetworkDeployed is true.
+            bool embd = System.Deployment.Application.ApplicationDeployment.IsNetworkDeployed;
+            System.Deployment.Application.ApplicationDeployment cdeploy = null;
+            if (embd)
+            {
+                cdeploy = System.Deployment.Application.ApplicationDeployment.CurrentDeployment;
+                LogTrace(methodName:"Link General", message:$"Startup Done, Current Version: {cdeploy.CurrentVersion}", setting: Settings.Default.LoggingLevel);
             }
         }
 

@@ -47,9 +47,8 @@ namespace RT_QbDesktopLink.Tests
             using (var started = new Started())
             {
                 var form = started.Form;
-                // What a finished Load leaves behind (Load itself stops at the licence): loading done.
+                // Load itself stops at the licence; Started has run its steps behind it.
                 form.Load -= Handler(form, "MainForm_Load");
-                typeof(MainForm).GetField("_loadDone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, true);
 
                 // Xvfb runs no window manager to minimize and restore the window and raise Resize, so the test raises it
                 // where one would.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
@@ -27,7 +26,6 @@ namespace RT_QbDesktopLink.Tests
         static void SyncOn(Started started, long? start = null, long? end = null)
         {
             var form = started.Form;
-            typeof(MainForm).GetField("_loadDone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, true);
             Started.Field<CheckEdit>(form, "chkRunQbSync").Checked = true;
             Started.Field<CheckEdit>(form, "chkEnabledHours").Checked = start != null;
             Started.Field<LookUpEdit>(form, "lookupEnabledStart").EditValue = start ?? 0L;

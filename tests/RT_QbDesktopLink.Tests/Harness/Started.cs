@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using DevExpress.XtraEditors;
 using EntityServices.Services;
 using IdeaBlade.Persistence;
 using IdeaBlade.Persistence.Rdb;
@@ -20,7 +21,8 @@ namespace RT_QbDesktopLink.Tests
     /// LAN licence. A copy of TestData's store file and company file goes into a fresh folder; the
     /// persistence manager is opened on the store file by InitializePersistanceManager, the company and
     /// inventory group are looked up as Load looks them up, the configuration's company file is pointed at
-    /// the copy, and LoadQBDConfig runs. The rows a test's job reads are added by the test before that.
+    /// the copy, and Load's last steps run, LoadQBDConfig and LogStartupDone among them, ending loaded. The
+    /// rows a test's job reads are added by the test before that.
     /// </summary>
     internal sealed class Started : IDisposable
     {
@@ -49,7 +51,16 @@ namespace RT_QbDesktopLink.Tests
 
             GlobalPM.Instance.CompanyInfo = First<CompanyInfo>(CompanyInfoDataRow.CompanyCodeEntityColumn, EntityQueryOp.GT, 0);
             GlobalPM.Instance.InvGroup = First<InvGroup>(InvGroupDataRow.DisplayNameEntityColumn, EntityQueryOp.EQ, "Main Street");
+
+            // Load's remaining steps, as Load runs them: a step that throws fails the test, as it would leave Load undone.
+            Field<CheckEdit>(Form, "chkEnabledHours").Checked = Settings.Default.UseEnabledHours;
+            Field<LookUpEdit>(Form, "lookupEnabledStart").EditValue = Settings.Default.EnabledHoursStart;
+            Field<LookUpEdit>(Form, "lookupEnabledEnd").EditValue = Settings.Default.EnabledHoursEnd;
+            Field<SpinEdit>(Form, "spinInterval").Value = Settings.Default.SyncIntervalMinutes;
+            Call("SetSyncInterval");
             Call("LoadQBDConfig");
+            Call("LogStartupDone");
+            typeof(MainForm).GetField("_loadDone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Form, true);
         }
 
         public PersistenceManager Pm => GlobalPM.Instance.PersistenceManager;
