@@ -240,16 +240,15 @@ namespace RT_QbDesktopLink
                                         changed = true;
                                     }
 
-                                    if (qbCustomer.Other != qbConnectionId)
+                                    if (qbCustomer.Other != qbConnectionId && (!string.IsNullOrWhiteSpace(qbConnectionId) || string.IsNullOrWhiteSpace(qbRtId)))
                                     {
                                         qbCustomer.Other = qbConnectionId;
                                         changed = true;
                                     }
 
-                                    // The RTQBID fallback runs after the Other comparison above,
-                                    // so when Other is blank and RTQBID is set, Other is first
-                                    // cleared and then set to RTQBID. The changed flag may be true
-                                    // even when the final Other value equals the stored one.
+                                    // When Other is blank and RTQBID is set, the comparison above
+                                    // is skipped and Other takes RTQBID here, so a stored value
+                                    // equal to RTQBID leaves the customer unchanged.
                                     if (string.IsNullOrWhiteSpace(qbConnectionId) && !string.IsNullOrWhiteSpace(qbRtId))
                                     {
                                         if (qbCustomer.Other != qbRtId)

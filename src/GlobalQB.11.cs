@@ -403,7 +403,7 @@ namespace RT_QbDesktopLink
                         LoggingService.Instance.LogTrace(__METHOD, "Query Payments RAW REQUEST: " + QBDReceivePayments.QBRequest,
                             Properties.Settings.Default.LoggingLevel);
 
-                        LoggingService.Instance.LogTrace(__METHOD, "Query Payments Checkpoint: " + retVal.Checkpoint,
+                        LoggingService.Instance.LogTrace(__METHOD, "Query Payments Checkpoint: " + retVal?.Checkpoint,
                             Properties.Settings.Default.LoggingLevel);
 
                         LoggingService.Instance.LogTrace(__METHOD, $"Query Payments Rows: {HelpClass.dtQBMaster?.Rows?.Count ?? 0}",

@@ -444,9 +444,8 @@ namespace RT_QbDesktopLink
           LoggingService.Instance.LogTrace("GetQbBillPayments",
                                            $"Query BillPayments RAW RESPONSE: {QBDBillPaymentCheck.QBResponse}",
                                            Settings.Default.LoggingLevel);
-          // retValue is not null-checked here, unlike the line above.
           LoggingService.Instance.LogTrace("GetQbBillPayments",
-                                           $"Query BillPayments Checkpoint: {retValue.Checkpoint}",
+                                           $"Query BillPayments Checkpoint: {retValue?.Checkpoint}",
                                            Settings.Default.LoggingLevel);
 
           LoggingService.Instance.LogTrace("GetQbBillPayments",

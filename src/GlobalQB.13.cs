@@ -181,11 +181,11 @@ namespace RT_QbDesktopLink
                     // On failure, the raw request, checkpoint and bill-payment row count are
                     // traced to help diagnose the rejected add.
                     LoggingService.Instance.LogTrace("Sync QBBillPayment", "Query BillPayments RAW REQUEST: " + QBDBillPaymentCheck.QBRequest, loggingLevel);
-                    LoggingService.Instance.LogTrace("Sync QBBillPayment", "Query BillPayments Checkpoint: " + retBillPayment.Checkpoint, loggingLevel);
+                    LoggingService.Instance.LogTrace("Sync QBBillPayment", "Query BillPayments Checkpoint: " + retBillPayment?.Checkpoint, loggingLevel);
                     LoggingService.Instance.LogTrace("Sync QBBillPayment", $"Query BillPayments Rows: {QBDCls.HelpClass.dtBillPay?.Rows?.Count ?? 0}", loggingLevel);
 
                     var strTempMessage = "Sync Error: " + strTemp;
-                    if (strTemp.Contains("The hostname could not be parsed"))
+                    if (strTemp?.Contains("The hostname could not be parsed") == true)
                     {
                         strTempMessage = strTempMessage + ", HostName: " + QBDCls.HelpClass.QBCompanyFile;
                     }
@@ -351,11 +351,11 @@ namespace RT_QbDesktopLink
                 else
                 {
                     LoggingService.Instance.LogTrace("PushQbBillPayment_Credit", "Query BillPayments RAW REQUEST: " + QBDBillPaymentCredit.QBRequest, loggingLevel);
-                    LoggingService.Instance.LogTrace("PushQbBillPayment_Credit", "Query BillPayments Checkpoint: " + retBillPayment.Checkpoint, loggingLevel);
+                    LoggingService.Instance.LogTrace("PushQbBillPayment_Credit", "Query BillPayments Checkpoint: " + retBillPayment?.Checkpoint, loggingLevel);
                     LoggingService.Instance.LogTrace("PushQbBillPayment_Credit", $"Query BillPayments Rows: {QBDCls.HelpClass.dtBillPay?.Rows?.Count ?? 0}", loggingLevel);
 
                     var strTempMessage = "Sync Error: " + strTemp;
-                    if (strTemp.Contains("The hostname could not be parsed"))
+                    if (strTemp?.Contains("The hostname could not be parsed") == true)
                     {
                         strTempMessage = strTempMessage + ", HostName: " + QBDCls.HelpClass.QBCompanyFile;
                     }

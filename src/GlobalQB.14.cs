@@ -332,9 +332,10 @@ namespace RT_QbDesktopLink {
 
 
                 // Appends one line as "id==qty=amount=desc", with quantity fixed at 1. Group
-                // separators and minus signs are removed from the amount, so -1,234.50 is written
-                // as 1234.50.
-                ItemInfos.Append(qbItemId + "==" + 1.ToString().Replace("-", "") + "=" + price.ToString("N2").Replace(",", "").Replace("-", "") + "=" + LineDesc);
+                // separators are removed from the amount. A receiving sent as a vendor credit (no
+                // positive TotalCost) drops the minus sign, so -1,234.50 is written as 1234.50; a
+                // bill keeps it, so a discount above cost and freight stays a credit on the line.
+                ItemInfos.Append(qbItemId + "==" + 1.ToString().Replace("-", "") + "=" + (dr.TotalCost > 0 ? price : Math.Abs(price)).ToString("N2").Replace(",", "") + "=" + LineDesc);
                 preItem.IsMatch = true;
             }
             catch (Exception e)

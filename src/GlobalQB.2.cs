@@ -202,7 +202,7 @@ namespace RT_QbDesktopLink
                                 else
                                 {
                                     string errMsg = "Sync Error: " + msg;
-                                    if (msg.Contains("The hostname could not be parsed")) { errMsg += ", HostName: " + HelpClass.QBCompanyFile; }
+                                    if (msg?.Contains("The hostname could not be parsed") == true) { errMsg += ", HostName: " + HelpClass.QBCompanyFile; }
 
                                     QB_ErrorLog ErrorLog = QB_ErrorLog.Create(_pm, GlobalQB.Instance.QbCredential.CompanyCode, LoggingService.Instance, LoggingLevel);
                                     ErrorLog.PkId = _PKId;

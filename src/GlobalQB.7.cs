@@ -429,10 +429,11 @@ namespace RT_QbDesktopLink
                 using (var service = new QB_CustomerMasterService())
                 {
                     checkpoint = "Building Query";
-                    // This query object is run once without a filter to find the newest
-                    // ModifyDate, then reused with the date clause for the paged load below.
+                    // This query object is run once without a filter over the cache to find the
+                    // newest ModifyDate already loaded, then reused with the date clause for the
+                    // paged load below.
                     var query = new RdbQuery(typeof(QB_CustomerMaster));
-                    var qbEntQry = service.ToEntityList(pm, LoggingService.Instance, query, strategy, Settings.Default.LoggingLevel);
+                    var qbEntQry = service.ToEntityList(pm, LoggingService.Instance, query, QueryStrategy.CacheOnly, Settings.Default.LoggingLevel);
                     // The first, unfiltered read is used only to find the newest ModifyDate; with
                     // no rows the value stays null.
                     DateTime? lastImportedQbTime = qbEntQry?.Count > 0 ? qbEntQry.Max(m => m.ModifyDate) : (DateTime?)null;
@@ -454,7 +455,7 @@ namespace RT_QbDesktopLink
                     var pagedQry = new PagedRdbQuery(query) { PageSize = 10000, PagesShouldOverlap = true };
 
                     checkpoint = "Pulling Paged Query Pages";
-                    allQbData.AddRange(service.ToEntityListPaged(pm, LoggingService.Instance, pagedQry, strategy, Settings.Default.LoggingLevel));
+                    allQbData.AddRange(service.ToEntityListPaged(pm, LoggingService.Instance, pagedQry, strategy, Settings.Default.LoggingLevel).Where(c => c.CompanyCode == GlobalPM.Instance.CompanyCode));
 
                     // Start Formating or Updating QbCustomer data, accept data fixing '&and '
                     if (allQbData?.Count > 0)

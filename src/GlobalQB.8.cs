@@ -38,7 +38,7 @@ namespace RT_QbDesktopLink
 
                 #region Validate Incoming Info
 
-                // Email, zip and CustomerId are only null-coalesced, while the name, company and
+                // Email and CustomerId are only null-coalesced, while the name, company, zip and
                 // phone fields go through the clean helpers. The comparisons below use the values
                 // as prepared here.
                 var rtCustomerCode = customerInfo.RtCustomerCode;
@@ -48,7 +48,7 @@ namespace RT_QbDesktopLink
                 var company = clsCommon.CleanStringName(customerInfo.CustomerCompany);
                 var phone = clsCommon.CleanStringPhone(customerInfo.CustomerPhone);
                 var email = customerInfo.CustomerEmail ?? string.Empty;
-                var zip = customerInfo.CustomerZip ?? string.Empty;
+                var zip = clsCommon.CleanStringName(customerInfo.CustomerZip);
                 var displayName = clsCommon.CleanStringName(customerInfo.CustomerDisplayName);
 
                 debugStatus += string.Format("{0}RtCustomerCode: {1}", Environment.NewLine, rtCustomerCode) +
@@ -279,7 +279,7 @@ namespace RT_QbDesktopLink
                     // the postal code places no limit on the match.
                     foundQbCustomer = _qbCustomers.FirstOrDefault(f => f.DisplayName.Trim().ToLower().Contains(company) &&
                                                                             clsCommon.ComparePhone(f.PrimaryPhone, phone) &&
-                                                                            f.PostalCode.Trim().ToLower().Contains(zip) &&
+                                                                            (f.PostalCode ?? string.Empty).Trim().ToLower().Contains(zip) &&
                                                                             !_badIdList.Contains(f.Id) &&
                                                                             !string.IsNullOrWhiteSpace(f.CustomerDId));
                     if (foundQbCustomer != null)
@@ -313,7 +313,7 @@ namespace RT_QbDesktopLink
                     foundQbCustomer = _qbCustomers.FirstOrDefault(f => f.DisplayName.Trim().ToLower().Contains(firstName) &&
                                                                             f.DisplayName.Trim().ToLower().Contains(lastName) &&
                                                                             clsCommon.ComparePhone(f.PrimaryPhone, phone) &&
-                                                                            f.PostalCode.Trim().ToLower().Contains(zip) &&
+                                                                            (f.PostalCode ?? string.Empty).Trim().ToLower().Contains(zip) &&
                                                                             !_badIdList.Contains(f.Id) &&
                                                                             !string.IsNullOrWhiteSpace(f.CustomerDId));
                     if (foundQbCustomer != null)
@@ -367,7 +367,7 @@ namespace RT_QbDesktopLink
                 {
                     // Unlike the name checks above, this needs an exact match on the whole display
                     // name or family name.
-                    foundQbCustomer = _qbCustomers.FirstOrDefault(f => (f.DisplayName.Trim().ToLower().Equals(lastName) || f.FamilyName.Trim().ToLower().Equals(lastName)) &&
+                    foundQbCustomer = _qbCustomers.FirstOrDefault(f => (f.DisplayName.Trim().ToLower().Equals(lastName) || (f.FamilyName ?? string.Empty).Trim().ToLower().Equals(lastName)) &&
                                                                             (clsCommon.ComparePhone(f.PrimaryPhone, phone) && !_badIdList.Contains(f.Id)) &&
                                                                             !string.IsNullOrWhiteSpace(f.CustomerDId));
                     if (foundQbCustomer != null)

@@ -253,7 +253,7 @@ namespace RT_QbDesktopLink
                         // "true"/"false" in any case, and throws FormatException for any other
                         // text.
                         newQbCustomer.Active = Convert.ToBoolean(NameValueUtils.GetValue(QBDCls.HelpClass.retMessage, "IsActive"));
-                        newQbCustomer.Other = NameValueUtils.GetValue(QBDCls.HelpClass.retMessage, "PostalCode");
+                        newQbCustomer.Other = NameValueUtils.GetValue(QBDCls.HelpClass.retMessage, "Other");
                         newQbCustomer.RtCustomerCode = rtCustomerCode;
                         newQbCustomer.QbTerms = NameValueUtils.GetValue(QBDCls.HelpClass.retMessage, "Terms");  
                          var entities = new EntityList<Entity>();

@@ -134,10 +134,9 @@ namespace RT_QbDesktopLink
 
                     var qbResult_Query = QBDReceivePayments.Query_QBReceivePayments(retQueryData, transactionNumber);
                     // The result is stored for later helpers and falls back to an empty
-                    // collection. The next line still reads dicResult directly, so a null result
-                    // throws.
+                    // collection, from which the status is read.
                     HelpClass.retMessage = qbResult_Query?.dicResult ?? new NameValueCollection();
-                    var status = qbResult_Query.dicResult["Status"];
+                    var status = HelpClass.retMessage["Status"];
 
                     // The payment already exists in the accounting program. Only a history record
                     // is written, using the TxnID found, so later runs stop at the history check.

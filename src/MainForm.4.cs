@@ -328,7 +328,7 @@ namespace RT_QbDesktopLink
 					// A receiving with no positive cost goes as a vendor credit (SyncBillCredit).
 					HelpClass.retMessage = dr.TotalCost > 0 ? QBClass.QBDBill.Add_QBBill(retData) : QBClass.QBDVendorCredit.Add_QBBillCredit(retData);
 
-					LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBClass.QBDBill.QBRequest, Settings.Default.LoggingLevel);
+					LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + (dr.TotalCost > 0 ? QBClass.QBDBill.QBRequest : QBClass.QBDVendorCredit.QBRequest), Settings.Default.LoggingLevel);
 					string msgStatus = HelpClass.retMessage["Status"];
 
 					functionReturnValue = "Pushed To QB";
@@ -352,10 +352,10 @@ namespace RT_QbDesktopLink
 						history.SyncDate = dr.ReceiveDateTime;
 						eList.Add(history);
 
-						// This moves the resume point to this receiving's time. Because records
-						// are processed in query order, the last success wins, even if it is not
-						// the latest date.
-						qbCredential.LastSyncBillTime = dr.ReceiveDateTime;
+						// This moves the resume point to this receiving's time while no receiving
+						// of this run has failed, so the next run's date filter still takes in a
+						// failed one.
+						if (cSyncFail + cVendFail + cItemFail == 0) qbCredential.LastSyncBillTime = dr.ReceiveDateTime;
 
 						cSuccess++;
 					}

@@ -264,7 +264,9 @@ namespace RT_QbDesktopLink
             {
                 notifyIcon1.BalloonTipTitle = this.Text;
                 notifyIcon1.BalloonTipText = lblLastSync.Text;
-                notifyIcon1.Text = this.Text + Environment.NewLine + "Last Sync: " + lblLastSync.Text;
+                // The tray tooltip takes at most 63 characters.
+                var tip = this.Text + Environment.NewLine + "Last Sync: " + lblLastSync.Text;
+                notifyIcon1.Text = tip.Length > 63 ? tip.Substring(0, 63) : tip;
                 // Minimizing hides the window and shows only the tray icon. Restoring to Normal
                 // hides the icon again.
                 if (FormWindowState.Minimized == this.WindowState)

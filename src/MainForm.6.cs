@@ -133,8 +133,8 @@ namespace RT_QbDesktopLink
                         invGroup = svc.ToEntityList(pm, logger, q, strat, exInfo.LoggingLevel)?.FirstOrDefault();
                     }
                 }
-                // Both a null and a null entity count as not found. This return happens inside the
-                // try, so _loadDone stays false and the loading label is not hidden.
+                // Both a null and a null entity count as not found. The message is shown and the
+                // program ends, as when the startup check stops it.
                 if (invGroup == null || invGroup.IsNullEntity)
                 {
                     this._startUpResult.Log += "\r\nNo InvGroupId was found";
@@ -142,6 +142,8 @@ namespace RT_QbDesktopLink
                     this._startUpResult.ShowMessage = true;
                     this._startUpResult.MessageToShow = "No InvGroupId was found";
 
+                    DevExpress.XtraEditors.XtraMessageBox.Show(this._startUpResult.MessageToShow);
+                    System.Windows.Forms.Application.Exit();
                     return;
                 }
                 

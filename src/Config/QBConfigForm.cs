@@ -113,9 +113,8 @@ namespace RT_QbDesktopLink.Config
                     QBCompanyFile = "";
 
                     var qbPath = _qBCredConfigProperties.QbPath;
-                    // The path is blanked before the session starts; if the session fails, it
-                    // stays empty rather than being put back, and the later return skips restoring
-                    // it.
+                    // The path is blanked before the session starts and put back when the session
+                    // cannot start.
                     _qBCredConfigProperties.QbPath = string.Empty;
 
                     if(GlobalQB.Instance.StartQbSession("GetAccess"))
@@ -137,6 +136,10 @@ namespace RT_QbDesktopLink.Config
                             return;
                         }
 
+                    }
+                    else
+                    {
+                        _qBCredConfigProperties.QbPath = qbPath;
                     }
                     
                     // Reached both when the session cannot start and when the save after a

@@ -214,8 +214,8 @@ namespace RT_QbDesktopLink.Config
                 config.ReceivingItemId = _properties.QbReceiveItemId?.Id ?? string.Empty;
                 config.DiscountId = _properties.QbDiscountItemId?.Id ?? string.Empty;
                 config.TaxId = _properties.QbTaxId?.Id ?? string.Empty;
-                config.DepositId = _properties.ArDepositAccount;
-                config.ARAccountId = _properties.ArAccount;
+                config.DepositId = _properties.ArDepositAccount ?? string.Empty;
+                config.ARAccountId = _properties.ArAccount ?? string.Empty;
                 // An unset account is stored as an empty string, not null.
                 config.CogsAccountId = _properties.CostOfGoodsAccount ?? string.Empty;
                 config.InventoryAssetAccountId = _properties.InventoryAssetAccount ?? string.Empty;
@@ -256,6 +256,9 @@ namespace RT_QbDesktopLink.Config
             catch (Exception ex)
             {
                 LoggingService.Instance.LogException(ex, GlobalPM.Instance.ExCoreInfo);
+                DevExpress.XtraEditors.XtraMessageBox.Show("Error during save.",
+                    "Error", MessageBoxButtons.OK, MessageBoxIcon.Error
+                );
             }
         }
 

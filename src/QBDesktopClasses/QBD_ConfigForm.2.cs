@@ -199,7 +199,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                         {
                             _depositAccountList.Add(new QB_AccountMasterViewModel(theEnt));
                         }
-                        if (!theEnt.AccountType.Equals("Accounts Receivable") || !theEnt.AccountType.Equals("AccountsReceivable"))
+                        if (!theEnt.AccountType.Equals("Accounts Receivable") && !theEnt.AccountType.Equals("AccountsReceivable"))
                         {
                             _accountListFull.Add(new QB_AccountMasterViewModel(theEnt));
                         }
@@ -413,7 +413,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     }
                     else
                     {
-                        SetMessage("Could Not Connect To QuickBooks", QBDMessageModeEnum.Done);
+                        SetMessage("Could Not Connect To QuickBooks", QBDMessageModeEnum.Error);
                         QBDCls.QBDConnection.Close_QBConnection();
                     }
                 }

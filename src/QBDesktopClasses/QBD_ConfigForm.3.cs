@@ -95,8 +95,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     var qList = new EntityList<QB_CustomerMaster>();
 
                     // Loads every QB_CustomerMaster record through a paged query of 10000 rows per
-                    // page, with no company filter, so matching below is done against the full
-                    // local set.
+                    // page and keeps the current company's, so matching below is done against that
+                    // company's local set.
                     using (var s = new QB_CustomerMasterService())
                     {
                         var q = new RdbQuery(typeof(QB_CustomerMaster));
@@ -110,7 +110,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                             pagedQuery,
                             GlobalPM.Instance.GetQueryStrategy(),
                             Settings.Default.LoggingLevel);
-                        qList.AddRange(t);
+                        qList.AddRange(t.Where(c => c.CompanyCode == gPM.CompanyCode));
                         foreach (var qB_CustomerMaster in qList) vmList.Add(new QB_CustomerMasterViewModel(qB_CustomerMaster));
                     }
 
@@ -287,8 +287,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     LoggingService.Instance,
                     Settings.Default.LoggingLevel);
 
-                // The outcome is only logged here; a failed save still ends in the summary message
-                // below.
+                // The outcome is logged here; a failed save ends in a failure message instead of
+                // the summary below.
                 if (rslt != null && rslt.SaveResult != null && rslt.SaveResult.Ok)
                     LoggingService.Instance.LogWarning(
                         "Save Entities Success",
@@ -301,6 +301,12 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     LoggingService.Instance.LogWarning(
                         "SAve Failed, Unknown Error",
                         Settings.Default.LoggingLevel);
+
+                if (rslt?.SaveResult?.Ok != true)
+                {
+                    this.SetMessage("Save Failed", QBDMessageModeEnum.Error);
+                    return;
+                }
             }
             else
             {
@@ -381,14 +387,14 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
                             // The entity text substitutions apply only to the name fields; phone
                             // and address values are stored as read.
-                            newVendor.GivenName = this.RowGetValue(row, "Name").Replace("&amp", "&").Replace("amp;", "");
+                            newVendor.GivenName = this.RowGetValue(row, "Name").Replace("&amp;", "&").Replace("amp;", "");
                             newVendor.FamilyName =
-                                this.RowGetValue(row, "LastName").Replace("&amp", "&").Replace("amp;", "");
+                                this.RowGetValue(row, "LastName").Replace("&amp;", "&").Replace("amp;", "");
                             // CompanyName alone is read with ?., so a missing column leaves it
                             // null instead of throwing.
                             newVendor.CompanyName =
-                                this.RowGetValue(row, "CompanyName")?.Replace("&amp", "&").Replace("amp;", "");
-                            newVendor.DisplayName = this.RowGetValue(row, "Name").Replace("&amp", "&").Replace("amp;", "");
+                                this.RowGetValue(row, "CompanyName")?.Replace("&amp;", "&").Replace("amp;", "");
+                            newVendor.DisplayName = this.RowGetValue(row, "Name").Replace("&amp;", "&").Replace("amp;", "");
                             newVendor.PrimaryPhone = this.RowGetValue(row, "Phone");
                             newVendor.Line1 = this.RowGetValue(row, "Address1");
                             newVendor.Line2 = this.RowGetValue(row, "Address2");
@@ -407,12 +413,12 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
                             if (vendorInQM == null || vendorInQM.IsNullEntity) continue;
 
-                            vendorInQM.GivenName = this.RowGetValue(row, "Name").Replace("&amp", "&").Replace("amp;", "");
+                            vendorInQM.GivenName = this.RowGetValue(row, "Name").Replace("&amp;", "&").Replace("amp;", "");
                             vendorInQM.FamilyName =
-                                this.RowGetValue(row, "LastName").Replace("&amp", "&").Replace("amp;", "");
+                                this.RowGetValue(row, "LastName").Replace("&amp;", "&").Replace("amp;", "");
                             vendorInQM.CompanyName =
-                                this.RowGetValue(row, "CompanyName")?.Replace("&amp", "&").Replace("amp;", "");
-                            vendorInQM.DisplayName = this.RowGetValue(row, "Name").Replace("&amp", "&").Replace("amp;", "");
+                                this.RowGetValue(row, "CompanyName")?.Replace("&amp;", "&").Replace("amp;", "");
+                            vendorInQM.DisplayName = this.RowGetValue(row, "Name").Replace("&amp;", "&").Replace("amp;", "");
                             vendorInQM.PrimaryPhone = this.RowGetValue(row, "Phone");
                             vendorInQM.Line1 = this.RowGetValue(row, "Address1");
                             vendorInQM.Line2 = this.RowGetValue(row, "Address2");

@@ -137,25 +137,26 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         /// <summary>
         /// Routes one record as the AR sync does: a positive payment is a payment, a negative one
         /// a void, negative charges a credit memo, a Return a credit memo, anything else an
-        /// invoice. Messages are shown, and an already synced record is updated.
+        /// invoice. Messages are shown unless a batch push asks for none, and an already synced
+        /// record is updated.
         /// </summary>
-        private void SyncAr(viewQuickBooksCustomerArViewModel ar)
+        private void SyncAr(viewQuickBooksCustomerArViewModel ar, bool showMessages = true)
         {
             if (ar.ArPayments > 0.00M)
             {
-                GlobalQB.Instance.SyncPayment(ar, true, updateAlreadySynced: true);
+                GlobalQB.Instance.SyncPayment(ar, showMessages, updateAlreadySynced: true);
             }
             else if (ar.ArPayments < 0.00M)
             {
-                GlobalQB.Instance.SyncPayment_Void(ar, true, true);
+                GlobalQB.Instance.SyncPayment_Void(ar, showMessages, true);
             }
             else if (ar.ArCharges < 0.00M || ar.TransactionType.Equals("Return"))
             {
-                GlobalQB.Instance.SyncARCM(ar, true, updateAlreadySynced: true);
+                GlobalQB.Instance.SyncARCM(ar, showMessages, updateAlreadySynced: true);
             }
             else
             {
-                GlobalQB.Instance.SyncARInvoice(ar, true, updateAlreadySynced: true);
+                GlobalQB.Instance.SyncARInvoice(ar, showMessages, updateAlreadySynced: true);
             }
         }
 
@@ -164,6 +165,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         {
             try
             {
+                // A push still running keeps its list; this click is ignored.
+                if (bgwManualSync.IsBusy) return;
                 _resyncList.Clear();
                 // RowCount is the count after the grid's filter, so only the rows shown are queued.
                 int visibleRowCount = gvArData.RowCount;
@@ -212,7 +215,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     {
                         if (GlobalQB.Instance.StartQbSession("ManualSync"))
                         {
-                            SyncAr(dr);
+                            SyncAr(dr, false);
                         }
                         QBDConnection.Close_QBConnection();
                     }

@@ -189,8 +189,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
             trackMe = "Bill is unprocessed";
             //ask to sync
             DialogResult sync_Response = DialogResult.Yes;
-            // The batch path calls this with the default showMessages, so each receipt in a bulk
-            // push still shows its confirm and result dialogs.
+            // The batch path calls this with showMessages false, so a bulk push runs without
+            // confirm and result dialogs.
             if (showMessages)
             {
                 string message = $"This {opType} for amount {dr.TotalCost} is not recorded as synced. Sync Now?";
@@ -482,7 +482,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
                         trackMe = "Finished retData";
                         HelpClass.retMessage = QBClass.QBDVendorCredit.Add_QBBillCredit(retData);
-                        LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBClass.QBDBill.QBRequest, Properties.Settings.Default.LoggingLevel);
+                        LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + QBClass.QBDVendorCredit.QBRequest, Properties.Settings.Default.LoggingLevel);
                         var Status = HelpClass.retMessage["Status"];
                         trackMe = "Pushed To QB";
                         // Success here is judged by the same "Add Bill" status text as the bill
@@ -550,6 +550,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         {
             try
             {
+                // A push still running keeps its list; this click is ignored.
+                if (bgwManualSync.IsBusy) return;
                 _resyncList.Clear();
                 // RowCount reflects the grid's current filtering, so only rows the user can see
                 // are queued.
@@ -575,8 +577,6 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 {
                     progressPanel1.Show();
 
-                    // RunWorkerAsync throws if the worker is still busy; the catch below logs that
-                    // case.
                     bgwManualSync.RunWorkerAsync();
                 }
             }
@@ -608,12 +608,12 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                         {
                             if ((dr.TotalCost ?? 0) > 0)
                             {
-                                SyncBill(dr);
+                                SyncBill(dr, false);
 
                             }
                             else
                             {
-                                SyncBillCredit(dr);
+                                SyncBillCredit(dr, false);
                             }
                         }
                         QBDConnection.Close_QBConnection();

@@ -421,10 +421,10 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                             searchDTO.DateRangeEnd = historyItem.SyncDate.HasValue ? historyItem.SyncDate.Value.AddDays(1).AddMilliseconds(-1) : (DateTime?)null;
                             EntityList<viewQuickBooksTender> viewEntityList = tenderService.SearchBy(GlobalPM.Instance.PersistenceManager, searchDTO, LoggingService.Instance, QueryStrategy.Normal, logLevel);
 
-                            // Tenders are summed per store and calendar day. Rows without a
-                            // TenderTimeStamp are left out of every total, including the Custom
-                            // remainder.
-                            var groupSummaried = viewEntityList.Where(w => w.TenderTimeStamp.HasValue).GroupBy(x => new { x.StoreName, x.TenderTimeStamp.Value.Date });
+                            // Tenders of the summary's store are summed per calendar day. Rows
+                            // without a TenderTimeStamp are left out of every total, including the
+                            // Custom remainder.
+                            var groupSummaried = viewEntityList.Where(w => w.TenderTimeStamp.HasValue && w.StoreName == syncItem.StoreName).GroupBy(x => new { x.StoreName, x.TenderTimeStamp.Value.Date });
                             foreach (var group in groupSummaried)
                             {
                                 // Every row in a group shares the store name and date, so Min and
@@ -501,8 +501,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                                 List<TenderTotalsViewModel> tenderTotalsList = new List<TenderTotalsViewModel>() { tenderCash, tenderCredit, tenderCheck, tenderStoreCredit, tenderGiftCard, tenderAR, customTender };
 
                                 // These are assigned inside the loop. When the tender rows span
-                                // several store/day groups, each pass replaces the last, and the
-                                // view model keeps the values of the final group.
+                                // several days, each pass replaces the last, and the view model
+                                // keeps the values of the final group.
                                 viewModel.TendersCollected = tenderTotal;
                                 viewModel.TendersBreakdown = tenderTotalsList;
                             }

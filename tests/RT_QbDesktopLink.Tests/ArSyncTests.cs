@@ -29,6 +29,8 @@ namespace RT_QbDesktopLink.Tests
                 pm.AddEntity(Ar<viewQuickBooksCustomerArSalesOrder>(6, "SO1006", "Sale", 0m, 30m, "Bob", "Smith", "555-0199"));
                 pm.AddEntity(Ar<viewQuickBooksCustomerArSalesOrder>(7, "SO1007", "Sale", 0m, 12m, "Bob", "Smith", "555-0199"));
                 pm.AddEntity(Ar<viewQuickBooksCustomerArVoids>(8, "PAY1002 (Void)", "Payment", -50m, 0m));
+                // Another company's copy of the same QuickBooks customer is not this company's.
+                pm.AddEntity(new QB_CustomerMaster { CustomerId = 60, CompanyCode = 2, CustomerDId = "80000020-1001", DisplayName = "Jane Doe", PrimaryPhone = "555-0100", PostalCode = "", Active = true });
             }))
             {
                 Sync(started);
@@ -41,7 +43,7 @@ namespace RT_QbDesktopLink.Tests
                     "CreditMemo RET1003 80000020-1001 20.00 open 20.00", "CreditMemo CHG1004 80000020-1001 15.00 open 15.00",
                     $"Invoice SO1006 {bob} 30.00 open 30.00", $"Invoice SO1007 {bob} 12.00 open 12.00",
                 }, Documents(company));
-                Assert.Equal(new[] { "80000020-1001", (string)bob }.OrderBy(id => id), started.Saved<QB_CustomerMaster>().Select(c => c.CustomerDId).OrderBy(id => id));
+                Assert.Equal(new[] { "80000020-1001", (string)bob }.OrderBy(id => id), started.Saved<QB_CustomerMaster>().Where(c => c.CompanyCode == 1).Select(c => c.CustomerDId).OrderBy(id => id));
 
                 var history = new[]
                 {
@@ -137,6 +139,99 @@ namespace RT_QbDesktopLink.Tests
 
                 Assert.Equal(new[] { "Invoice H4 80000020-1001 10.00 open 10.00", "Invoice H3a 80000020-1001 10.00 open 10.00" }, Documents(Company(started)));
                 Assert.Equal("77-1001", started.Saved<QB_SyncHistory>().Single(h => h.PkId == "H4").TxnID);
+            }
+        }
+
+        /// <summary>
+        /// The customer lookup over the store's copies of the QuickBooks customers: one with no postal
+        /// code is matched by name and phone, one with no family name is passed over on the way to the
+        /// phone match, a customer added to QuickBooks keeps the website id it was sent with, and a
+        /// link another workstation saves reaches the next run.
+        /// </summary>
+        [Fact]
+        public void CustomerLookupReadsEveryStoreCopyAndTheNextRunSeesTheirChanges()
+        {
+            using (var started = new Started(pm =>
+            {
+                pm.AddEntity(new QB_CustomerMaster { CustomerId = 50, CompanyCode = 1, CustomerDId = "80000020-1001", GivenName = "Jane", FamilyName = "Doe", DisplayName = "Jane Doe", PrimaryPhone = "555-0100", Active = true, ModifyDate = When.AddDays(-9) });
+                pm.AddEntity(new QB_CustomerMaster { CustomerId = 51, CompanyCode = 1, CustomerDId = "80000021-1001", CompanyName = "Acme Corp", DisplayName = "Acme Corp", PrimaryPhone = "555-0300", PostalCode = "", Active = true, ModifyDate = When.AddDays(-9) });
+                var byName = Ar<viewQuickBooksCustomerAr>(1, "N1", "Sale", 0m, 10m);
+                byName.CustomerFullName = "Doe, Jane";
+                pm.AddEntity(byName);
+                pm.AddEntity(Ar<viewQuickBooksCustomerAr>(2, "N2", "Sale", 0m, 11m, "Jay", "Dee"));
+                var added = Ar<viewQuickBooksCustomerAr>(3, "N3", "Sale", 0m, 12m, "Bob", "Smith", "555-0199");
+                added.CustomerId = "W-77";
+                added.CustomerZip = "12345";
+                pm.AddEntity(added);
+            }))
+            {
+                Sync(started);
+                Assert.Equal("W-77", started.Saved<QB_CustomerMaster>().Single(c => c.DisplayName == "Bob Smith").Other);
+
+                // Another workstation links Jane to the store's customer 42; the timer's next run follows.
+                var jane = started.Saved<QB_CustomerMaster>().Single(c => c.CustomerDId == "80000020-1001");
+                jane.RtCustomerCode = 42;
+                jane.ModifyDate = When;
+                Assert.True(jane.PersistenceManager.SaveChanges().Ok);
+                var linked = Ar<viewQuickBooksCustomerAr>(4, "N4", "Sale", 0m, 13m, "Janet", "Roe", "555-0999");
+                linked.CustomerCode = 42;
+                linked.EndDate = When.AddMinutes(1);
+                started.Pm.AddEntity(linked);
+                Assert.True(started.Pm.SaveChanges().Ok);
+                started.Call("ResetPersistenceManager");
+                started.Call("SyncPaymentsProcessStart");
+
+                var bob = started.Saved<QB_CustomerMaster>().Single(c => c.DisplayName == "Bob Smith");
+                Assert.Equal(new[]
+                {
+                    "Invoice N1 80000020-1001 10.00 open 10.00", "Invoice N2 80000020-1001 11.00 open 11.00",
+                    $"Invoice N3 {bob.CustomerDId} 12.00 open 12.00", "Invoice N4 80000020-1001 13.00 open 13.00",
+                }, Documents(Company(started)));
+            }
+        }
+
+        /// <summary>
+        /// With deposits going to receivables, an invoice, a credit memo and a payment pushed again
+        /// after the receivable account was remapped, and a void sent after it, go to the new account.
+        /// </summary>
+        [Fact]
+        public void DocumentsPushedAgainTakeTheRemappedReceivableAccount()
+        {
+            using (var started = new Started(pm =>
+            {
+                pm.GetEntities<QBD_Config>(QueryStrategy.CacheOnly).Single().DepositId = "80000002-1001";
+                pm.AddEntity(new QB_AccountMaster { Id = 11, CompanyCode = 1, QuickBookDId = "8000000B-1001", Name = "Store AR", AccountType = "Accounts Receivable", Active = true });
+                pm.AddEntity(Ar<viewQuickBooksCustomerAr>(1, "INV3001", "Sale", 0m, 30m));
+                pm.AddEntity(Ar<viewQuickBooksCustomerAr>(2, "RET3002", "Return", 0m, 8m));
+                pm.AddEntity(Ar<viewQuickBooksCustomerAr>(3, "PAY3003", "Payment", 20m, 0m, blob: Applies("INV3001", 20m)));
+                pm.AddEntity(Ar<viewQuickBooksCustomerAr>(4, "PAY3004", "Payment", 5m, 0m, blob: Applies("INV3001", 5m)));
+            }))
+            {
+                var file = XDocument.Load(started.CompanyFile);
+                file.Root.Add(new XElement("Account", new XElement("ListID", "8000000B-1001"), new XElement("Name", "Store AR"), new XElement("AccountType", "Accounts Receivable")));
+                file.Save(started.CompanyFile);
+                Sync(started);
+                Assert.Equal(new[] { "80000002-1001" }, Company(started).Tables["Txn"].Rows.Cast<DataRow>().Select(t => (string)t["AccountRef"]).Distinct());
+
+                // The mapping dialog saves the new account and the main window reloads the configuration.
+                started.Config.ARAccountId = "8000000B-1001";
+                Assert.True(started.Pm.SaveChanges().Ok);
+                started.Call("LoadQBDConfig");
+                // Pushed again from the AR records list, as its batch push does.
+                EntityServices.ViewModels.viewQuickBooksCustomerArViewModel View(string number) =>
+                    new EntityServices.ViewModels.viewQuickBooksCustomerArViewModel(started.Pm.GetEntities<viewQuickBooksCustomerAr>(QueryStrategy.DataSourceThenCache).Single(v => v.TransactionNumber == number));
+                Assert.True(GlobalQB.Instance.StartQbSession("ManualSync"));
+                GlobalQB.Instance.SyncARInvoice(View("INV3001"), false, updateAlreadySynced: true);
+                GlobalQB.Instance.SyncARCM(View("RET3002"), false, updateAlreadySynced: true);
+                GlobalQB.Instance.SyncPayment(View("PAY3003"), false, updateAlreadySynced: true);
+                started.Pm.AddEntity(Ar<viewQuickBooksCustomerArVoids>(5, "PAY3004 (Void)", "Payment", -5m, 0m));
+                Assert.True(started.Pm.SaveChanges().Ok);
+                Sync(started);
+
+                var company = Company(started);
+                Assert.Equal(new[] { "Invoice INV3001 8000000B-1001", "CreditMemo RET3002 8000000B-1001", "ReceivePayment PAY3003 8000000B-1001", "ReceivePayment PAY3004 8000000B-1001" },
+                    company.Tables["Txn"].Rows.Cast<DataRow>().Select(t => $"{t["TxnType"]} {t["Memo"]} {t["AccountRef"]}"));
+                Assert.Equal("0.00", company.Tables["Txn"].Select("Memo = 'PAY3004'").Single()["TotalAmount"]);
             }
         }
 

@@ -76,15 +76,20 @@ namespace RT_QbDesktopLink.Tests
             }
         }
 
+        /// <summary>
+        /// A second run sends no bill twice, puts a changed invoice number on its bill, and sends the
+        /// earlier receiving that failed in the first run once its vendor is there.
+        /// </summary>
         [Fact]
         public void ASecondRunSendsNoBillTwiceAndPutsAChangedInvoiceNumberOnTheBill()
         {
             var bill = Receiving(101, "Acme Supply", 40m, "INV 1");
-            using (var started = Start(false, bill, Receiving(102, "Acme Supply", 0m)))
+            using (var started = Start(false, Receiving(100, "Nobody Anywhere", 15m), bill, Receiving(102, "Acme Supply", 0m)))
             {
                 started.Call("SyncBillStart");
                 bill.InvoiceNum = "INV 2";
                 bill.InvoiceNumModifyDate = DateTime.Now;
+                started.Pm.AddEntity(new Vendor { Id = 3, Name = "Nobody Anywhere", ContactName = "No Body" });
                 Assert.True(started.Pm.SaveChanges().Ok);
 
                 started.Call("SyncBillStart");
@@ -92,26 +97,34 @@ namespace RT_QbDesktopLink.Tests
                 var company = Company(started);
                 var billTxn = Txn(company, "Bill", "101");
                 Assert.Equal(("INV 2", "40.00"), ((string)billTxn["Memo"], (string)billTxn["TotalAmount"]));
+                Assert.Equal("15.00", Txn(company, "Bill", "100")["TotalAmount"]);
                 Assert.Single(company.Tables["Txn"].Select("TxnType = 'VendorCredit'"));
                 var history = started.Saved<QB_SyncHistory>();
-                Assert.Equal(2, history.Count(h => h.Type == "Bill"));
+                Assert.Equal(3, history.Count(h => h.Type == "Bill"));
                 Assert.Equal(billTxn["TxnID"], history.Single(h => h.Type == "Bill Update").TxnID);
-                Assert.Empty(started.Saved<QB_ErrorLog>());
+                Assert.Equal("100", started.Saved<QB_ErrorLog>().Single().PkId);
             }
         }
 
+        /// <summary>
+        /// Only a positive cost makes a bill, the rest become vendor credits of the unsigned amount; a
+        /// bill's discount above its cost stays a credit on the bill.
+        /// </summary>
         [Fact]
         public void OnlyAPositiveCostMakesABillTheRestBecomeVendorCredits()
         {
+            var discounted = Receiving(205, "Acme Supply", 10m);
+            discounted.TotalDiscountAmount = 15m;
             using (var started = Start(false, Receiving(201, "Acme Supply", 0.01m), Receiving(202, "Acme Supply", 0m),
-                       Receiving(203, "Acme Supply", null), Receiving(204, "Acme Supply", -5m)))
+                       Receiving(203, "Acme Supply", null), Receiving(204, "Acme Supply", -5m), discounted))
             {
                 started.Call("SyncBillStart");
 
                 var company = Company(started);
-                Assert.Equal(new[] { "Bill", "VendorCredit", "VendorCredit", "VendorCredit" },
-                    new[] { "201", "202", "203", "204" }.Select(r => (string)company.Tables["Txn"].Select($"RefNumber = '{r}'").Single()["TxnType"]));
+                Assert.Equal(new[] { "Bill", "VendorCredit", "VendorCredit", "VendorCredit", "Bill" },
+                    new[] { "201", "202", "203", "204", "205" }.Select(r => (string)company.Tables["Txn"].Select($"RefNumber = '{r}'").Single()["TxnType"]));
                 Assert.Equal("5.00", Txn(company, "VendorCredit", "204")["TotalAmount"]);
+                Assert.Equal("-5.00", Txn(company, "Bill", "205")["TotalAmount"]);
             }
         }
     }

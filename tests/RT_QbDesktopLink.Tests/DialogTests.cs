@@ -33,10 +33,8 @@ namespace RT_QbDesktopLink.Tests
                 Assert.Equal(new[] { "This user does not have access to this function." }, denied);
 
                 var open = Path.Combine(started.Folder, "Data", "QBCompany.xml");
-                Directory.CreateDirectory(Path.GetDirectoryName(open));
-                File.Copy(started.CompanyFile, open);
                 var cwd = Environment.CurrentDirectory;
-                object[] shown = null, accessed = null;
+                object[] shown = null, closed = null, accessed = null;
                 try
                 {
                     Environment.CurrentDirectory = started.Folder;
@@ -45,6 +43,11 @@ namespace RT_QbDesktopLink.Tests
                         if (form is SecurityOverridePrompt) { Press(form, "OK"); return; }
                         var props = Started.Field<QBCredConfigProperties>(form, "_qBCredConfigProperties");
                         shown = new object[] { props.QbYear?.Name, props.Version, props.QbPath, props.SyncPayments, props.LastSyncBillTime };
+                        // QuickBooks has no company open: the configured path stays.
+                        Click(form, "btnGetAccess");
+                        closed = new object[] { props.QbPath, props.Message };
+                        Directory.CreateDirectory(Path.GetDirectoryName(open));
+                        File.Copy(started.CompanyFile, open);
                         Click(form, "btnGetAccess");
                         accessed = new object[] { props.QbPath, props.Message };
                         Edit(Started.Field<PropertyGrid>(form, "propQbCredConfig"), "BillSyncInvoiceNumAsRefNum", true);
@@ -59,6 +62,7 @@ namespace RT_QbDesktopLink.Tests
                 }
 
                 Assert.Equal(new object[] { "2019", "13.0", started.CompanyFile, true, Day.AddDays(-3) }, shown);
+                Assert.Equal(new object[] { started.CompanyFile, "Could Not Connect To QuickBooks" }, closed);
                 Assert.Equal(new object[] { open, "Done" }, accessed);
                 var saved = started.Saved<QBD_Config>().Single();
                 Assert.Equal(open, saved.Path);
@@ -131,6 +135,8 @@ namespace RT_QbDesktopLink.Tests
             {
                 pm.AddEntity(new viewQuickBooksStoreDailySummary { PkId = 501, CompanyCode = 1, EndDate = Day.ToString(), StoreName = "Main Street", TransactionSubTotal = 100m, Tax = 8.25m, CostOfGoodsSold = 40m, TransactionTotal = 108.25m });
                 pm.AddEntity(new viewQuickBooksTender { Id = 1, CompanyCode = 1, TenderTimeStamp = Day.AddHours(10), StoreName = "Main Street", TenderType = "CASH", Amount = 108.25m });
+                // Another store's tenders of the day stay out of this store's entry.
+                pm.AddEntity(new viewQuickBooksTender { Id = 2, CompanyCode = 1, TenderTimeStamp = Day.AddHours(11), StoreName = "Second Street", TenderType = "CASH", Amount = 7m });
                 pm.AddEntity(new viewQuickBooksReceiving { Id = 701, CompanyCode = 1, Vendor = "Acme Supply", StoreName = "Main Street", ReceivingNum = "R701", TotalCost = 50m, ReceiveDateTime = Day });
                 pm.AddEntity(new QB_SyncHistory { Id = 90, CompanyCode = 1, CreateDate = DateTime.Today.AddDays(-10), PkId = "OLD", Type = "Invoice" });
                 pm.GetEntities<QBD_Config>(QueryStrategy.CacheOnly).Single().LastSyncBillTime = Day.AddDays(-1);
@@ -141,7 +147,7 @@ namespace RT_QbDesktopLink.Tests
                 started.Call("SyncBillStart");
                 // The day and the receiving change after they were sent.
                 summary.TransactionSubTotal = 120m; summary.Tax = 9.90m; summary.TransactionTotal = 129.90m;
-                started.Pm.GetEntities<viewQuickBooksTender>(QueryStrategy.CacheOnly).Single().Amount = 129.90m;
+                started.Pm.GetEntities<viewQuickBooksTender>(QueryStrategy.CacheOnly).Single(t => t.Id == 1).Amount = 129.90m;
                 started.Pm.GetEntities<viewQuickBooksReceiving>(QueryStrategy.CacheOnly).Single().TotalCost = 65m;
                 Assert.True(started.Pm.SaveChanges().Ok);
 
@@ -220,8 +226,9 @@ namespace RT_QbDesktopLink.Tests
                 Assert.Equal(new object[] { "INV1001", "PAY1002" }, listed);
                 Assert.Equal(new object[] { true, false }, syncedShown);
                 Assert.Equal("Item 2 of 2", progress);
+                // Push Visible asks nothing and shows no result per record, only its end.
                 Assert.Equal(new[] { "This Invoice for amount 75 is not recorded as synced. Sync Now?", "Invoice Sync Successful", "Invoice Update Sync Successful.",
-                    "Invoice Update Sync Successful.", "This Payment for amount 50 is not recorded as synced. Sync Now?", "Payment Sync Successful.", "Sync Complete" }, messages);
+                    "Sync Complete" }, messages);
                 // Sent once, then updated; due 30 days out (AR Due 30 Days).
                 var sent = CompanyRows(started.CompanyFile, "Txn").Select(t => $"{t["TxnType"]} {t["Memo"]} {t["DueDate"]}");
                 Assert.Equal(new[] { $"Invoice INV1001 {Day.AddDays(30):yyyy-MM-dd}", "ReceivePayment PAY1002 " }, sent);
@@ -252,13 +259,17 @@ namespace RT_QbDesktopLink.Tests
                     listed = Column(grid, "colReceivingNum");
                     Focus(grid, "colReceivingNum", "R701");
                     Click(dialog, "btnPushSelected");
+                    // Pressed again while the push runs, Push Visible leaves that push alone.
+                    var worker = Started.Field<BackgroundWorker>(dialog, "bgwManualSync");
+                    ProgressChangedEventHandler again = null;
+                    again = (s, e) => { worker.ProgressChanged -= again; Click(dialog, "btnPushVisible"); };
+                    worker.ProgressChanged += again;
                     progress = PushVisible(dialog);
                     Click(dialog, "btnClose");
                 });
                 Assert.Equal(new object[] { "R701", "R702" }, listed);
                 Assert.Equal("Item 2 of 2", progress);
-                Assert.Equal(new[] { "This Bill for amount 50 is not recorded as synced. Sync Now?", "Bill Sync Successful", "Bill Already Synced",
-                    "This Bill for amount -12 is not recorded as synced. Sync Now?", "Bill Sync Successful", "Sync Complete" }, messages);
+                Assert.Equal(new[] { "This Bill for amount 50 is not recorded as synced. Sync Now?", "Bill Sync Successful", "Sync Complete" }, messages);
                 var sent = CompanyRows(started.CompanyFile, "Txn").Select(t => $"{t["TxnType"]} {t["RefNumber"]} {t["TotalAmount"]}");
                 Assert.Equal(new[] { "Bill R701 50.00", "VendorCredit R702 12.00" }, sent);
                 Assert.Equal(new[] { "701", "702" }, started.Saved<QB_SyncHistory>().Where(h => h.Type == "Bill").Select(h => h.PkId));

@@ -55,6 +55,8 @@ namespace RT_QbDesktopLink.Tests
                 var resize = Handler(form, "MainForm_Resize");
                 form.Resize -= resize;
                 var tray = Started.Field<NotifyIcon>(form, "notifyIcon1");
+                // A sync's progress shows in the label, longer than a tray tooltip takes.
+                Started.Field<LabelControl>(form, "lblLastSync").Text = "Starting Bill Sync 12 of 240 for Main Street and Second Street";
                 form.WindowState = FormWindowState.Minimized;
                 resize(form, EventArgs.Empty);
                 Assert.True(tray.Visible);
