@@ -429,13 +429,14 @@ namespace RT_QbDesktopLink
                 using (var service = new QB_CustomerMasterService())
                 {
                     checkpoint = "Building Query";
-                    // This query object is run once without a filter over the cache to find the
-                    // newest ModifyDate already loaded, then reused with the date clause for the
-                    // paged load below.
+                    // This query object, for the current company's customers, is run once over
+                    // the cache to find the newest ModifyDate already loaded, then reused with the
+                    // date clause for the paged load below.
                     var query = new RdbQuery(typeof(QB_CustomerMaster));
+                    query.AddClause(QB_CustomerMaster.CompanyCodeEntityColumn, EntityQueryOp.EQ, GlobalPM.Instance.CompanyCode);
                     var qbEntQry = service.ToEntityList(pm, LoggingService.Instance, query, QueryStrategy.CacheOnly, Settings.Default.LoggingLevel);
-                    // The first, unfiltered read is used only to find the newest ModifyDate; with
-                    // no rows the value stays null.
+                    // The first read, without the date clause, is used only to find the newest
+                    // ModifyDate; with no rows the value stays null.
                     DateTime? lastImportedQbTime = qbEntQry?.Count > 0 ? qbEntQry.Max(m => m.ModifyDate) : (DateTime?)null;
                     var lastImportDt = (DateTime?)lastImportedQbTime;
 
@@ -455,7 +456,7 @@ namespace RT_QbDesktopLink
                     var pagedQry = new PagedRdbQuery(query) { PageSize = 10000, PagesShouldOverlap = true };
 
                     checkpoint = "Pulling Paged Query Pages";
-                    allQbData.AddRange(service.ToEntityListPaged(pm, LoggingService.Instance, pagedQry, strategy, Settings.Default.LoggingLevel).Where(c => c.CompanyCode == GlobalPM.Instance.CompanyCode));
+                    allQbData.AddRange(service.ToEntityListPaged(pm, LoggingService.Instance, pagedQry, strategy, Settings.Default.LoggingLevel));
 
                     // Start Formating or Updating QbCustomer data, accept data fixing '&and '
                     if (allQbData?.Count > 0)

@@ -94,12 +94,13 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     var vmList = new List<QB_CustomerMasterViewModel>();
                     var qList = new EntityList<QB_CustomerMaster>();
 
-                    // Loads every QB_CustomerMaster record through a paged query of 10000 rows per
-                    // page and keeps the current company's, so matching below is done against that
-                    // company's local set.
+                    // Loads the current company's QB_CustomerMaster records through a paged query
+                    // of 10000 rows per page, so matching below is done against that company's
+                    // local set.
                     using (var s = new QB_CustomerMasterService())
                     {
                         var q = new RdbQuery(typeof(QB_CustomerMaster));
+                        q.AddClause(QB_CustomerMaster.CompanyCodeEntityColumn, EntityQueryOp.EQ, gPM.CompanyCode);
                         // With PagesShouldOverlap set, consecutive pages may return some of the
                         // same rows again.
                         var pagedQuery = new PagedRdbQuery(q) { PageSize = 10000, PagesShouldOverlap = true };
@@ -110,7 +111,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                             pagedQuery,
                             GlobalPM.Instance.GetQueryStrategy(),
                             Settings.Default.LoggingLevel);
-                        qList.AddRange(t.Where(c => c.CompanyCode == gPM.CompanyCode));
+                        qList.AddRange(t);
                         foreach (var qB_CustomerMaster in qList) vmList.Add(new QB_CustomerMasterViewModel(qB_CustomerMaster));
                     }
 

@@ -60,6 +60,7 @@ namespace RT2_5.Models
 
     public abstract class QB_CustomerMasterDataRow : Entity
     {
+        public static readonly EntityColumn CompanyCodeEntityColumn = new EntityColumn(typeof(QB_CustomerMaster), "CompanyCode");
         public static readonly EntityColumn ModifyDateEntityColumn = new EntityColumn(typeof(QB_CustomerMaster), "ModifyDate");
         public static readonly EntityColumn CustomerDIdEntityColumn = new EntityColumn(typeof(QB_CustomerMaster), "CustomerDId");
         public static readonly EntityColumn QuickBookIdEntityColumn = new EntityColumn(typeof(QB_CustomerMaster), "QuickBookId");
