@@ -221,6 +221,8 @@ namespace RT_QbDesktopLink
                                         retUpdateData.Add("DepositToAccountRefId", Instance.ConfigVM.DepositId);
 
                                     }
+                                    // For an Accounts Receivable deposit type, in either spelling,
+                                    // the modify request carries the receivable account instead.
                                     if (!string.IsNullOrWhiteSpace(this.ConfigVM.ArAccountId) && (Instance.ConfigVM.DepositType?.Equals("Accounts Receivable") == true || Instance.ConfigVM.DepositType?.Equals("AccountsReceivable") == true))
                                     {
                                         retUpdateData.Add("ARAccountRefId", Instance.ConfigVM.ArAccountId);
