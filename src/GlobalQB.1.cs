@@ -161,15 +161,15 @@ namespace RT_QbDesktopLink
                 ConfigVM.EpsCreditAccountName = accounts.Find(IsEpsCreditAccount)?.Name;
                 ConfigVM.EpsDebitAccountName = accounts.Find(IsEpsDebitAccount)?.Name;
                 ConfigVM.CheckCreditAccountName = accounts.Find(IsCheckCreditAccount)?.Name;
-                ConfigVM.CheckDebitAccountName = accounts.Find(Control)?.Name;
-                ConfigVM.StoreCreditCreditAccountName = accounts.Find(Control2)?.Name;
-                ConfigVM.StoreCreditDebitAccountName = accounts.Find(Control2Debit)?.Name;
-                ConfigVM.GiftCardCreditAccountName = accounts.Find(Control3)?.Name;
-                ConfigVM.GiftCardDebitAccountName = accounts.Find(Control3Debit)?.Name;
-                ConfigVM.ArChargeCreditAccountName = accounts.Find(Control4)?.Name;
-                ConfigVM.ArChargeDebitAccountName = accounts.Find(Control4Debit)?.Name;
-                ConfigVM.CustomTenderCreditAccountName = accounts.Find(Control5)?.Name;
-                ConfigVM.CustomTenderDebitAccountName = accounts.Find(Control5Debit)?.Name;
+                ConfigVM.CheckDebitAccountName = accounts.Find(IsCheckDebitAccount)?.Name;
+                ConfigVM.StoreCreditCreditAccountName = accounts.Find(IsStoreCreditCreditAccount)?.Name;
+                ConfigVM.StoreCreditDebitAccountName = accounts.Find(IsStoreCreditDebitAccount)?.Name;
+                ConfigVM.GiftCardCreditAccountName = accounts.Find(IsGiftCardCreditAccount)?.Name;
+                ConfigVM.GiftCardDebitAccountName = accounts.Find(IsGiftCardDebitAccount)?.Name;
+                ConfigVM.ArChargeCreditAccountName = accounts.Find(IsArChargeCreditAccount)?.Name;
+                ConfigVM.ArChargeDebitAccountName = accounts.Find(IsArChargeDebitAccount)?.Name;
+                ConfigVM.CustomTenderCreditAccountName = accounts.Find(IsCustomTenderCreditAccount)?.Name;
+                ConfigVM.CustomTenderDebitAccountName = accounts.Find(IsCustomTenderDebitAccount)?.Name;
 
                 ConfigVM.SyncPayments = QbCredential.SyncPayments;
                 ConfigVM.SyncFinanceCharges = QbCredential.SyncFinanceCharges;
