@@ -19,7 +19,7 @@ namespace RT_QbDesktopLink.Config
 
             // Items whose first value is "0" and "1" are passed as they are; several years share a
             // version, such as 2020 and 2021 both with "13.0".
-            var yearDic = new List<QbYearItem>
+            var qbYears = new List<QbYearItem>
             {
                 new QbYearItem("0", "2019", "13.0"),
                 new QbYearItem("1", "2020", "13.0"),
@@ -31,7 +31,7 @@ namespace RT_QbDesktopLink.Config
 
             // The year list is set before the properties object is built, so it is in place before
             // the grid reads its fields.
-            QbYearService.SetTypeList(yearDic);
+            QbYearService.SetTypeList(qbYears);
 
             _qBCredConfigProperties = new QBCredConfigProperties(GlobalQB.Instance.QbCredential);
             this.propQbCredConfig.SelectedObject = _qBCredConfigProperties;

@@ -34,8 +34,7 @@ namespace RT_QbDesktopLink.Config
             // The year is matched by name against the loaded year list; if the list is null or
             // holds no match, QbYear stays null and Version reads empty.
             var qbYears = QbYearService.GetTypeList();
-            var qbYear = qbYears?.FirstOrDefault(e => e.Name == qbCredential.Year);
-            this.QbYear = qbYear;
+            this.QbYear = qbYears?.FirstOrDefault(e => e.Name == qbCredential.Year);
             this.QbPath = qbCredential.Path;
             this.SyncPayments = qbCredential.SyncPayments;
             this.SyncFinanceCharges = qbCredential.SyncFinanceCharges;

@@ -14,11 +14,6 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
 using System.Windows.Forms;
-using Application = System.Windows.Forms.Application;
-using Control = System.Windows.Forms.Control;
-using MessageBox = System.Windows.Forms.MessageBox;
-using PropertyDescriptor = System.ComponentModel.PropertyDescriptor; // Ambiguity fix
-using SystemIcons = System.Drawing.SystemIcons;
 
 namespace RT_QbDesktopLink.Config
 {
@@ -317,9 +312,7 @@ namespace RT_QbDesktopLink.Config
         {
             try
             {
-                System.Collections.Specialized.NameValueCollection nvc = new System.Collections.Specialized.NameValueCollection();
-
-                HelpClass.retMessage = QBDAccount.Get_QBAccounts(nvc);
+                HelpClass.retMessage = QBDAccount.Get_QBAccounts(new NameValueCollection());
                 // A reload is needed because the lookup binds to _accounts, which is only rebuilt
                 // here.
                 LoadAccounts();

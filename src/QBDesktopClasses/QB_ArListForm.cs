@@ -70,24 +70,24 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 globalPM.CheckIsConnected();
 
                 var arSearch = new viewQuickBooksCustomerArSearchDTO(0) { DateRangeStart = startFilterDate, DateRangeEnd = endFilterDate };
-                using (viewQuickBooksCustomerArService vqbs = new viewQuickBooksCustomerArService())
+                using (viewQuickBooksCustomerArService arService = new viewQuickBooksCustomerArService())
                 {
-                    var data = vqbs.SearchBy(pm, arSearch, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
+                    var data = arService.SearchBy(pm, arSearch, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
                     foreach (var dr in data) _arData.Add(new viewQuickBooksCustomerArViewModel(dr));
                     // Copied into view models, the rows leave the cache so the next search reads
                     // fresh ones.
                     pm.RemoveEntities(data);
                 }
-                using (viewQuickBooksCustomerArSalesOrderService barso = new viewQuickBooksCustomerArSalesOrderService())
+                using (viewQuickBooksCustomerArSalesOrderService salesOrderService = new viewQuickBooksCustomerArSalesOrderService())
                 {
-                    var data = barso.SearchBy(pm, arSearch, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
+                    var data = salesOrderService.SearchBy(pm, arSearch, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
                     foreach (var dr in data) _arData.Add(new viewQuickBooksCustomerArViewModel(dr));
                     pm.RemoveEntities(data);
                 }
-                using (viewQuickBooksCustomerArVoidsService barv = new viewQuickBooksCustomerArVoidsService())
+                using (viewQuickBooksCustomerArVoidsService voidsService = new viewQuickBooksCustomerArVoidsService())
                 {
                     var voidSearch = new viewQuickBooksCustomerArVoidsSearchDTO(0) { DateRangeStart = startFilterDate, DateRangeEnd = endFilterDate };
-                    var data = barv.SearchBy(pm, voidSearch, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
+                    var data = voidsService.SearchBy(pm, voidSearch, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
                     foreach (var dr in data) _arData.Add(new viewQuickBooksCustomerArViewModel(dr));
                     pm.RemoveEntities(data);
                 }

@@ -43,7 +43,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         private RT_CoreUi.Controls.SimpleButton_Primary btnPushVisible;
         private System.ComponentModel.BackgroundWorker bgwManualSync;
         private DevExpress.XtraWaitForm.ProgressPanel progressPanel1;
-        private List<viewQuickBooksReceivingViewModel> _arData = new List<viewQuickBooksReceivingViewModel>();
+        private List<viewQuickBooksReceivingViewModel> _receivingData = new List<viewQuickBooksReceivingViewModel>();
         private string _loggingLevel = "TRACE";
         private NameValueCollection retData = new NameValueCollection();
         private StringBuilder ItemInfo = new StringBuilder();
@@ -65,26 +65,24 @@ namespace RT_QbDesktopLink.QBDesktopClasses
             GlobalPM globalPM = GlobalPM.Instance;
             // The list is cleared before the search so a new search replaces the rows instead of
             // adding to them.
-            _arData.Clear();
+            _receivingData.Clear();
             string trackMe = "Apply Filters Logging";
-            var start = dateStart.DateTime;
-            var end = dateEnd.DateTime;
-            DateTime? startFilterDate = start;
+            DateTime? startFilterDate = dateStart.DateTime;
             // The end date is widened to the last millisecond of that day, so receipts at any time
             // on the chosen end date are included; for an end of the 10th the bound is 10th
             // 23:59:59.999.
-            DateTime? endFilterDate = end.AddDays(1).AddMilliseconds(-1);
-            using (viewQuickBooksReceivingService vd = new viewQuickBooksReceivingService())
+            DateTime? endFilterDate = dateEnd.DateTime.AddDays(1).AddMilliseconds(-1);
+            using (viewQuickBooksReceivingService receivingService = new viewQuickBooksReceivingService())
             {
                 GlobalPM.Instance.CheckIsConnected();
                 viewQuickBooksReceivingSearchDTO searchDto = new viewQuickBooksReceivingSearchDTO(_qbConfig.CompanyCode);
                 searchDto.DateRangeStart = startFilterDate;
                 searchDto.DateRangeEnd = endFilterDate;
-                var data = vd.SearchBy(globalPM.PersistenceManager, searchDto, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
+                var data = receivingService.SearchBy(globalPM.PersistenceManager, searchDto, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
 
                 foreach (viewQuickBooksReceiving dr in data)
                 {
-                    _arData.Add(new viewQuickBooksReceivingViewModel(dr));
+                    _receivingData.Add(new viewQuickBooksReceivingViewModel(dr));
                 }
                 // The fetched entities are removed from the persistence manager's cache once
                 // copied into view models, so the next search reads fresh rows instead of
@@ -93,7 +91,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
             }
 
-            bsReceivingData.DataSource = _arData;
+            bsReceivingData.DataSource = _receivingData;
 
             gvReceivingData.RefreshData();
 
@@ -105,11 +103,11 @@ namespace RT_QbDesktopLink.QBDesktopClasses
             try
             {
                 int dataIndex = gvReceivingData.GetFocusedDataSourceRowIndex();
-                // The focused index is checked against _arData because the grid can report -1 or
+                // The focused index is checked against _receivingData because the grid can report -1 or
                 // an index outside the list when no row is focused.
-                if (dataIndex > -1 && dataIndex < _arData.Count)  
+                if (dataIndex > -1 && dataIndex < _receivingData.Count)  
                 {
-                    viewQuickBooksReceivingViewModel rowData = _arData[dataIndex];
+                    viewQuickBooksReceivingViewModel rowData = _receivingData[dataIndex];
                     if (rowData != null)
                     {
                         // The session is started once per receipt and always closed afterward,
@@ -155,12 +153,12 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         {
             GlobalPM globalPM = GlobalPM.Instance;
             EntityList<Entity> saveList = new EntityList<Entity>();
-            string retMessage = string.Empty, trackMe = "Start new loop";
+            string vendorListId = string.Empty, trackMe = "Start new loop";
             string trackThis = "SyncBill Logging";
             string opType = "Bill";
             string pId = dr.Id.ToString();
 
-            using (QB_SyncHistoryService qbs = new QB_SyncHistoryService())
+            using (QB_SyncHistoryService historyService = new QB_SyncHistoryService())
             {
                 GlobalPM.Instance.CheckIsConnected();
                 QB_SyncHistorySearchDTO searchDto = new QB_SyncHistorySearchDTO(_qbConfig.CompanyCode);
@@ -169,10 +167,10 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 // A sync history row with type "Bill" and this receipt's Id means it was already
                 // sent; the method returns before asking the user or contacting the accounting
                 // system.
-                var data = qbs.SearchBy(globalPM.PersistenceManager, searchDto, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
+                var data = historyService.SearchBy(globalPM.PersistenceManager, searchDto, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
                 if (data != null && data.Any())
                 {
-                    QbCheckResult resVend = GlobalQB.Instance.CheckVendor(dr.Vendor?.ToUpper()?.Trim() ?? string.Empty, ref retMessage);
+                    QbCheckResult resVend = GlobalQB.Instance.CheckVendor(dr.Vendor?.ToUpper()?.Trim() ?? string.Empty, ref vendorListId);
                         if (!_updateAlreadySynced)
                         {
                             trackThis += Environment.NewLine + "QB Bill PkId " + pId + " already synced";
@@ -208,7 +206,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 ItemInfo.Clear();
                 
 
-                QbCheckResult res = GlobalQB.Instance.CheckVendor(dr.Vendor?.ToUpper()?.Trim() ?? string.Empty, ref retMessage);
+                QbCheckResult res = GlobalQB.Instance.CheckVendor(dr.Vendor?.ToUpper()?.Trim() ?? string.Empty, ref vendorListId);
                 trackThis += res.LogString;
 
                 if (!res.IsMatch)
@@ -270,13 +268,13 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
                         //ok here we actually post it to QuickBooks
                         retData.Add("VendorRefID", dr.Vendor);
-                        retData.Add("VendorListId", retMessage);
+                        retData.Add("VendorListId", vendorListId);
                         retData.Add("ItemsInfo", ItemInfo.ToString());
                         // With the setting off or no invoice number, the receiving number becomes
                         // the reference number; with the setting on and an invoice number present,
                         // the invoice number is used.
                         var refnum = string.IsNullOrWhiteSpace(dr.InvoiceNum) || !Properties.Settings.Default.Bill_PushInvoiceAsRefNum ? dr.ReceivingNum : dr.InvoiceNum;
-                        retData.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refnum.Replace(" ", "").ToString(), "REFNUMBER"));
+                        retData.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refnum.Replace(" ", ""), "REFNUMBER"));
                         trackMe = "Added RefNumber";
                         //old def was reversed, new setting allows us to do it the old way if we want
                         var memo = string.IsNullOrWhiteSpace(dr.InvoiceNum) || Properties.Settings.Default.Bill_PushInvoiceAsRefNum ? dr.ReceivingNum : dr.InvoiceNum;
@@ -295,19 +293,19 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                         if (Status == "Add Bill")
                         {
 
-                            QB_SyncHistory qbs;
-                            qbs = QB_SyncHistory.Create(globalPM.PersistenceManager, _qbConfig.CompanyCode, LoggingService.Instance, _loggingLevel);
-                            qbs.PkId = dr.Id.ToString();
-                            qbs.TxnID = QBDCls.HelpClass.retMessage.GetValue("TxnID");
-                            qbs.SyncToken = null;
-                            qbs.Type = "Bill";
-                            qbs.SyncAmount = dr.TotalCost ?? 0;
-                            qbs.StoreName = dr.StoreName;
-                            qbs.CustomerName = string.Empty;
-                            qbs.VendorName = dr.Vendor;
-                            qbs.DocNumber = dr.ReceivingNum;
-                            qbs.SyncDate = dr.ReceiveDateTime;
-                            saveList.Add(qbs);
+                            QB_SyncHistory syncHistory;
+                            syncHistory = QB_SyncHistory.Create(globalPM.PersistenceManager, _qbConfig.CompanyCode, LoggingService.Instance, _loggingLevel);
+                            syncHistory.PkId = dr.Id.ToString();
+                            syncHistory.TxnID = QBDCls.HelpClass.retMessage.GetValue("TxnID");
+                            syncHistory.SyncToken = null;
+                            syncHistory.Type = "Bill";
+                            syncHistory.SyncAmount = dr.TotalCost ?? 0;
+                            syncHistory.StoreName = dr.StoreName;
+                            syncHistory.CustomerName = string.Empty;
+                            syncHistory.VendorName = dr.Vendor;
+                            syncHistory.DocNumber = dr.ReceivingNum;
+                            syncHistory.SyncDate = dr.ReceiveDateTime;
+                            saveList.Add(syncHistory);
                             // This config value is set on the in-memory object only; it is not
                             // added to the save list in this method.
                             _qbConfig.LastSyncBillTime = dr.ReceiveDateTime;  //we use this to track what has actually managed to sync
@@ -361,12 +359,12 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         {
             GlobalPM globalPM = GlobalPM.Instance;
             EntityList<Entity> saveList = new EntityList<Entity>();
-            string retMessage = string.Empty, trackMe = "Start new loop";
+            string vendorListId = string.Empty, trackMe = "Start new loop";
             string trackThis = "SyncBill Logging";
             string opType = "Bill";
             string pId = dr.Id.ToString();
 
-            using (QB_SyncHistoryService qbs = new QB_SyncHistoryService())
+            using (QB_SyncHistoryService historyService = new QB_SyncHistoryService())
             {
                 GlobalPM.Instance.CheckIsConnected();
                 QB_SyncHistorySearchDTO searchDto = new QB_SyncHistorySearchDTO(_qbConfig.CompanyCode);
@@ -374,7 +372,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 searchDto.PkId = pId;
                 // The history lookup uses type "Bill", the same type that is written on success
                 // below, so a credit already sent is found by this check.
-                var data = qbs.SearchBy(globalPM.PersistenceManager, searchDto, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
+                var data = historyService.SearchBy(globalPM.PersistenceManager, searchDto, LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, _loggingLevel);
                 if (data != null && data.Any())
                 {
                     trackThis += Environment.NewLine + "QB Bill PkId " + pId + " already synced";
@@ -403,7 +401,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 ItemInfo.Clear();
                 
 
-                QbCheckResult res = GlobalQB.Instance.CheckVendor(dr.Vendor?.ToUpper()?.Trim() ?? string.Empty, ref retMessage);
+                QbCheckResult res = GlobalQB.Instance.CheckVendor(dr.Vendor?.ToUpper()?.Trim() ?? string.Empty, ref vendorListId);
                 trackThis += res.LogString;
 
                 if (!res.IsMatch)
@@ -469,10 +467,10 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
                         //ok here we actually post it to QuickBooks
                         retData.Add("VendorRefID", dr.Vendor);
-                        retData.Add("VendorListId", retMessage);
+                        retData.Add("VendorListId", vendorListId);
                         retData.Add("ItemsInfo", ItemInfo.ToString());
                         var refnum = string.IsNullOrWhiteSpace(dr.InvoiceNum) || !Properties.Settings.Default.Bill_PushInvoiceAsRefNum? dr.ReceivingNum : dr.InvoiceNum;
-                        retData.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refnum.Replace(" ", "").ToString(), "REFNUMBER"));
+                        retData.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refnum.Replace(" ", ""), "REFNUMBER"));
                         trackMe = "Added RefNumber";
                         //old def was reversed, new setting allows us to do it the old way if we want
                         var memo = string.IsNullOrWhiteSpace(dr.InvoiceNum) || Properties.Settings.Default.Bill_PushInvoiceAsRefNum ? dr.ReceivingNum : dr.InvoiceNum;
@@ -490,19 +488,19 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                         if (Status == "Add Bill")
                         {
 
-                            QB_SyncHistory qbs;
-                            qbs = QB_SyncHistory.Create(globalPM.PersistenceManager, _qbConfig.CompanyCode, LoggingService.Instance, _loggingLevel);
-                            qbs.PkId = dr.Id.ToString();
-                            qbs.TxnID = QBDCls.HelpClass.retMessage.GetValue("TxnID");
-                            qbs.SyncToken = null;
-                            qbs.Type = "Bill";
-                            qbs.SyncAmount = dr.TotalCost ?? 0;
-                            qbs.StoreName = dr.StoreName;
-                            qbs.CustomerName = string.Empty;
-                            qbs.VendorName = dr.Vendor;
-                            qbs.DocNumber = dr.ReceivingNum;
-                            qbs.SyncDate = dr.ReceiveDateTime;
-                            saveList.Add(qbs);
+                            QB_SyncHistory syncHistory;
+                            syncHistory = QB_SyncHistory.Create(globalPM.PersistenceManager, _qbConfig.CompanyCode, LoggingService.Instance, _loggingLevel);
+                            syncHistory.PkId = dr.Id.ToString();
+                            syncHistory.TxnID = QBDCls.HelpClass.retMessage.GetValue("TxnID");
+                            syncHistory.SyncToken = null;
+                            syncHistory.Type = "Bill";
+                            syncHistory.SyncAmount = dr.TotalCost ?? 0;
+                            syncHistory.StoreName = dr.StoreName;
+                            syncHistory.CustomerName = string.Empty;
+                            syncHistory.VendorName = dr.Vendor;
+                            syncHistory.DocNumber = dr.ReceivingNum;
+                            syncHistory.SyncDate = dr.ReceiveDateTime;
+                            saveList.Add(syncHistory);
                             _qbConfig.LastSyncBillTime = dr.ReceiveDateTime;  //we use this to track what has actually managed to sync
                             if (showMessages)
                             XtraMessageBox.Show(opType + " Sync Successful");
@@ -563,9 +561,9 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     if (rowHandle > -1)
                     {
                         int dataIndex = gvReceivingData.GetDataSourceRowIndex(rowHandle);
-                        if (dataIndex > -1 && dataIndex < _arData.Count)  
+                        if (dataIndex > -1 && dataIndex < _receivingData.Count)  
                         {
-                            viewQuickBooksReceivingViewModel rowData = _arData[dataIndex];
+                            viewQuickBooksReceivingViewModel rowData = _receivingData[dataIndex];
                             _resyncList.Add(rowData);
                         }
                     }                    

@@ -123,7 +123,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 // The end date is widened to the last millisecond of the picked day, so records
                 // from any time that day are included. A pick at 14:30 becomes 23:59:59.999 on the
                 // same day, and the time of day on the editor is ignored.
-                return this.dateEnd.DateTime.Date.AddDays(1).AddMilliseconds(-1); ;
+                return this.dateEnd.DateTime.Date.AddDays(1).AddMilliseconds(-1);
             }
         }
 
@@ -167,12 +167,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         /// </summary>
         private void btnQueryBill_Click(object sender, EventArgs e)
         {
-            EntityList<Entity> updatedEntities = new EntityList<Entity>();
-
             try
             {
-                var service = GlobalPM.Instance;
-
                 int rowIndex = this.gvSyncHistory.GetFocusedDataSourceRowIndex();
                 if (rowIndex > -1 && rowIndex < this._syncHistory.Count)
                 {
@@ -199,7 +195,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         {
             EntityList<Entity> updatedEntities = new EntityList<Entity>();
 
-            var service = GlobalPM.Instance;
+            var gpm = GlobalPM.Instance;
 
             try
             {
@@ -213,15 +209,13 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
                 LoggingService.Instance.LogTrace("Bill Modify Sync", $"Finding SyncItem for PkId: {historyItem.PkId}", Settings.Default.LoggingLevel);
 
-                RT2_5.Models.viewQuickBooksReceiving tempClass;
                 using (viewQuickBooksReceivingService syncService = new viewQuickBooksReceivingService())
                 {
                     RdbQuery rdbQuery = new RdbQuery(typeof(RT2_5.Models.viewQuickBooksReceiving));
                     rdbQuery.AddClause(RT2_5.Models.viewQuickBooksReceivingDataRow.IdEntityColumn, EntityQueryOp.EQ, historyItem.PkId);
 
                     EntityList<RT2_5.Models.viewQuickBooksReceiving> collEntity = syncService.ToEntityList(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, rdbQuery, datasourceMode, Settings.Default.LoggingLevel);
-                    tempClass = collEntity?.FirstOrDefault();
-                    receiving = tempClass;
+                    receiving = collEntity?.FirstOrDefault();
                 }
 
                 // A lookup miss can come back as null or as DevForce's null entity, so both are
@@ -249,7 +243,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                                 errorMsg += $", HostName: {HelpClass.QBCompanyFile}";
                             }
 
-                            QB_ErrorLog errorlog = QB_ErrorLog.Create(service.PersistenceManager, GlobalQB.Instance.QbCredential.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
+                            QB_ErrorLog errorlog = QB_ErrorLog.Create(gpm.PersistenceManager, GlobalQB.Instance.QbCredential.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
                             errorlog.PkId = receiving.Id.ToString();
                             errorlog.Operation = "Bill";
                             errorlog.SetError(errorMsg);
@@ -296,7 +290,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                                 string refNumber = (!string.IsNullOrWhiteSpace(receiving.InvoiceNum) && Settings.Default.Bill_PushInvoiceAsRefNum) ? receiving.InvoiceNum : receiving.ReceivingNum;
                                 // Spaces are stripped before the other special characters are
                                 // removed, so the reference goes out without them.
-                                nvc.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refNumber.Replace(" ", "").ToString(), "REFNUMBER"));
+                                nvc.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refNumber.Replace(" ", ""), "REFNUMBER"));
 
                                 // The "N2" format gives two decimals with the current culture's
                                 // group separator, for example 1234.5 becomes "1,234.50". A null
@@ -314,7 +308,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                                 // stored as an error log with the status text.
                                 if (status == "Update Bill")
                                 {
-                                    QB_SyncHistory syncHistory = QB_SyncHistory.Create(service.PersistenceManager, service.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
+                                    QB_SyncHistory syncHistory = QB_SyncHistory.Create(gpm.PersistenceManager, gpm.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
                                     syncHistory.PkId = receiving.Id.ToString();
                                     syncHistory.TxnID = NameValueUtils.GetValue(HelpClass.retMessage, "TxnID");
                                     syncHistory.SyncToken = null;
@@ -331,7 +325,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                                 }
                                 else
                                 {
-                                    QB_ErrorLog errorlog = QB_ErrorLog.Create(service.PersistenceManager, service.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
+                                    QB_ErrorLog errorlog = QB_ErrorLog.Create(gpm.PersistenceManager, gpm.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
                                     errorlog.PkId = receiving.Id.ToString();
                                     errorlog.Operation = "Bill Update";
                                     errorlog.SetError($"Sync Error: {status}");
@@ -368,7 +362,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
             }
 
             if (updatedEntities.Count > 0)
-                service.SaveEntitesSafely(updatedEntities, LoggingService.Instance, Settings.Default.LoggingLevel);
+                gpm.SaveEntitesSafely(updatedEntities, LoggingService.Instance, Settings.Default.LoggingLevel);
         }
 
         /// <summary>
@@ -378,7 +372,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         private void PushJournalModify(QB_SyncHistoryViewModel historyItem)
         {
             EntityList<Entity> updatedEntities = new EntityList<Entity>();
-            var service = GlobalPM.Instance;
+            var gpm = GlobalPM.Instance;
             var qbService = GlobalQB.Instance;
             var logger = LoggingService.Instance;
             var logLevel = Settings.Default.LoggingLevel;
@@ -390,15 +384,13 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
                 viewQuickBooksStoreDailySummary syncItem = null;
 
-                RT2_5.Models.viewQuickBooksStoreDailySummary tempClass;
                 using (var viewQuickBooksStoreDailySummaryService = new viewQuickBooksStoreDailySummaryService())
                 {
                     GlobalPM.Instance.CheckIsConnected();
                     RdbQuery rdbQuery = new RdbQuery(typeof(RT2_5.Models.viewQuickBooksStoreDailySummary));
                     rdbQuery.AddClause(RT2_5.Models.viewQuickBooksStoreDailySummaryDataRow.PkIdEntityColumn, EntityQueryOp.EQ, historyItem.PkId);
                     EntityList<RT2_5.Models.viewQuickBooksStoreDailySummary> collEntity = viewQuickBooksStoreDailySummaryService.ToEntityList(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, rdbQuery, datasourceMode, Settings.Default.LoggingLevel);
-                    tempClass = collEntity?.FirstOrDefault();
-                    syncItem = tempClass;
+                    syncItem = collEntity?.FirstOrDefault();
                 }
 
                 // A lookup miss can come back as null or as DevForce's null entity, so both are
@@ -548,7 +540,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                             QbCheckResult checkResult = qbService.AccountInfoJournal(viewModel, ref journalLineMod);
                             if (checkResult.IsMatch == false)
                             {
-                                QB_ErrorLog errorlog = QB_ErrorLog.Create(service.PersistenceManager, GlobalQB.Instance.QbCredential.CompanyCode, logger, logLevel);
+                                QB_ErrorLog errorlog = QB_ErrorLog.Create(gpm.PersistenceManager, GlobalQB.Instance.QbCredential.CompanyCode, logger, logLevel);
                                 errorlog.PkId = viewModel.PkId.ToString();
                                 errorlog.Operation = syncType;
                                 errorlog.SetError($"Item Error: {checkResult.ErrorMsg}");
@@ -576,7 +568,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
                                 if (status == "Update Journal")
                                 {
-                                    QB_SyncHistory syncHistory = QB_SyncHistory.Create(service.PersistenceManager, service.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
+                                    QB_SyncHistory syncHistory = QB_SyncHistory.Create(gpm.PersistenceManager, gpm.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
                                     syncHistory.PkId = syncItem.PkId.ToString();
                                     syncHistory.TxnID = NameValueUtils.GetValue(HelpClass.retMessage, "TxnID");
                                     syncHistory.SyncToken = null;
@@ -599,7 +591,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                                 }
                                 else
                                 {
-                                    QB_ErrorLog errorlog = QB_ErrorLog.Create(service.PersistenceManager, service.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
+                                    QB_ErrorLog errorlog = QB_ErrorLog.Create(gpm.PersistenceManager, gpm.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
                                     errorlog.PkId = syncItem.PkId.ToString();
                                     errorlog.Operation = syncType;
                                     errorlog.SetError($"Update Error: {status}");
@@ -618,7 +610,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                         {
                             // If the journal entry cannot be read, no modify is attempted and the
                             // query status is stored as the error.
-                            QB_ErrorLog errorlog = QB_ErrorLog.Create(service.PersistenceManager, service.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
+                            QB_ErrorLog errorlog = QB_ErrorLog.Create(gpm.PersistenceManager, gpm.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
                             errorlog.PkId = syncItem.PkId.ToString();
                             errorlog.Operation = syncType;
                             errorlog.SetError($"Query Error: {status}");
@@ -655,7 +647,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
             if (updatedEntities.Count > 0)
             {
                 GlobalPM.Instance.CheckIsConnected();
-                service.SaveEntitesSafely(updatedEntities, LoggingService.Instance, Settings.Default.LoggingLevel);
+                gpm.SaveEntitesSafely(updatedEntities, LoggingService.Instance, Settings.Default.LoggingLevel);
             }
         }
 
@@ -668,32 +660,32 @@ namespace RT_QbDesktopLink.QBDesktopClasses
             bool success = false;
             try
             {
-                QBD_Config Qc = null;
+                QBD_Config qbConfig = null;
 
                 QueryStrategy datasourceMode = QueryStrategy.Normal;
                 if (GlobalPM.Instance.IsConnected) { datasourceMode = QueryStrategy.DataSourceThenCache; }
 
                 using (QBD_ConfigService qbService = new QBD_ConfigService())
                 {
-                    EntityServices.DTO.QBD_ConfigSearchDTO sDTO = new EntityServices.DTO.QBD_ConfigSearchDTO(GlobalPM.Instance.CompanyCode);
+                    EntityServices.DTO.QBD_ConfigSearchDTO searchDTO = new EntityServices.DTO.QBD_ConfigSearchDTO(GlobalPM.Instance.CompanyCode);
 
-                    EntityList<QBD_Config> entsQbCred = qbService.SearchBy(
+                    EntityList<QBD_Config> configs = qbService.SearchBy(
                         GlobalPM.Instance.PersistenceManager,
-                        sDTO,
+                        searchDTO,
                         LoggingService.Instance,
                         datasourceMode,
                         Settings.Default.LoggingLevel);
 
-                    if (entsQbCred != null && entsQbCred.Count > 0)
+                    if (configs != null && configs.Count > 0)
                     {
-                        Qc = entsQbCred.FirstOrDefault();
+                        qbConfig = configs.FirstOrDefault();
                     }
 
                 }
 
                 // With no config row for this company, no session is attempted and false is
                 // returned.
-                if (Qc == null || Qc.IsNullEntity)
+                if (qbConfig == null || qbConfig.IsNullEntity)
                 {
                     success = false;
                 }
@@ -701,13 +693,13 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 {
                     // A blank Path or Version keeps whatever HelpClass already holds rather than
                     // overwriting it with empty text.
-                    if (!string.IsNullOrWhiteSpace(Qc.Path))
+                    if (!string.IsNullOrWhiteSpace(qbConfig.Path))
                     {
-                        HelpClass.QBCompanyFile = Qc.Path;
+                        HelpClass.QBCompanyFile = qbConfig.Path;
                     }
-                    if (!string.IsNullOrWhiteSpace(Qc.Version))
+                    if (!string.IsNullOrWhiteSpace(qbConfig.Version))
                     {
-                        HelpClass.QBVersion = Qc.Version;
+                        HelpClass.QBVersion = qbConfig.Version;
                     }
 
                     LoggingService.Instance.LogTrace("QB File: " + HelpClass.QBCompanyFile + Environment.NewLine + "QB Version: " + HelpClass.QBVersion, Settings.Default.LoggingLevel);
@@ -755,12 +747,8 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         /// </summary>
         private void btnUpdateStoreSummary_Click(object sender, EventArgs e)
         {
-            EntityList<Entity> updatedEntities = new EntityList<Entity>();
-
             try
             {
-                var service = GlobalPM.Instance;
-
                 int rowIndex = this.gvSyncHistory.GetFocusedDataSourceRowIndex();
                 if (rowIndex > -1 && rowIndex < this._syncHistory.Count)
                 {
