@@ -273,7 +273,7 @@ namespace RT_QbDesktopLink
             // appended for an account whose configured name is blank. IsMatch is set only when
             // every section ran without throwing. On an exception, the lines appended so far stay
             // in ItemInfos.
-            QbCheckResult t = new QbCheckResult();
+            QbCheckResult result = new QbCheckResult();
             try
             {
                 // Amounts are always written unsigned, with no thousands separator. Only the
@@ -421,17 +421,17 @@ namespace RT_QbDesktopLink
                 #endregion
                 // This is reached even when the tender breakdown was skipped, so IsMatch does not
                 // prove the journal balances.
-                t.IsMatch = true;
+                result.IsMatch = true;
             }
             catch (Exception ex)
             {
                 LoggingService.Instance.LogException(ex, Properties.Settings.Default.LoggingLevel);
                 // The exception text is added to both the running log and the error message, so
                 // the caller can report which store failed.
-                t.LogString = t.LogString + Environment.NewLine + "AccountInfoJournal Exception: " + ex.Message;
-                t.ErrorMsg = "AccountInfoJournal Exception: " + ex.Message;
+                result.LogString = result.LogString + Environment.NewLine + "AccountInfoJournal Exception: " + ex.Message;
+                result.ErrorMsg = "AccountInfoJournal Exception: " + ex.Message;
             }
-            return t;
+            return result;
         }
         #endregion
     }

@@ -38,15 +38,12 @@ namespace RT_QbDesktopLink
                     /* *398009 5/30/2022 Always load from DB. Sometimes tracked entities do not get deleted from QB, i.e. CustomerDID = 09C6F6C11*/
                     LoadQBCustomersFull(GlobalPM.Instance.PersistenceManager, QueryStrategy.Normal);
 
-                    var objCus = new Customer();
-                    var balCustomer = new BALQBCustomer();
                     retData.Clear();
                     retData.Add("FromModifiedDate", HelpClass.ConvertDate_QBFormat(new DateTime(2019, 1, 1).ToString()));
                     retData.Add("ToModifiedDate", HelpClass.ConvertDate_QBFormat(DateTime.Today.AddYears(1).ToString()));
 
                     // Retrieve customers from QB
                     var qbResult = QBDCustomer.Retrieve_Customers(retData);
-                    var returnMessage = string.Empty;
                     HelpClass.retMessage = qbResult.dicResult;
 
                     LogTrace("Retrieve Customers", $"QB Get Customers Count: {HelpClass.dtCustomer.Rows.Count}", Settings.Default.LoggingLevel);
@@ -61,32 +58,31 @@ namespace RT_QbDesktopLink
                     // Save customers to local db
                     if (HelpClass.dtCustomer.Rows.Count > 0)
                     {
-                        var iCount = HelpClass.dtCustomer.Rows.Count;
-                        for (var dr = 0; dr < HelpClass.dtCustomer.Rows.Count; dr++)
+                        for (var rowIndex = 0; rowIndex < HelpClass.dtCustomer.Rows.Count; rowIndex++)
                         {
-                            var dataRow = HelpClass.dtCustomer.Rows[dr];
-                            string customerDid = HelpClass.dtCustomer.Rows[dr]["ListID"].ToString();
+                            var dataRow = HelpClass.dtCustomer.Rows[rowIndex];
+                            string customerDid = HelpClass.dtCustomer.Rows[rowIndex]["ListID"].ToString();
                             var title = clsCommon.NameRemoveSpecialChar(RowGetValue(dataRow, "Title") ?? string.Empty);
-                            var givenName = clsCommon.NameRemoveSpecialChar(HelpClass.dtCustomer.Rows[dr]["Name"].ToString());
-                            var familyName = clsCommon.NameRemoveSpecialChar(HelpClass.dtCustomer.Rows[dr]["LastName"].ToString());
+                            var givenName = clsCommon.NameRemoveSpecialChar(HelpClass.dtCustomer.Rows[rowIndex]["Name"].ToString());
+                            var familyName = clsCommon.NameRemoveSpecialChar(HelpClass.dtCustomer.Rows[rowIndex]["LastName"].ToString());
                             var suffix = clsCommon.NameRemoveSpecialChar(RowGetValue(dataRow, "Suffix") ?? string.Empty);
-                            var companyName = clsCommon.NameRemoveSpecialChar(HelpClass.dtCustomer.Rows[dr]["CompanyName"].ToString());
-                            var displayName = clsCommon.NameRemoveSpecialChar(HelpClass.dtCustomer.Rows[dr]["Name"].ToString());
+                            var companyName = clsCommon.NameRemoveSpecialChar(HelpClass.dtCustomer.Rows[rowIndex]["CompanyName"].ToString());
+                            var displayName = clsCommon.NameRemoveSpecialChar(HelpClass.dtCustomer.Rows[rowIndex]["Name"].ToString());
                             // Stays empty when the Phone cell is blank, so a blank phone compares
                             // equal to a stored empty string rather than flagging a change.
                             var primaryPhone = string.Empty;
 
-                            if (HelpClass.dtCustomer.Rows[dr]["Phone"].ToString() != "")
+                            if (HelpClass.dtCustomer.Rows[rowIndex]["Phone"].ToString() != "")
                             {
-                                primaryPhone = HelpClass.dtCustomer.Rows[dr]["Phone"].ToString();
+                                primaryPhone = HelpClass.dtCustomer.Rows[rowIndex]["Phone"].ToString();
                             }
 
-                            var primaryEmailAddr = HelpClass.dtCustomer.Rows[dr]["Email"].ToString();
-                            var line1 = HelpClass.dtCustomer.Rows[dr]["Address1"].ToString();
-                            var line2 = HelpClass.dtCustomer.Rows[dr]["Address2"].ToString();
-                            var city = HelpClass.dtCustomer.Rows[dr]["City"].ToString();
-                            var country = HelpClass.dtCustomer.Rows[dr]["Country"].ToString();
-                            var postalCode = HelpClass.dtCustomer.Rows[dr]["PostalCode"].ToString();
+                            var primaryEmailAddr = HelpClass.dtCustomer.Rows[rowIndex]["Email"].ToString();
+                            var line1 = HelpClass.dtCustomer.Rows[rowIndex]["Address1"].ToString();
+                            var line2 = HelpClass.dtCustomer.Rows[rowIndex]["Address2"].ToString();
+                            var city = HelpClass.dtCustomer.Rows[rowIndex]["City"].ToString();
+                            var country = HelpClass.dtCustomer.Rows[rowIndex]["Country"].ToString();
+                            var postalCode = HelpClass.dtCustomer.Rows[rowIndex]["PostalCode"].ToString();
                             // A missing Balance column or null cell becomes "0". Any non-numeric
                             // text throws FormatException and aborts the whole batch through the
                             // outer catch.
@@ -94,15 +90,15 @@ namespace RT_QbDesktopLink
                             // Convert.ToBoolean accepts only "True"/"False" text
                             // (case-insensitive). An empty IsActive cell throws and ends the run
                             // for all rows.
-                            var active = Convert.ToBoolean(HelpClass.dtCustomer.Rows[dr]["IsActive"].ToString());
+                            var active = Convert.ToBoolean(HelpClass.dtCustomer.Rows[rowIndex]["IsActive"].ToString());
                             var qbConnectionId = RowGetValue(dataRow, "Other") ?? string.Empty;
                             var qbRtId = RowGetValue(dataRow, "RTQBID") ?? string.Empty;
                             var qbTerms = RowGetValue(dataRow, "Terms") ?? string.Empty;
                             
                             // Find existing QB customer
-                            var qbCustomerResult = _qbCustomers.Find(x => x.CustomerDId == customerDid);
+                            var cachedQbCustomer = _qbCustomers.Find(x => x.CustomerDId == customerDid);
                             
-                            if (qbCustomerResult == null)
+                            if (cachedQbCustomer == null)
                             {
                                 var qbCustomerMaster = QB_CustomerMaster.Create(gpm.PersistenceManager, gpm.CompanyCode, 0, LoggingService.Instance, Settings.Default.LoggingLevel);
                                 qbCustomerMaster.CustomerDId = customerDid;
@@ -135,14 +131,14 @@ namespace RT_QbDesktopLink
                                 }
 
                                 // The new customer joins the local list, so the AR sync finds it there.
-                                qbCustomerResult = new QB_CustomerMasterViewModel(qbCustomerMaster);
-                                _qbCustomers.Add(qbCustomerResult);
+                                cachedQbCustomer = new QB_CustomerMasterViewModel(qbCustomerMaster);
+                                _qbCustomers.Add(cachedQbCustomer);
 
                                 customerEntities.Add(qbCustomerMaster);
                             }
                             else
                             {
-                                var qbCustomer = qbCustomerResult.CustomerEntity;
+                                var qbCustomer = cachedQbCustomer.CustomerEntity;
                                 
                                 // Cached entries whose entity is null or a null entity are skipped
                                 // silently, so that customer is neither created nor updated.
@@ -330,8 +326,7 @@ namespace RT_QbDesktopLink
                     {
                         foreach (var customer in customers)
                         {
-                            var rtCustomer = new QB_ApiCustomerInfo(customer);
-                            allDbCustomers.Add(rtCustomer);
+                            allDbCustomers.Add(new QB_ApiCustomerInfo(customer));
                         }
                     }
                 }
@@ -376,7 +371,6 @@ namespace RT_QbDesktopLink
         public void GetQbPayments()
         {
             const string process = "SyncGetPaments";
-            var gpm = GlobalPM.Instance;
             
             try
             {

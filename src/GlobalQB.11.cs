@@ -44,8 +44,8 @@ namespace RT_QbDesktopLink
             int blankCustomerCount = 0;
             int qbCustomerNotFound = 0;
             int rtCustomerNotFound = 0;
-            int entityFountCount = 0;
-            int entityFountEditCount = 0;
+            int paymentsAddedCount = 0;
+            int paymentsUpdatedCount = 0;
             int syncHistoryCount = 0;
             int processedCount = 0;
 
@@ -175,11 +175,11 @@ namespace RT_QbDesktopLink
 
                             // The view-model list decides whether the payment is new. The editable
                             // entity is then taken from the entity list by the same TxnID.
-                            QB_PaymentViewModel _PaymentViewModel = paymentViewModelList.Find(f => f.QuickBooksDId == paymentDid);
+                            QB_PaymentViewModel existingPayment = paymentViewModelList.Find(f => f.QuickBooksDId == paymentDid);
 
                             QB_Payment entity = null;
 
-                            if (_PaymentViewModel == null)
+                            if (existingPayment == null)
                             {
                                 entity = QB_Payment.Create(gpm.PersistenceManager, gpm.CompanyCode, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
                                 entity.QuickBooksDId = paymentDid;
@@ -222,7 +222,7 @@ namespace RT_QbDesktopLink
                                 entity.RtProcessed = false;
 
                                 saveEntities.Add(entity);
-                                entityFountCount++;
+                                paymentsAddedCount++;
 
                                 // The last payment sync time is advanced for each row, so it
                                 // follows the modified times seen in this batch.
@@ -277,7 +277,7 @@ namespace RT_QbDesktopLink
                                     {
                                         saveEntities.Add(entity);
                                     }
-                                    entityFountEditCount++;
+                                    paymentsUpdatedCount++;
 
                                     UpdateLastPaymentSyncTime(entity.LastUpdatedTime);
                                 }
@@ -291,10 +291,10 @@ namespace RT_QbDesktopLink
                                 //
                                 // We want to mark this either way as true so they won't be processed the next time thru.
                                 //
-                                QB_SyncHistoryViewModel _historyMemo = syncHistoryList.FirstOrDefault(f => f.PkId.Equals(entity.Memo) &&
+                                QB_SyncHistoryViewModel memoHistory = syncHistoryList.FirstOrDefault(f => f.PkId.Equals(entity.Memo) &&
                                                                                                         f.SyncAmount.Equals(entity.TotalAmt));
 
-                                if (_historyMemo != null)
+                                if (memoHistory != null)
                                 {
                                     ++syncHistoryCount;
                                     entity.RtProcessed = true;
@@ -319,9 +319,8 @@ namespace RT_QbDesktopLink
                                         if (rtCustomer != null && !rtCustomer.IsNullEntity)
                                         {
                                             decimal total = entity.TotalAmt;
-                                            decimal oldWalance = rtCustomer.ARBalance;
 
-                                            ArAuditParams params1 = new ArAuditParams(gpm.PersistenceManager, rtCustomer, LoggingService.Instance, gpm.ExCoreInfo)
+                                            ArAuditParams auditParams = new ArAuditParams(gpm.PersistenceManager, rtCustomer, LoggingService.Instance, gpm.ExCoreInfo)
                                             {
                                                 PaymentAmount = total,
                                                 InvGroupId = this._invGroupId,
@@ -330,7 +329,7 @@ namespace RT_QbDesktopLink
                                                 ArNonTransType = 1
                                             };
 
-                                            ArAudit arAudit = ArAuditUtility.CreateArAuditRecord(params1);
+                                            ArAudit arAudit = ArAuditUtility.CreateArAuditRecord(auditParams);
                                             // The customer's balance takes the value the audit
                                             // record computed. That way the audit entry and
                                             // ARBalance always agree once both are saved.
@@ -379,8 +378,8 @@ namespace RT_QbDesktopLink
                             }
                         }
 
-                        LogTrace(__METHOD, $"QB Payments Added To DB: {entityFountCount}", Properties.Settings.Default.LoggingLevel);
-                        LogTrace(__METHOD, $"QB Payments Updated In DB: {entityFountEditCount}", Properties.Settings.Default.LoggingLevel);
+                        LogTrace(__METHOD, $"QB Payments Added To DB: {paymentsAddedCount}", Properties.Settings.Default.LoggingLevel);
+                        LogTrace(__METHOD, $"QB Payments Updated In DB: {paymentsUpdatedCount}", Properties.Settings.Default.LoggingLevel);
                         LogTrace(__METHOD, $"QB Payments Processed: {processedCount}", Properties.Settings.Default.LoggingLevel);
                         LogTrace(__METHOD, $"QB Payments Entity Is Null Count: {entityNullCount}", Properties.Settings.Default.LoggingLevel);
                         LogTrace(__METHOD, $"QB Payments Entity Is Null Entity Count: {entityNullEntityCount}", Properties.Settings.Default.LoggingLevel);

@@ -17,7 +17,6 @@ using QBDCls;
 using QBDCls.QBClass;
 using RT2_5.Models;
 using RT_QbDesktopLink.Properties;
-using Settings=RT_QbDesktopLink.Properties.Settings;
 
 #endregion //Usings
 
@@ -36,7 +35,7 @@ namespace RT_QbDesktopLink
                                         DateTime endDate,
                                         bool showMessages)
     {
-      QbMethodResult qmr = new QbMethodResult();
+      QbMethodResult result = new QbMethodResult();
       var globalPM = GlobalPM.Instance;
       IdeaBlade.Persistence.EntityList<IdeaBlade.Persistence.Entity> entityList =
                                                                       new IdeaBlade.Persistence.EntityList<IdeaBlade.Persistence.Entity>
@@ -92,8 +91,7 @@ namespace RT_QbDesktopLink
           {
             foreach (QB_CustomerMaster qbCustomer in results)
             {
-              var vm = new QB_CustomerMasterViewModel(qbCustomer);
-              qbCustomerList.Add(vm);
+              qbCustomerList.Add(new QB_CustomerMasterViewModel(qbCustomer));
             }
           }
 
@@ -405,14 +403,14 @@ namespace RT_QbDesktopLink
 
         LogWarning("GetQbUnpaidInvoices", $"GetQbUnPaidInvoices Exception Checkpoint: {checkpoint}", Settings.Default.LoggingLevel );
         
-        qmr.Exception = ex;
+        result.Exception = ex;
       }
 
       // The counts are reported even when an exception was raised. In that case they show how far
       // the run got before it failed.
-      qmr.ProcessInfo = $"SaveResult: {blnSaveResult}, New: {addCt}, Updated: {upCt}";
+      result.ProcessInfo = $"SaveResult: {blnSaveResult}, New: {addCt}, Updated: {upCt}";
 
-      return qmr;
+      return result;
     }
     
 
@@ -424,7 +422,6 @@ namespace RT_QbDesktopLink
     public void GetQbBillPayments(DateTime startDate,
                                   DateTime endDate)
     {
-      var globalPM = GlobalPM.Instance;
       try
       {
         if (StartQbSession("GetBillPayments"))
@@ -465,7 +462,6 @@ namespace RT_QbDesktopLink
 
     public void PushQbBillPaymentsStart(bool showMessages)
     {
-      var globalPM = GlobalPM.Instance;
       try
       {
         DateTime? modTime = null;
@@ -474,13 +470,13 @@ namespace RT_QbDesktopLink
         using (viewQuickBooksReceivingPaymentService recpaymentsvc = new viewQuickBooksReceivingPaymentService())
         {
           viewQuickBooksReceivingPaymentSearchDTO criteria = new viewQuickBooksReceivingPaymentSearchDTO();
-          var getrec = recpaymentsvc.SearchBy(GlobalPM.Instance.PersistenceManager, criteria,
+          var payments = recpaymentsvc.SearchBy(GlobalPM.Instance.PersistenceManager, criteria,
                                                        LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(),
                                                        Settings.Default.LoggingLevel);
 
           // The first row of the unfiltered view sets the start point. The start date falls back
           // to one month ago when the view returns no rows.
-          modTime = getrec?.FirstOrDefault()?.ModifyDate;
+          modTime = payments?.FirstOrDefault()?.ModifyDate;
         }
 
         if (modTime != null)
@@ -529,11 +525,11 @@ namespace RT_QbDesktopLink
             PaymentTimeStamp_end = endDate
           };
 
-          var getrec =
+          var payments =
             viewQbBillPaymentService.SearchBy(globalPM.PersistenceManager, criteria, LoggingService.Instance,
                                               QueryStrategy.Normal, Settings.Default.LoggingLevel);
 
-          foreach (viewQuickBooksReceivingPayment qbill in getrec)
+          foreach (viewQuickBooksReceivingPayment qbill in payments)
           {
             entities.Add(new viewQuickBooksReceivingPaymentViewModel(qbill));
           }

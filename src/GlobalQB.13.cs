@@ -25,7 +25,7 @@ namespace RT_QbDesktopLink
             var strResult = "Push QB BillPayment";
 
             var GPM  = GlobalPM.Instance;
-            var ErrEntities = new EntityList<Entity>();
+            var entitiesToSave = new EntityList<Entity>();
             var runChk = "Start new loop";
             const string Type = "Bill Payment";
             var VendorListId = string.Empty;
@@ -40,10 +40,10 @@ namespace RT_QbDesktopLink
                 var passedSearchDTO = new QB_SyncHistorySearchDTO(QbCredential.CompanyCode);
                 passedSearchDTO.Type = Type;
                 passedSearchDTO.PkId = PkID;
-                var existingQbBills = QbSyncService.SearchBy(GPM.PersistenceManager, passedSearchDTO, LoggingService.Instance, strategy, Properties.Settings.Default.LoggingLevel);
+                var paymentHistory = QbSyncService.SearchBy(GPM.PersistenceManager, passedSearchDTO, LoggingService.Instance, strategy, Properties.Settings.Default.LoggingLevel);
                 // Any "Bill Payment" history row for this key stops the push, so each payment is
                 // sent only once. An early return here saves neither history nor an error log.
-                if (existingQbBills != null && existingQbBills.Any())
+                if (paymentHistory != null && paymentHistory.Any())
                 {
                     strResult += $"{Environment.NewLine}QB Bill PkId {PkID} already synced";
                     return;
@@ -52,12 +52,12 @@ namespace RT_QbDesktopLink
                 var passedSearchDTO2 = new QB_SyncHistorySearchDTO(QbCredential.CompanyCode);
                 passedSearchDTO2.Type = "Bill";
                 passedSearchDTO2.PkId = dr.ReceivingNum;
-                var existingQbInvoices = QbSyncService.SearchBy(GPM.PersistenceManager, passedSearchDTO2, LoggingService.Instance, strategy, Properties.Settings.Default.LoggingLevel);
+                var billHistory = QbSyncService.SearchBy(GPM.PersistenceManager, passedSearchDTO2, LoggingService.Instance, strategy, Properties.Settings.Default.LoggingLevel);
                 // Only the first "Bill" history row for this receiving number supplies the TxnID.
                 // Any further rows are ignored.
-                if (existingQbInvoices != null && existingQbInvoices.Any())
+                if (billHistory != null && billHistory.Any())
                 {
-                    TxnID = existingQbInvoices.FirstOrDefault()?.TxnID ?? string.Empty;
+                    TxnID = billHistory.FirstOrDefault()?.TxnID ?? string.Empty;
                 }
 
                 // A payment cannot be added before its bill exists in the accounting file. The
@@ -104,7 +104,7 @@ namespace RT_QbDesktopLink
                 ErrLog.VendorName = dr.Vendor;
                 ErrLog.DocNumber = dr.ReceivingNum;
 
-                ErrEntities.Add(ErrLog);
+                entitiesToSave.Add(ErrLog);
             }
             else
             {
@@ -138,7 +138,7 @@ namespace RT_QbDesktopLink
                     : dr.ReceivingNum;
                 // Spaces are removed before the special-character filter, so "RCV 1001" is sent as
                 // "RCV1001".
-                retData.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refNumberValue.Replace(" ", "").ToString(), "REFNUMBER"));
+                retData.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refNumberValue.Replace(" ", ""), "REFNUMBER"));
 
                 // This condition mirrors the RefNumber choice above. If either condition is
                 // edited, the other must change with it, or one number can appear in both fields.
@@ -155,9 +155,9 @@ namespace RT_QbDesktopLink
                 QBDCls.HelpClass.retMessage = retBillPayment?.dicResult ?? new NameValueCollection();
                 // Only the exact status "Add BillPayment" counts as success. Any other status,
                 // including null from an empty result, is written to the error log.
-                var strTemp = QBDCls.HelpClass.retMessage["Status"];
+                var status = QBDCls.HelpClass.retMessage["Status"];
 
-                if (strTemp == "Add BillPayment")
+                if (status == "Add BillPayment")
                 {
                     var newHistory = QB_SyncHistory.Create(GPM.PersistenceManager, QbCredential.CompanyCode, LoggingService.Instance, loggingLevel);
                     newHistory.PkId = dr.Id.ToString();
@@ -174,7 +174,7 @@ namespace RT_QbDesktopLink
                     newHistory.DocNumber = dr.ReceivingNum;
                     newHistory.SyncDate = dr.ReceiveDateTime;
 
-                    ErrEntities.Add(newHistory);
+                    entitiesToSave.Add(newHistory);
                 }
                 else
                 {
@@ -184,31 +184,31 @@ namespace RT_QbDesktopLink
                     LoggingService.Instance.LogTrace("Sync QBBillPayment", "Query BillPayments Checkpoint: " + retBillPayment?.Checkpoint, loggingLevel);
                     LoggingService.Instance.LogTrace("Sync QBBillPayment", $"Query BillPayments Rows: {QBDCls.HelpClass.dtBillPay?.Rows?.Count ?? 0}", loggingLevel);
 
-                    var strTempMessage = "Sync Error: " + strTemp;
-                    if (strTemp?.Contains("The hostname could not be parsed") == true)
+                    var errorMessage = "Sync Error: " + status;
+                    if (status?.Contains("The hostname could not be parsed") == true)
                     {
-                        strTempMessage = strTempMessage + ", HostName: " + QBDCls.HelpClass.QBCompanyFile;
+                        errorMessage = errorMessage + ", HostName: " + QBDCls.HelpClass.QBCompanyFile;
                     }
 
-                    var newHistory = QB_ErrorLog.Create(GPM.PersistenceManager, QbCredential.CompanyCode, LoggingService.Instance, loggingLevel);
-                    newHistory.PkId = dr.Id.ToString();
-                    newHistory.Operation = Type;
-                    newHistory.SetError(strTempMessage);
-                    newHistory.Date = DateTime.Now;
-                    newHistory.StoreName = dr.StoreName;
-                    newHistory.CustomerName = string.Empty;
-                    newHistory.VendorName = dr.Vendor;
-                    newHistory.DocNumber = dr.ReceivingNum;
+                    var errorLog = QB_ErrorLog.Create(GPM.PersistenceManager, QbCredential.CompanyCode, LoggingService.Instance, loggingLevel);
+                    errorLog.PkId = dr.Id.ToString();
+                    errorLog.Operation = Type;
+                    errorLog.SetError(errorMessage);
+                    errorLog.Date = DateTime.Now;
+                    errorLog.StoreName = dr.StoreName;
+                    errorLog.CustomerName = string.Empty;
+                    errorLog.VendorName = dr.Vendor;
+                    errorLog.DocNumber = dr.ReceivingNum;
 
-                    ErrEntities.Add(newHistory);
+                    entitiesToSave.Add(errorLog);
                 }
             }
 
             // History and error rows are collected and saved together in one call. Nothing is
             // written if no row was produced.
-            if (ErrEntities.Count > 0)
+            if (entitiesToSave.Count > 0)
             {
-                GPM.SaveEntitesSafely(ErrEntities, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
+                GPM.SaveEntitesSafely(entitiesToSave, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
             }
         }
 
@@ -221,7 +221,7 @@ namespace RT_QbDesktopLink
             var strResult = "Push QB BillPayment";
 
             var GPM = GlobalPM.Instance;
-            var ErrEntities = new EntityList<Entity>();
+            var entitiesToSave = new EntityList<Entity>();
             var runChk = "Start new loop";
             const string Type = "Bill Payment";
             var VendorListId = string.Empty;
@@ -236,10 +236,10 @@ namespace RT_QbDesktopLink
                 var passedSearchDTO = new QB_SyncHistorySearchDTO(QbCredential.CompanyCode);
                 passedSearchDTO.Type = Type;
                 passedSearchDTO.PkId = PkID;
-                var existingQbBills = QbSyncService.SearchBy(GPM.PersistenceManager, passedSearchDTO, LoggingService.Instance, strategy, Properties.Settings.Default.LoggingLevel);
+                var paymentHistory = QbSyncService.SearchBy(GPM.PersistenceManager, passedSearchDTO, LoggingService.Instance, strategy, Properties.Settings.Default.LoggingLevel);
                 // As in the check path, an existing "Bill Payment" row ends the push without
                 // saving anything.
-                if (existingQbBills != null && existingQbBills.Any())
+                if (paymentHistory != null && paymentHistory.Any())
                 {
                     strResult += $"{Environment.NewLine}QB Bill PkId {PkID} already synced";
                     return;
@@ -248,10 +248,10 @@ namespace RT_QbDesktopLink
                 var passedSearchDTO2 = new QB_SyncHistorySearchDTO(QbCredential.CompanyCode);
                 passedSearchDTO2.Type = "Bill";
                 passedSearchDTO2.PkId = dr.ReceivingNum;
-                var existingQbInvoices = QbSyncService.SearchBy(GPM.PersistenceManager, passedSearchDTO2, LoggingService.Instance, strategy, Properties.Settings.Default.LoggingLevel);
-                if (existingQbInvoices != null && existingQbInvoices.Any())
+                var billHistory = QbSyncService.SearchBy(GPM.PersistenceManager, passedSearchDTO2, LoggingService.Instance, strategy, Properties.Settings.Default.LoggingLevel);
+                if (billHistory != null && billHistory.Any())
                 {
-                    TxnID = existingQbInvoices.FirstOrDefault()?.TxnID ?? string.Empty;
+                    TxnID = billHistory.FirstOrDefault()?.TxnID ?? string.Empty;
                 }
 
                 // No TxnID from the original bill means no payment is sent.
@@ -291,7 +291,7 @@ namespace RT_QbDesktopLink
                 ErrLog.VendorName = dr.Vendor;
                 ErrLog.DocNumber = dr.ReceivingNum;
 
-                ErrEntities.Add(ErrLog);
+                entitiesToSave.Add(ErrLog);
             }
             else
             {
@@ -318,7 +318,7 @@ namespace RT_QbDesktopLink
                 var refNumberValue = !string.IsNullOrWhiteSpace(dr.InvoiceNum) && Properties.Settings.Default.Bill_PushInvoiceAsRefNum
                     ? dr.InvoiceNum
                     : dr.ReceivingNum;
-                retData.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refNumberValue.Replace(" ", "").ToString(), "REFNUMBER"));
+                retData.Add("RefNumber", HelperClass.clsCommon.RemoveSpecialCharacters(refNumberValue.Replace(" ", ""), "REFNUMBER"));
 
                 var memoValue = !string.IsNullOrWhiteSpace(dr.InvoiceNum) && Properties.Settings.Default.Bill_PushInvoiceAsRefNum == false
                     ? dr.InvoiceNum
@@ -329,10 +329,10 @@ namespace RT_QbDesktopLink
 
                 QbMethodResult? retBillPayment = QBDBillPaymentCredit.Run_Add(retData);
                 QBDCls.HelpClass.retMessage = retBillPayment?.dicResult ?? new NameValueCollection();
-                var strTemp = QBDCls.HelpClass.retMessage["Status"];
+                var status = QBDCls.HelpClass.retMessage["Status"];
 
                 // Success again depends on the exact status text "Add BillPayment".
-                if (strTemp == "Add BillPayment")
+                if (status == "Add BillPayment")
                 {
                     var newHistory = QB_SyncHistory.Create(GPM.PersistenceManager, QbCredential.CompanyCode, LoggingService.Instance, loggingLevel);
                     newHistory.PkId = dr.Id.ToString();
@@ -346,7 +346,7 @@ namespace RT_QbDesktopLink
                     newHistory.DocNumber = dr.ReceivingNum;
                     newHistory.SyncDate = dr.ReceiveDateTime;
 
-                    ErrEntities.Add(newHistory);
+                    entitiesToSave.Add(newHistory);
                 }
                 else
                 {
@@ -354,30 +354,30 @@ namespace RT_QbDesktopLink
                     LoggingService.Instance.LogTrace("PushQbBillPayment_Credit", "Query BillPayments Checkpoint: " + retBillPayment?.Checkpoint, loggingLevel);
                     LoggingService.Instance.LogTrace("PushQbBillPayment_Credit", $"Query BillPayments Rows: {QBDCls.HelpClass.dtBillPay?.Rows?.Count ?? 0}", loggingLevel);
 
-                    var strTempMessage = "Sync Error: " + strTemp;
-                    if (strTemp?.Contains("The hostname could not be parsed") == true)
+                    var errorMessage = "Sync Error: " + status;
+                    if (status?.Contains("The hostname could not be parsed") == true)
                     {
-                        strTempMessage = strTempMessage + ", HostName: " + QBDCls.HelpClass.QBCompanyFile;
+                        errorMessage = errorMessage + ", HostName: " + QBDCls.HelpClass.QBCompanyFile;
                     }
 
-                    var newHistory = QB_ErrorLog.Create(GPM.PersistenceManager, QbCredential.CompanyCode, LoggingService.Instance, loggingLevel);
-                    newHistory.PkId = dr.Id.ToString();
-                    newHistory.Operation = Type;
-                    newHistory.SetError(strTempMessage);
-                    newHistory.Date = DateTime.Now;
-                    newHistory.StoreName = dr.StoreName;
-                    newHistory.CustomerName = string.Empty;
-                    newHistory.VendorName = dr.Vendor;
-                    newHistory.DocNumber = dr.ReceivingNum;
+                    var errorLog = QB_ErrorLog.Create(GPM.PersistenceManager, QbCredential.CompanyCode, LoggingService.Instance, loggingLevel);
+                    errorLog.PkId = dr.Id.ToString();
+                    errorLog.Operation = Type;
+                    errorLog.SetError(errorMessage);
+                    errorLog.Date = DateTime.Now;
+                    errorLog.StoreName = dr.StoreName;
+                    errorLog.CustomerName = string.Empty;
+                    errorLog.VendorName = dr.Vendor;
+                    errorLog.DocNumber = dr.ReceivingNum;
 
-                    ErrEntities.Add(newHistory);
+                    entitiesToSave.Add(errorLog);
                 }
             }
 
             // Rows are saved only when at least one exists.
-            if (ErrEntities.Count > 0)
+            if (entitiesToSave.Count > 0)
             {
-                GPM.SaveEntitesSafely(ErrEntities, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
+                GPM.SaveEntitesSafely(entitiesToSave, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
             }
         }
         #endregion

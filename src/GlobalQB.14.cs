@@ -13,8 +13,6 @@ using RT_QbDesktopLink.QBDesktopClasses;
 using RT_QbDesktopLink.QBDesktopClasses.HelperClass;
 using RT_QbDesktopLink.ViewModels;
 using RT2_5.Models;
-using Color = System.Drawing.Color;
-using HelpClass = QBDCls.HelpClass;
 
 namespace RT_QbDesktopLink {
     public sealed partial class GlobalQB {
@@ -30,7 +28,7 @@ namespace RT_QbDesktopLink {
         /// caught and returned in ErrorMsg together with the last checkpoint reached.
         /// </summary>
         public QbCheckResult CheckVendor(string vendorName, ref string CusID) {
-            QbCheckResult preVendRet = new QbCheckResult();
+            QbCheckResult result = new QbCheckResult();
 
             //tracking in case we have an exception
             _checkpoint_Vendor = "Start";
@@ -86,8 +84,8 @@ namespace RT_QbDesktopLink {
                     {
                         LogWarning(nameof(CheckVendor), $"Vendor '{foundVendVM.CompanyName}' found in Realtime DB by DisplayName", Properties.Settings.Default.LoggingLevel);
                         CusID = foundVendVM.CustomerDId;
-                        preVendRet.IsMatch = true;
-                        return preVendRet;
+                        result.IsMatch = true;
+                        return result;
                     }
 
                     _checkpoint_Vendor = "Checking by CompanyName";
@@ -96,8 +94,8 @@ namespace RT_QbDesktopLink {
                     {
                         LogWarning(nameof(CheckVendor), $"Vendor '{foundVendVM.CompanyName}' found in Realtime DB by CompanyName", Properties.Settings.Default.LoggingLevel);
                         CusID = foundVendVM.CustomerDId;
-                        preVendRet.IsMatch = true;
-                        return preVendRet;
+                        result.IsMatch = true;
+                        return result;
                     }
 
                     _checkpoint_Vendor = "Checking by GivenName";
@@ -106,13 +104,13 @@ namespace RT_QbDesktopLink {
                     {
                         LogWarning(nameof(CheckVendor), $"Vendor '{foundVendVM.CompanyName}' found in Realtime DB by GivenName", Properties.Settings.Default.LoggingLevel);
                         CusID = foundVendVM.CustomerDId;
-                        preVendRet.IsMatch = true;
-                        return preVendRet;
+                        result.IsMatch = true;
+                        return result;
                     }
                 }
 
                 _checkpoint_Vendor = "Vendor not found in RT database";
-                ///*****************Start Check In QuickBooks*******************
+                //*****************Start Check In QuickBooks*******************
                 LogWarning(nameof(CheckVendor), $"Check Vendor Exists in QB By Name: {vendorNameClean}", Properties.Settings.Default.LoggingLevel);
 
                 _checkpoint_Vendor = "Querying QuickBooks";
@@ -130,8 +128,7 @@ namespace RT_QbDesktopLink {
                 if (status == QBDVendor.Status_NoVendorFound) {
                     _checkpoint_Vendor = "No Vendor Found";
                     using (var vendorService = new VendorService()) {
-                        string temp = GlobalPM.Instance.CheckIsConnected();
-                        LogTrace("CheckVendor CheckIsConnected", temp, Properties.Settings.Default.LoggingLevel);
+                        LogTrace("CheckVendor CheckIsConnected", GlobalPM.Instance.CheckIsConnected(), Properties.Settings.Default.LoggingLevel);
                         var qVendor = new RdbQuery(typeof(Vendor));
                         _checkpoint_Vendor = "Pulling RT Vendors";
                         var vendList = vendorService.ToEntityList(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, qVendor, rtQueryStrat, Properties.Settings.Default.LoggingLevel);
@@ -202,15 +199,15 @@ namespace RT_QbDesktopLink {
                                 LogWarning(nameof(CheckVendor), $"Vendor Added To QB, Adding To RT", Properties.Settings.Default.LoggingLevel);
                                 CusID = AddVendorToRT(globalPm.PersistenceManager, HelpClass.retMessage);
                                 _checkpoint_Vendor = "Vendor Added To QB And RT";
-                                preVendRet.IsMatch = true;
-                                preVendRet.ErrorMsg = "Vendor Added To QB";
+                                result.IsMatch = true;
+                                result.ErrorMsg = "Vendor Added To QB";
                             }
                             else {
                                 _checkpoint_Vendor = "Failed To Add Vendor To QB";
                                 string error = "Error In Quickbooks Create VendorName: " + HelpClass.retMessage["FullName"];
                                 HelpClass.WriteErrorLogs(error);
                                 LogWarning(nameof(CheckVendor), error, Properties.Settings.Default.LoggingLevel);
-                                preVendRet.ErrorMsg = error;
+                                result.ErrorMsg = error;
                             }
                         }
                         else {
@@ -221,7 +218,7 @@ namespace RT_QbDesktopLink {
                             string compErr = string.Format("Could not pull RT Vendor: '{0}' among {1} RT Vendors.", vendorName, vendList?.Count ?? 0);
                             LogWarning(nameof(CheckVendor), compErr, Properties.Settings.Default.LoggingLevel);
                             HelpClass.WriteErrorLogs(compErr);
-                            preVendRet.ErrorMsg = compErr;
+                            result.ErrorMsg = compErr;
                         }
                     }
                 }
@@ -234,26 +231,26 @@ namespace RT_QbDesktopLink {
                     clsCommon.WriteErrorLogs($"Vendor is found in QB;Vendor:{vendorName.RemoveSpecialCharacters("")}");
                     LogTrace(nameof(CheckVendor), $"Vendor is found in QB;Vendor:{vendorName.RemoveSpecialCharacters("")}", Properties.Settings.Default.LoggingLevel);
 
-                    preVendRet.IsMatch = true;
+                    result.IsMatch = true;
                 }
                 else {
                     // Any other status text, including null, is passed back as the error. The raw
                     // request and response are traced for diagnosis.
                     _checkpoint_Vendor = "Result Status Unknown";
-                    preVendRet.ErrorMsg = status;
-                    preVendRet.IsMatch = false;
+                    result.ErrorMsg = status;
+                    result.IsMatch = false;
                     LoggingService.Instance.LogTrace(nameof(CheckVendor), $"Vendor RAW REQUEST: {QBDVendor.QBRequest}", Properties.Settings.Default.LoggingLevel);
                     LoggingService.Instance.LogTrace(nameof(CheckVendor), $"Vendor RAW RESPONSE: {QBDVendor.QBResponse}", Properties.Settings.Default.LoggingLevel);
                 }
             }
             catch (Exception ex) {
                 LoggingService.Instance.LogException(ex, GlobalPM.Instance.ExCoreInfo);
-                preVendRet.LogString = preVendRet.LogString + Environment.NewLine + $"CheckVendor Exception: {ex.Message}";
+                result.LogString = result.LogString + Environment.NewLine + $"CheckVendor Exception: {ex.Message}";
                 // The checkpoint shows how far the method got before the exception.
-                preVendRet.ErrorMsg = $"Check Vendor Exception: {ex.Message}, Checkpoint: {_checkpoint_Vendor}";
+                result.ErrorMsg = $"Check Vendor Exception: {ex.Message}, Checkpoint: {_checkpoint_Vendor}";
             }
 
-            return preVendRet;
+            return result;
         }
 
         /// <summary>
@@ -310,7 +307,7 @@ namespace RT_QbDesktopLink {
 
         public QbCheckResult ItemBillInfo(viewQuickBooksReceivingViewModel dr, ref StringBuilder ItemInfos, string qbItemId)
         {
-            QbCheckResult preItem = new QbCheckResult();
+            QbCheckResult result = new QbCheckResult();
 
             try
             {
@@ -335,22 +332,22 @@ namespace RT_QbDesktopLink {
                 // separators are removed from the amount. A receiving sent as a vendor credit (no
                 // positive TotalCost) drops the minus sign, so -1,234.50 is written as 1234.50; a
                 // bill keeps it, so a discount above cost and freight stays a credit on the line.
-                ItemInfos.Append(qbItemId + "==" + 1.ToString().Replace("-", "") + "=" + (dr.TotalCost > 0 ? price : Math.Abs(price)).ToString("N2").Replace(",", "") + "=" + LineDesc);
-                preItem.IsMatch = true;
+                ItemInfos.Append(qbItemId + "==" + "1" + "=" + (dr.TotalCost > 0 ? price : Math.Abs(price)).ToString("N2").Replace(",", "") + "=" + LineDesc);
+                result.IsMatch = true;
             }
             catch (Exception e)
             {
                 LoggingService.Instance.LogException(e, GlobalPM.Instance.ExCoreInfo);
-                preItem.LogString = preItem.LogString + Environment.NewLine + $"ItemsBillInfo Exception: {e.Message}";
-                preItem.ErrorMsg = $"ItemsBillInfo Exception: {e.Message}";
+                result.LogString = result.LogString + Environment.NewLine + $"ItemsBillInfo Exception: {e.Message}";
+                result.ErrorMsg = $"ItemsBillInfo Exception: {e.Message}";
 
             }
-            return preItem;
+            return result;
         }
 
         public QbCheckResult ItemBillInfo(viewQuickBooksReceivingPaymentViewModel dr, ref StringBuilder ItemInfos, string qbItemId)
         {
-            QbCheckResult preItem = new QbCheckResult();
+            QbCheckResult result = new QbCheckResult();
 
             try
             {
@@ -361,7 +358,7 @@ namespace RT_QbDesktopLink {
             {
                 LoggingService.Instance.LogException(e, GlobalPM.Instance.ExCoreInfo);
             }
-            return preItem;
+            return result;
         }
 
 

@@ -516,20 +516,20 @@ namespace RT_QbDesktopLink
                     {
                         // The entity is reloaded by Id so that the save goes through the
                         // persistence layer rather than through the cached view model.
-                        QB_CustomerMaster tempObject = service.GetById(GlobalPM.Instance.PersistenceManager, customer.Id, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), Settings.Default.LoggingLevel);
+                        QB_CustomerMaster customerEntity = service.GetById(GlobalPM.Instance.PersistenceManager, customer.Id, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), Settings.Default.LoggingLevel);
                         // If the record can't be loaded, nothing is changed, not even the cached
                         // view model.
-                        if (tempObject != null && !tempObject.IsNullEntity)
+                        if (customerEntity != null && !customerEntity.IsNullEntity)
                         {
-                            tempObject.RtCustomerCode = customerInfo.RtCustomerCode;
+                            customerEntity.RtCustomerCode = customerInfo.RtCustomerCode;
                             // The cached view model is also updated, so later calls in the same
                             // session find this customer through the link-code check.
                             customer.RtCustomerCode = customerInfo.RtCustomerCode;
 
-                            var objectList = new EntityList<Entity>();
-                            objectList.Add(tempObject);
+                            var entities = new EntityList<Entity>();
+                            entities.Add(customerEntity);
 
-                            GlobalPM.Instance.SaveEntitesSafely(objectList, LoggingService.Instance, Settings.Default.LoggingLevel);
+                            GlobalPM.Instance.SaveEntitesSafely(entities, LoggingService.Instance, Settings.Default.LoggingLevel);
                         }
                     }
                 }

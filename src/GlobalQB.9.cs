@@ -28,15 +28,15 @@ namespace RT_QbDesktopLink
             {
                 GlobalPM.Instance.CheckIsConnected();
 
-                var entityFind = Instance.FindCustomerLocal(customerInfo,GlobalPM.Instance.PersistenceManager, strategy);
+                var localMatch = Instance.FindCustomerLocal(customerInfo,GlobalPM.Instance.PersistenceManager, strategy);
                 // A blank CheckId counts as not found locally. In that case CusID and displayName
                 // are not touched here.
-                if (!string.IsNullOrWhiteSpace(entityFind.CheckId))
+                if (!string.IsNullOrWhiteSpace(localMatch.CheckId))
                 {
-                    LogTrace("CheckCustomer", $"Customer Found Locally, CustomerDId: {entityFind.CheckId}", Default.LoggingLevel);
+                    LogTrace("CheckCustomer", $"Customer Found Locally, CustomerDId: {localMatch.CheckId}", Default.LoggingLevel);
 
-                    CusID = entityFind.CheckId;
-                    result.QbTerms = entityFind.QbTerms;
+                    CusID = localMatch.CheckId;
+                    result.QbTerms = localMatch.QbTerms;
                     result.ErrorMsg = "Customer Matched";
                     result.IsMatch = true;
                 }
@@ -97,12 +97,12 @@ namespace RT_QbDesktopLink
                         LogTrace("CheckCustomer", $"Customer Find statusMessage Is Blank", Default.LoggingLevel);
                     }
                     // The Status text, not statusMessage, decides between create, link and error.
-                    string retMessage = QBDCls.HelpClass.retMessage["Status"];
+                    string status = QBDCls.HelpClass.retMessage["Status"];
                     checkpoint = "Pulled QB Query Status";
                     // A missing customer is added to QuickBooks only when pushToQB is true. With
                     // pushToQB false it falls through to the error branch, which reports the
                     // lookup's message.
-                    if (retMessage?.Contains("No Customer Found") == true && pushToQB)
+                    if (status?.Contains("No Customer Found") == true && pushToQB)
                     {
                         checkpoint = "No Customer Found In QB";
                         result.ErrorMsg = "No Customer Found In QB";
@@ -140,10 +140,10 @@ namespace RT_QbDesktopLink
                         // below reads the new ListID and field values from it.
                         QBDCls.HelpClass.retMessage = QBDCls.QBDCustomer.AddCustomer(custData);
                         checkpoint = "Add Customer To QB Processed";
-                        retMessage = QBDCls.HelpClass.retMessage["Status"];
+                        status = QBDCls.HelpClass.retMessage["Status"];
                         // Success is recognised only by this exact Status text. Any other text is
                         // treated as a failed add.
-                        if (retMessage == "Customer Added")
+                        if (status == "Customer Added")
                         {
                             // CusID takes the new ListID before AddCustomerToRT runs. Both read
                             // the same response, so no other QuickBooks call may run between them.
@@ -167,7 +167,7 @@ namespace RT_QbDesktopLink
                             result.ErrorMsg = $"Error In Quickbook Create CustomerName:-{NameValueUtils.GetValue(QBDCls.HelpClass.retMessage, "FullName")}";
                         }
                     }
-                    else if (retMessage == "Find Customer" || retMessage?.Contains("Customer is found in QB") == true)
+                    else if (status == "Find Customer" || status?.Contains("Customer is found in QB") == true)
                     {
                         result.ErrorMsg = "Customer Found Adding To RT";
                         checkpoint = "Customer Found Adding To RT";
@@ -193,7 +193,7 @@ namespace RT_QbDesktopLink
                         {
                             result.ErrorMsg = QBDCls.HelpClass.retMessage["statusMessage"];
                         }
-                        EntityServices.Services.LoggingService.Instance.LogWarning(retMessage, Default.LoggingLevel);
+                        EntityServices.Services.LoggingService.Instance.LogWarning(status, Default.LoggingLevel);
                         EntityServices.Services.LoggingService.Instance.LogTrace($"Customer Find RAW REQUEST: {QBDCls.QBDCustomer.QBRequest}", Default.LoggingLevel);
                         EntityServices.Services.LoggingService.Instance.LogTrace($"Customer Find RAW RESPONSE: {QBDCls.QBDCustomer.QBResponse}", Default.LoggingLevel);
                     }
@@ -234,7 +234,6 @@ namespace RT_QbDesktopLink
                 var found = _qbCustomers.FirstOrDefault(f => f.CustomerDId.Equals(customerDId));
                 if (found == null)
                 {
-                    var infoFindCusomter = $"Creating QB_CustomerMaster Record for CustomerDid: {customerDId}";
                     
                         var newQbCustomer = QB_CustomerMaster.Create(pm: pm, companyCode: _qbConfig.CompanyCode, 0, LoggingService.Instance, Default.LoggingLevel);
 

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 
-using DateTime = System.DateTime;
 using EntityServices.Services;
 using EntityServices.DTO;
 using RT_QbDesktopLink.Enums;
