@@ -49,7 +49,7 @@ namespace RT_QbDesktopLink
                 string _PKId = dr.TransactionNumber;
                 try
                 {
-                    EntityList<Entity> _ErrorLogList = new EntityList<Entity>();
+                    EntityList<Entity> saveList = new EntityList<Entity>();
                     QueryStrategy _Qs = QueryStrategy.Normal;
                     if (_mgr.IsConnected) { _Qs = QueryStrategy.DataSourceThenCache; }
                     // retQueryData is shared state, so it is cleared first to keep keys from an
@@ -75,11 +75,11 @@ namespace RT_QbDesktopLink
                         retUpdateData.Add("TxnId", TxnID);
                         retUpdateData.Add("EditSequence", EditSequence);
 
-                        QBDesktopClasses.HelperClass.QB_ApiCustomerInfo _oldCustInfo = new QBDesktopClasses.HelperClass.QB_ApiCustomerInfo(dr);
+                        QBDesktopClasses.HelperClass.QB_ApiCustomerInfo customerInfo = new QBDesktopClasses.HelperClass.QB_ApiCustomerInfo(dr);
                         // CustomerRefID and CusNewName are passed by ref, and the CustomerRefID
                         // filled in here is later placed in the request and used by the
                         // bad-customer check.
-                        QbCustomerResult custResult = GlobalQB.Instance.CheckCustomer(_oldCustInfo, ref CustomerRefID, ref CusNewName, _Qs, true);
+                        QbCustomerResult custResult = GlobalQB.Instance.CheckCustomer(customerInfo, ref CustomerRefID, ref CusNewName, _Qs, true);
                         // The customer log text is appended on every pass, so a retried update
                         // returns it twice.
                         ret += custResult.LogString;
@@ -96,7 +96,7 @@ namespace RT_QbDesktopLink
                             ErrorLog.CustomerName = dr.CustomerFullName;
                             ErrorLog.VendorName = string.Empty;
                             ErrorLog.DocNumber = dr.TransactionNumber;
-                            _ErrorLogList.Add(ErrorLog);
+                            saveList.Add(ErrorLog);
                             if (showMessages) XtraMessageBox.Show(errMsg);
                             _count_CustomerError++;
                         }
@@ -118,7 +118,7 @@ namespace RT_QbDesktopLink
                                 ErrorLog.CustomerName = dr.CustomerFullName;
                                 ErrorLog.VendorName = string.Empty;
                                 ErrorLog.DocNumber = dr.TransactionNumber;
-                                _ErrorLogList.Add(ErrorLog);
+                                saveList.Add(ErrorLog);
                                 if (showMessages) XtraMessageBox.Show(errMsg);
                                 _count_ItemError++;
                             }
@@ -173,10 +173,10 @@ namespace RT_QbDesktopLink
                                 LoggingService.Instance.LogTrace("SyncPayment_Update", "Payment Update RAW REQUEST: " + QBDReceivePayments.QBRequest, Settings.Default.LoggingLevel);
                                 LoggingService.Instance.LogTrace("SyncPayment_Update", "Payment Update RAW RESPONSE: " + QBDReceivePayments.QBResponse, Settings.Default.LoggingLevel);
 
-                                string msg = QBDCls.HelpClass.retMessage["Status"];
+                                string status = QBDCls.HelpClass.retMessage["Status"];
                                 // Only the exact Success_Mod status counts as success. Any other
                                 // status, including a null one, goes to the error branch.
-                                if (msg == libQBdll.QBDReceivePayments.Success_Mod)
+                                if (status == libQBdll.QBDReceivePayments.Success_Mod)
                                 {
                                     // The history row is added to the same list as error logs, so
                                     // it is saved together with them below.
@@ -191,7 +191,7 @@ namespace RT_QbDesktopLink
                                     SyncHistory.VendorName = string.Empty;
                                     SyncHistory.DocNumber = dr.TransactionNumber;
                                     SyncHistory.SyncDate = dr.EndDate;
-                                    _ErrorLogList.Add(SyncHistory);
+                                    saveList.Add(SyncHistory);
                                     // The last AR sync time moves to this payment's EndDate, even
                                     // when EndDate is null.
                                     GlobalQB.Instance.QbCredential.LastSyncArTime = dr.EndDate;
@@ -201,8 +201,8 @@ namespace RT_QbDesktopLink
                                 }
                                 else
                                 {
-                                    string errMsg = "Sync Error: " + msg;
-                                    if (msg?.Contains("The hostname could not be parsed") == true) { errMsg += ", HostName: " + HelpClass.QBCompanyFile; }
+                                    string errMsg = "Sync Error: " + status;
+                                    if (status?.Contains("The hostname could not be parsed") == true) { errMsg += ", HostName: " + HelpClass.QBCompanyFile; }
 
                                     QB_ErrorLog ErrorLog = QB_ErrorLog.Create(_pm, GlobalQB.Instance.QbCredential.CompanyCode, LoggingService.Instance, LoggingLevel);
                                     ErrorLog.PkId = _PKId;
@@ -224,7 +224,7 @@ namespace RT_QbDesktopLink
                                         continue;
                                     }
                                     _count_SyncError++;
-                                    _ErrorLogList.Add(ErrorLog);
+                                    saveList.Add(ErrorLog);
                                 }
                             }
                         }
@@ -235,15 +235,15 @@ namespace RT_QbDesktopLink
                     }
                     // Error logs and sync history rows are saved in one batch at the end of the
                     // pass, and only when there is something to save.
-                    if (_ErrorLogList.Count > 0)
+                    if (saveList.Count > 0)
                     {
-                        _mgr.SaveEntitesSafely(_ErrorLogList, LoggingService.Instance, Settings.Default.LoggingLevel);
+                        _mgr.SaveEntitesSafely(saveList, LoggingService.Instance, Settings.Default.LoggingLevel);
                     }
                 }
                 catch (Exception ex)
                 {
                     // The exception log is saved right away on its own, apart from the batch, and
-                    // anything already queued in _ErrorLogList is not saved.
+                    // anything already queued in saveList is not saved.
                     LoggingService.Instance.LogException(ex, GlobalPM.Instance.ExCoreInfo);
                     LogTrace("SyncPayment_Update", "Exception Checkpoint: " + logCheckpoint, Settings.Default.LoggingLevel);
                     QB_ErrorLog ErrorLog = QB_ErrorLog.Create(_mgr.PersistenceManager, GlobalQB.Instance.QbCredential.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);

@@ -45,7 +45,7 @@ namespace RT_QbDesktopLink
             var methodName = "SyncPayment_Void";
             // Retry budget. One retry is allowed after a bad customer error, so the request can
             // run at most twice.
-            int loop = 1;
+            int retriesLeft = 1;
             // The loop runs once unless the retry path hits its continue. Every other path reaches
             // the break at the end.
             while (true)
@@ -58,7 +58,7 @@ namespace RT_QbDesktopLink
                     QB_SyncHistory syncRow = null;
 
 
-                    using (QB_SyncHistoryService s = new QB_SyncHistoryService())
+                    using (QB_SyncHistoryService historyService = new QB_SyncHistoryService())
                     {
                         RT_QbDesktopLink.GlobalPM.Instance.CheckIsConnected();
                         var filter = new QB_SyncHistorySearchDTO(GlobalQB.Instance.QbCredential.CompanyCode);
@@ -66,13 +66,13 @@ namespace RT_QbDesktopLink
                         filter.PkId = transactionNumber;
                         // A void already recorded is not sent again; the payment to void is found by
                         // the history row its own sync wrote.
-                        if (s.SearchBy(manager, filter, EntityServices.Services.LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, loggingLevel)?.Any() == true) break;
+                        if (historyService.SearchBy(manager, filter, EntityServices.Services.LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, loggingLevel)?.Any() == true) break;
                         filter.Type = "Payment";
                         filter.PkId = pkId;
 
                         // FirstOrDefault picks one row when several match. A null result from
                         // SearchBy counts as "not synced".
-                        syncRow = s.SearchBy(manager, filter, EntityServices.Services.LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, loggingLevel)?.FirstOrDefault();
+                        syncRow = historyService.SearchBy(manager, filter, EntityServices.Services.LoggingService.Instance, IdeaBlade.Persistence.QueryStrategy.Normal, loggingLevel)?.FirstOrDefault();
 
 
                     }
@@ -141,7 +141,7 @@ namespace RT_QbDesktopLink
                                 errorLog.VendorName = string.Empty;
                                 // DocNumber here is the stripped key, not the full transaction
                                 // number.
-                                errorLog.DocNumber = pkId.ToString();
+                                errorLog.DocNumber = pkId;
 
                                 entityList.Add(errorLog);
 
@@ -174,7 +174,7 @@ namespace RT_QbDesktopLink
                                     errorLog.StoreName = dr.StoreName;
                                     errorLog.CustomerName = dr.CustomerFullName;
                                     errorLog.VendorName = string.Empty;
-                                    errorLog.DocNumber = pkId.ToString();
+                                    errorLog.DocNumber = pkId;
 
                                     entityList.Add(errorLog);
 
@@ -233,10 +233,10 @@ namespace RT_QbDesktopLink
                                     checkpoint = "sent request";
                                     EntityServices.Services.LoggingService.Instance.LogTrace(methodName, "Payment Update RAW REQUEST: " + libQBdll.QBDReceivePayments.QBRequest, Settings.Default.LoggingLevel);
                                     EntityServices.Services.LoggingService.Instance.LogTrace(methodName, "Payment Update RAW RESPONSE: " + libQBdll.QBDReceivePayments.QBResponse, Settings.Default.LoggingLevel);
-                                    var result_msg = HelpClass.retMessage["Status"];
+                                    var status = HelpClass.retMessage["Status"];
 
 
-                                    if (result_msg == libQBdll.QBDReceivePayments.Success_Mod)
+                                    if (status == libQBdll.QBDReceivePayments.Success_Mod)
                                     {
                                         // A separate sync history row of type "Payment Void"
                                         // records the void, so a later lookup by this transaction
@@ -262,11 +262,11 @@ namespace RT_QbDesktopLink
                                     }
                                     else
                                     {
-                                        var msg = "Sync Error: " + result_msg;
+                                        var msg = "Sync Error: " + status;
 
-                                        // If Status is absent, result_msg is null and this throws,
+                                        // If Status is absent, status is null and this throws,
                                         // which sends control to the catch.
-                                        if (result_msg.Contains("The hostname could not be parsed"))
+                                        if (status.Contains("The hostname could not be parsed"))
                                         {
                                             msg += ", HostName: " + HelpClass.QBCompanyFile;
                                         }
@@ -279,18 +279,18 @@ namespace RT_QbDesktopLink
                                         errorLog.StoreName = dr.StoreName;
                                         errorLog.CustomerName = dr.CustomerFullName;
                                         errorLog.VendorName = string.Empty;
-                                        errorLog.DocNumber = pkId.ToString();
+                                        errorLog.DocNumber = pkId;
                                         if (showMessages) XtraMessageBox.Show(msg);
                                         // On a bad customer error, the pass is retried once. The
                                         // error log from this pass is dropped because it was never
                                         // added to entityList, and nothing is saved for this pass.
                                         // The retry queries the payment and checks the customer
                                         // again from the start.
-                                        if (CheckBadQbCustomerError(msg, customerRefId) && loop > 0)
+                                        if (CheckBadQbCustomerError(msg, customerRefId) && retriesLeft > 0)
                                         {
                                             LogTrace("Sync Payment", "Bad QB Customer Error Processes. Retrying Sync.",Settings.Default.LoggingLevel);
 
-                                            loop -= 1;
+                                            retriesLeft -= 1;
                                             continue;
                                         }
                                         _count_SyncError++;

@@ -24,7 +24,7 @@ namespace RT_QbDesktopLink
         public string SyncARCM(viewQuickBooksCustomerArViewModel dr, bool showMessages, bool updateAlreadySynced = false, bool updateVM = true)
         {
             // Variables
-            string builderError = string.Empty;
+            string logText = string.Empty;
             var gm = GlobalPM.Instance;
             string customer = string.Concat(dr.CustomerFirstName, " ", dr.CustomerLastName);
             string customerRefId = string.Empty;
@@ -44,7 +44,7 @@ namespace RT_QbDesktopLink
                     // Collects the history and error entities for this pass so they are saved
                     // together at the end. It is created inside the loop, so anything queued
                     // before a retry is dropped.
-                    var qbSyncHistoryEntityList = new EntityList<IdeaBlade.Persistence.Entity>();
+                    var saveList = new EntityList<IdeaBlade.Persistence.Entity>();
                     var qs = IdeaBlade.Persistence.QueryStrategy.Normal;
                     // With a live connection, the history search reads the data source first.
                     // Otherwise it uses the normal strategy, which can answer from the local cache
@@ -168,7 +168,7 @@ namespace RT_QbDesktopLink
                             qbSyncHistory.VendorName = string.Empty;
                             qbSyncHistory.DocNumber = dr.TransactionNumber;
                             qbSyncHistory.SyncDate = dr.EndDate;
-                            qbSyncHistoryEntityList.Add(qbSyncHistory);
+                            saveList.Add(qbSyncHistory);
                         }
                         else if (!string.IsNullOrWhiteSpace(qbQueryStatus) && qbQueryStatus.StartsWith(QBDCreditMemo.ErrorPrefix) && !qbQueryStatus.Equals(QBDCreditMemo.Query_NoMatch))
                         {
@@ -191,7 +191,7 @@ namespace RT_QbDesktopLink
                             qbErrorLog.CustomerName = dr.CustomerFullName;
                             qbErrorLog.VendorName = string.Empty;
                             qbErrorLog.DocNumber = dr.TransactionNumber;
-                            qbSyncHistoryEntityList.Add(qbErrorLog);
+                            saveList.Add(qbErrorLog);
 
                             if (showMessages) XtraMessageBox.Show(errorMsg);
                             _count_CustomerError++;
@@ -200,7 +200,7 @@ namespace RT_QbDesktopLink
                         else
                         {
                             // ----- Not Synced, Prompt if User if wants to go forward ----- //
-                            string question = string.Format($"This {strType} for amount {dr.ArCharges} is not recorded as synced. Sync Now?");
+                            string question = $"This {strType} for amount {dr.ArCharges} is not recorded as synced. Sync Now?";
                             // Defaults to Yes, so unattended runs with showMessages false sync
                             // without asking.
                             DialogResult result = DialogResult.Yes;
@@ -224,7 +224,7 @@ namespace RT_QbDesktopLink
                                 // parameters. customerRefId is later sent as CustomerRefID and
                                 // used to recognise the bad customer error.
                                 var customerResult = CheckCustomer(ci, ref customerRefId, ref customer, qs, true);
-                                builderError += customerResult.LogString;
+                                logText += customerResult.LogString;
 
                                 if (!customerResult.IsMatch)
                                 {
@@ -247,7 +247,7 @@ namespace RT_QbDesktopLink
                                     qbErrorLog.CustomerName = dr.CustomerFullName;
                                     qbErrorLog.VendorName = string.Empty;
                                     qbErrorLog.DocNumber = dr.TransactionNumber;
-                                    qbSyncHistoryEntityList.Add(qbErrorLog);
+                                    saveList.Add(qbErrorLog);
 
                                     if (showMessages) XtraMessageBox.Show(qbErrorLog.Error);
                                     _count_CustomerError++;
@@ -257,7 +257,7 @@ namespace RT_QbDesktopLink
                                     // Fills ItemInfo with the line items; it is serialised with
                                     // ToString into the add request below.
                                     var itemsResult = Instance.ItemsARCMInfo(dr, ref ItemInfo, Instance.ConfigVM.ItemName);
-                                    builderError += itemsResult.LogString;
+                                    logText += itemsResult.LogString;
 
                                     if (!itemsResult.IsMatch)
                                     {
@@ -280,7 +280,7 @@ namespace RT_QbDesktopLink
                                         qbErrorLog.CustomerName = dr.CustomerFullName;
                                         qbErrorLog.VendorName = string.Empty;
                                         qbErrorLog.DocNumber = dr.TransactionNumber;
-                                        qbSyncHistoryEntityList.Add(qbErrorLog);
+                                        saveList.Add(qbErrorLog);
 
                                         if (showMessages) XtraMessageBox.Show(qbErrorLog.Error);
                                         _count_ItemError++;
@@ -339,7 +339,7 @@ namespace RT_QbDesktopLink
                                             qbSyncHistory.VendorName = string.Empty;
                                             qbSyncHistory.DocNumber = dr.TransactionNumber;
                                             qbSyncHistory.SyncDate = dr.EndDate;
-                                            qbSyncHistoryEntityList.Add(qbSyncHistory);
+                                            saveList.Add(qbSyncHistory);
 
                                             // Save last sync ARTime to config
                                             this.QbCredential.LastSyncArTime = dr.EndDate;
@@ -374,7 +374,7 @@ namespace RT_QbDesktopLink
                                             qbErrorLog.CustomerName = dr.CustomerFullName;
                                             qbErrorLog.VendorName = string.Empty;
                                             qbErrorLog.DocNumber = dr.TransactionNumber;
-                                            qbSyncHistoryEntityList.Add(qbErrorLog);
+                                            saveList.Add(qbErrorLog);
 
                                             if (showMessages) XtraMessageBox.Show(qbErrorLog.Error);
 
@@ -404,10 +404,10 @@ namespace RT_QbDesktopLink
 
                     // All queued entities are saved together once the pass finishes. Nothing is
                     // saved on the passes that reach only the already-synced local checks.
-                    if (qbSyncHistoryEntityList.Count > 0)
+                    if (saveList.Count > 0)
                     {
                         gm.CheckIsConnected();
-                        gm.SaveEntitesSafely(qbSyncHistoryEntityList, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
+                        gm.SaveEntitesSafely(saveList, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
                     }
                 }
                 catch (Exception ex)
@@ -416,7 +416,7 @@ namespace RT_QbDesktopLink
                     // written as an error entity. That entity is saved on its own, so the entities
                     // queued in this pass are not saved here.
                     LoggingService.Instance.LogException(ex, gm.ExCoreInfo, false);
-                    builderError += Environment.NewLine + "SyncARCM Exception: " + ex.Message;
+                    logText += Environment.NewLine + "SyncARCM Exception: " + ex.Message;
                     var qbErrorLog = QB_ErrorLog.Create(gm.PersistenceManager, GlobalQB.Instance.QbCredential.CompanyCode, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
                     qbErrorLog.PkId = dr.TransactionNumber;
                     qbErrorLog.Operation = strType;
@@ -437,7 +437,7 @@ namespace RT_QbDesktopLink
             }
 
             // Return any log information from process
-            return builderError;
+            return logText;
         }
         #endregion
     }

@@ -131,20 +131,20 @@ namespace RT_QbDesktopLink
             #region Log Success Msg
             LogTrace("Sync Invoice", $"Transaction '{transID}' already synced. Creating History record.", Settings.Default.LoggingLevel);
             #endregion
-            QB_SyncHistory sh7 = QB_SyncHistory.Create(globalPM.PersistenceManager, Instance.QbCredential.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
-            sh7.PkId = dr.TransactionNumber;
-            sh7.TxnID = NameValueUtils.GetValue(QBDCls.HelpClass.retMessage, "TxnID");
+            QB_SyncHistory syncHistory = QB_SyncHistory.Create(globalPM.PersistenceManager, Instance.QbCredential.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
+            syncHistory.PkId = dr.TransactionNumber;
+            syncHistory.TxnID = NameValueUtils.GetValue(QBDCls.HelpClass.retMessage, "TxnID");
             // SyncToken is left at its default because no token is read from the query or add
             // response.
-            sh7.SyncToken = default;
-            sh7.Type = transactionType;
-            sh7.SyncAmount = (dr.ArCharges ?? default);
-            sh7.StoreName = dr.StoreName;
-            sh7.CustomerName = dr.CustomerFullName;
-            sh7.VendorName = string.Empty;
-            sh7.DocNumber = dr.TransactionNumber;
-            sh7.SyncDate = dr.EndDate;
-            saveList.Add(sh7);
+            syncHistory.SyncToken = default;
+            syncHistory.Type = transactionType;
+            syncHistory.SyncAmount = (dr.ArCharges ?? default);
+            syncHistory.StoreName = dr.StoreName;
+            syncHistory.CustomerName = dr.CustomerFullName;
+            syncHistory.VendorName = string.Empty;
+            syncHistory.DocNumber = dr.TransactionNumber;
+            syncHistory.SyncDate = dr.EndDate;
+            saveList.Add(syncHistory);
             _count_alreadySynced++;
           }
           else if (!string.IsNullOrWhiteSpace(queryResultStatus) && queryResultStatus.StartsWith(QBDCls.QBDInvoice.ErrorPrefix) && !queryResultStatus.Equals(QBDCls.QBDInvoice.Query_NoMatch)) {
@@ -179,12 +179,12 @@ namespace RT_QbDesktopLink
             string message = $"This {transactionType} for amount {dr.ArCharges} is not recorded as synced. Sync Now?";
             // With messages off, the answer defaults to Yes so unattended runs always attempt the
             // sync.
-            DialogResult dial = DialogResult.Yes;
+            DialogResult answer = DialogResult.Yes;
             if (showMessages) {
-              dial = XtraMessageBox.Show(message, "Confirm", MessageBoxButtons.YesNo);
+              answer = XtraMessageBox.Show(message, "Confirm", MessageBoxButtons.YesNo);
             }
             checkpoint = $"checked showMessages";
-            if (dial == DialogResult.Yes) {
+            if (answer == DialogResult.Yes) {
               // retData and ItemInfo are shared fields and must be cleared before each invoice so
               // values from the previous row are not sent again.
               retData.Clear();
@@ -289,7 +289,7 @@ namespace RT_QbDesktopLink
                   QBDCls.HelpClass.retMessage = QBDCls.QBDInvoice.Add_QBInvoice(retData);
 
                   checkpoint = $"request processed";
-                  string queryStatus = QBDCls.HelpClass.retMessage["Status"];
+                  string addStatus = QBDCls.HelpClass.retMessage["Status"];
 
                   // An exception captured by the add call is logged even when the status reports
                   // success.
@@ -298,21 +298,21 @@ namespace RT_QbDesktopLink
                   checkpoint = $"checked for response exception";
                   // Success is recognised only by the literal status "Add Invoice". Any other
                   // status, including an empty one, is recorded as a sync error.
-                  if (queryStatus == "Add Invoice") {
+                  if (addStatus == "Add Invoice") {
 
                     LogTrace("Sync Invoice", $"Transaction '{transID}' Successfully Synced", Settings.Default.LoggingLevel);
-                    QB_SyncHistory sh6 = QB_SyncHistory.Create(globalPM.PersistenceManager, Instance.QbCredential.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
-                    sh6.PkId = dr.TransactionNumber;
-                    sh6.TxnID = NameValueUtils.GetValue(QBDCls.HelpClass.retMessage, "TxnID");
-                    sh6.SyncToken = default;
-                    sh6.Type = transactionType;
-                    sh6.SyncAmount = (dr.ArCharges ?? default);
-                    sh6.StoreName = dr.StoreName;
-                    sh6.CustomerName = dr.CustomerFullName;
-                    sh6.VendorName = string.Empty;
-                    sh6.DocNumber = dr.TransactionNumber;
-                    sh6.SyncDate = dr.EndDate;
-                    saveList.Add(sh6);
+                    QB_SyncHistory syncHistory = QB_SyncHistory.Create(globalPM.PersistenceManager, Instance.QbCredential.CompanyCode, LoggingService.Instance, Settings.Default.LoggingLevel);
+                    syncHistory.PkId = dr.TransactionNumber;
+                    syncHistory.TxnID = NameValueUtils.GetValue(QBDCls.HelpClass.retMessage, "TxnID");
+                    syncHistory.SyncToken = default;
+                    syncHistory.Type = transactionType;
+                    syncHistory.SyncAmount = (dr.ArCharges ?? default);
+                    syncHistory.StoreName = dr.StoreName;
+                    syncHistory.CustomerName = dr.CustomerFullName;
+                    syncHistory.VendorName = string.Empty;
+                    syncHistory.DocNumber = dr.TransactionNumber;
+                    syncHistory.SyncDate = dr.EndDate;
+                    saveList.Add(syncHistory);
                     // LastSyncArTime advances to this row's EndDate only on a successful add, not
                     // when the invoice was already present.
                     Instance.QbCredential.LastSyncArTime = dr.EndDate;
@@ -326,14 +326,14 @@ namespace RT_QbDesktopLink
                   else {
                     LoggingService.Instance.LogTrace(nameof(QBDCls.SyncInvoice), $"Sync Invoice RAW Request: {QBDCls.QBDInvoice.QBRequest}", Settings.Default.LoggingLevel);
                     LoggingService.Instance.LogTrace(nameof(QBDCls.SyncInvoice), $"Sync Invoice RAW Response: {QBDCls.QBDInvoice.QBResponse}", Settings.Default.LoggingLevel);
-                    LoggingService.Instance.LogTrace(nameof(QBDCls.SyncInvoice), $"Sync Invoice Status: {queryStatus}", Settings.Default.LoggingLevel);
+                    LoggingService.Instance.LogTrace(nameof(QBDCls.SyncInvoice), $"Sync Invoice Status: {addStatus}", Settings.Default.LoggingLevel);
 
 
-                    string errorString = $"Sync Error: {queryStatus}";
+                    string errorString = $"Sync Error: {addStatus}";
 
                     LogTrace("Sync Invoice", $"Transaction '{transID}' {errorString}", Settings.Default.LoggingLevel);
 
-                    if (queryStatus.Contains("The hostname could not be parsed")) {
+                    if (addStatus.Contains("The hostname could not be parsed")) {
                       errorString = $"{errorString}, HostName: {QBDCls.HelpClass.QBCompanyFile}";
                     }
 

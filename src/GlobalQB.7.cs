@@ -39,7 +39,7 @@ namespace RT_QbDesktopLink
             var db = pm.PersistenceManager;
             var logLevel = Properties.Settings.Default.LoggingLevel;
             var customerName = dr.CustomerFirstName + " " + dr.CustomerLastName;
-            var errLogId = string.Empty;
+            var customerRefId = string.Empty;
             var operationType = "Invoice Update";
             var checkpoint = "start";
             var rtId = dr.TransactionNumber;
@@ -98,14 +98,14 @@ namespace RT_QbDesktopLink
                         checkpoint = "Retrieved QB Record Info";
 
                         var ci = new RT_QbDesktopLink.QBDesktopClasses.HelperClass.QB_ApiCustomerInfo(dr);
-                        // errLogId comes back by ref and is later sent as CustomerRefID, so it
-                        // must be filled before the update request is built.
-                        var isCustomer = Instance.CheckCustomer(ci, ref errLogId, ref customerName, queryStrategy, true);
-                        output += isCustomer.LogString;
+                        // customerRefId comes back by ref and is later sent as CustomerRefID, so
+                        // it must be filled before the update request is built.
+                        var customerResult = Instance.CheckCustomer(ci, ref customerRefId, ref customerName, queryStrategy, true);
+                        output += customerResult.LogString;
 
-                        if (!isCustomer.IsMatch)
+                        if (!customerResult.IsMatch)
                         {
-                            var qbError = "Customer Error: " + isCustomer.ErrorMsg;
+                            var qbError = "Customer Error: " + customerResult.ErrorMsg;
                             // Appending the company file path makes host name failures traceable
                             // to the file that was opened.
                             if (qbError.Contains("The hostname could not be parsed"))
@@ -130,11 +130,11 @@ namespace RT_QbDesktopLink
                         else
                         {
                             checkpoint = "Matched Customer";
-                            var qbi = Instance.BuildInvoiceInfo(dr, ref ItemInfo);
+                            var itemResult = Instance.BuildInvoiceInfo(dr, ref ItemInfo);
 
-                            if (!qbi.IsMatch)
+                            if (!itemResult.IsMatch)
                             {
-                                var qbError = "Item Error: " + qbi.ErrorMsg;
+                                var qbError = "Item Error: " + itemResult.ErrorMsg;
                                 if (qbError.Contains("The hostname could not be parsed"))
                                 {
                                     qbError += ", HostName: " + HelpClass.QBCompanyFile;
@@ -157,7 +157,7 @@ namespace RT_QbDesktopLink
                             else
                             {
                                 checkpoint = "Checked Line Item Info";
-                                retUpdateData.Add("CustomerRefID", errLogId);
+                                retUpdateData.Add("CustomerRefID", customerRefId);
                                 retUpdateData.Add("ItemsInfo", ItemInfo.ToString());
 
                                 // TxnDate, and DueDate when enabled, are sent only when EndDate
@@ -182,9 +182,9 @@ namespace RT_QbDesktopLink
                                     retUpdateData.Add("ARAccountRefId", Instance.ConfigVM.ArAccountId);
                                 }
 
-                                if (!string.IsNullOrWhiteSpace(isCustomer.QbTerms))
+                                if (!string.IsNullOrWhiteSpace(customerResult.QbTerms))
                                 {
-                                    retUpdateData.Add("Terms", RT_QbDesktopLink.QBDesktopClasses.HelperClass.clsCommon.RemoveSpecialCharacters(isCustomer.QbTerms, "Memo"));
+                                    retUpdateData.Add("Terms", RT_QbDesktopLink.QBDesktopClasses.HelperClass.clsCommon.RemoveSpecialCharacters(customerResult.QbTerms, "Memo"));
                                 }
 
                                 HelpClass.retMessage = QBDInvoice.Mod_Invoice(retUpdateData, txnLineIds);
@@ -221,29 +221,29 @@ namespace RT_QbDesktopLink
                                 {
                                     LogTrace("SyncInvoice", "SyncInvoice_Update: Mod Status: " + status, Properties.Settings.Default.LoggingLevel);
                                     LogTrace("SyncInvoice", "SyncInvoice_Update: Mod RAW REQUEST: " + QBDInvoice.QBRequest, Properties.Settings.Default.LoggingLevel);
-                                    var qbs = "Sync Error: " + status;
+                                    var errorMessage = "Sync Error: " + status;
                                     if (status.Contains("The hostname could not be parsed"))
                                     {
-                                        qbs += ", HostName: " + HelpClass.QBCompanyFile;
+                                        errorMessage += ", HostName: " + HelpClass.QBCompanyFile;
                                     }
 
-                                    checkpoint = qbs;
+                                    checkpoint = errorMessage;
                                     var qbErr = QB_ErrorLog.Create(db, Instance.QbCredential.CompanyCode, EntityServices.Services.LoggingService.Instance, logLevel);
                                     qbErr.PkId = rtId;
                                     qbErr.Operation = operationType;
-                                    qbErr.SetError(qbs);
+                                    qbErr.SetError(errorMessage);
                                     qbErr.Date = DateTime.Now;
                                     qbErr.StoreName = dr.StoreName;
                                     qbErr.CustomerName = dr.CustomerFullName;
                                     qbErr.VendorName = string.Empty;
                                     qbErr.DocNumber = dr.TransactionNumber;
-                                    if (showMessages) XtraMessageBox.Show(qbs);
+                                    if (showMessages) XtraMessageBox.Show(errorMessage);
                                     // Only a failure that CheckBadQbCustomerError accepts is
                                     // retried, and only while maxRetries is above zero, so with a
                                     // start value of 1 the update is sent at most twice. On the
                                     // retry path qbErr is neither queued nor counted; the loop
                                     // restarts from the invoice query.
-                                    if (Instance.CheckBadQbCustomerError(qbs, errLogId) && maxRetries > 0)
+                                    if (Instance.CheckBadQbCustomerError(errorMessage, customerRefId) && maxRetries > 0)
                                     {
                                         LogTrace("Sync Invoice", "Bad QB Customer Error Processes. Retrying Sync.", Properties.Settings.Default.LoggingLevel);
                                         maxRetries--;
@@ -434,18 +434,17 @@ namespace RT_QbDesktopLink
                     // date clause for the paged load below.
                     var query = new RdbQuery(typeof(QB_CustomerMaster));
                     query.AddClause(QB_CustomerMaster.CompanyCodeEntityColumn, EntityQueryOp.EQ, GlobalPM.Instance.CompanyCode);
-                    var qbEntQry = service.ToEntityList(pm, LoggingService.Instance, query, QueryStrategy.CacheOnly, Settings.Default.LoggingLevel);
+                    var cachedCustomers = service.ToEntityList(pm, LoggingService.Instance, query, QueryStrategy.CacheOnly, Settings.Default.LoggingLevel);
                     // The first read, without the date clause, is used only to find the newest
                     // ModifyDate; with no rows the value stays null.
-                    DateTime? lastImportedQbTime = qbEntQry?.Count > 0 ? qbEntQry.Max(m => m.ModifyDate) : (DateTime?)null;
-                    var lastImportDt = (DateTime?)lastImportedQbTime;
+                    DateTime? lastImportedQbTime = cachedCustomers?.Count > 0 ? cachedCustomers.Max(m => m.ModifyDate) : (DateTime?)null;
 
                     // The filter is added only when the cache already holds customers and a real
                     // modify date was found. The first load, or an empty table (null max compares
                     // false), pulls every row.
                     if (lastImportedQbTime > DateUtility.MinCompareDate && _qbCustomers.Count > 0)
                     {
-                        query.AddClause(QB_CustomerMaster.ModifyDateEntityColumn, EntityQueryOp.GT, lastImportDt);
+                        query.AddClause(QB_CustomerMaster.ModifyDateEntityColumn, EntityQueryOp.GT, lastImportedQbTime);
                     }
 
                     // Load in QB Paged Query for Init Loading of Program

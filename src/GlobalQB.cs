@@ -34,14 +34,13 @@ namespace RT_QbDesktopLink
 
             var pm = GlobalPM.Instance.PersistenceManager;
             var level = Settings.Default.LoggingLevel;
-            var CompanyCode = GlobalPM.Instance.CompanyCode;
             var pmLocal = GlobalPM.Instance;
 
             string CustomerName = dr.CustomerFirstName + " " + dr.CustomerLastName;
             string CustomerRef = string.Empty;
 
             string type = "Payment";
-            string cp = "start";
+            string checkpoint = "start";
             // Allows exactly one retry after a bad customer error. Once it reaches zero, the next
             // failure is logged and the loop exits.
             int retries = 1;
@@ -65,17 +64,17 @@ namespace RT_QbDesktopLink
                     string transactionNumber = dr.TransactionNumber;
 
                     #region check for history, if none found run query
-                    using (QB_SyncHistoryService QBSHS = new QB_SyncHistoryService())
+                    using (QB_SyncHistoryService historyService = new QB_SyncHistoryService())
                     {
                         // Search by the transaction number alone. The stored history flag is not
                         // used because the customer on the invoice may have changed since it was
                         // set.
-                        var w = new QB_SyncHistorySearchDTO(Instance.QbCredential.CompanyCode);
-                        w.Type = type;
-                        w.PkId = transactionNumber;
+                        var historySearch = new QB_SyncHistorySearchDTO(Instance.QbCredential.CompanyCode);
+                        historySearch.Type = type;
+                        historySearch.PkId = transactionNumber;
                         //QbHistoryFound varibale in store parameters cant be relied upon. Customer may have changed on invoice since then
-                        var syncHistoryList = QBSHS.SearchBy(pm,
-                            w,
+                        var syncHistoryList = historyService.SearchBy(pm,
+                            historySearch,
                             LoggingService.Instance,
                             strategy,
                             level
@@ -105,15 +104,15 @@ namespace RT_QbDesktopLink
                         //for a temp payment, check whether the original payment is already synced
                         if (transactionNumber.EndsWith("a"))
                         {
-                            w = new QB_SyncHistorySearchDTO(QbCredential.CompanyCode)
+                            historySearch = new QB_SyncHistorySearchDTO(QbCredential.CompanyCode)
                             {
                                 Type = type,
                                 PkId = transactionNumber.Substring(0, transactionNumber.Length - 1),
                                 SyncAmount = dr.ArPayments
                             };
-                            var syncHistoryListt = QBSHS.SearchBy(GlobalPM.Instance.PersistenceManager,
-                            w, LoggingService.Instance, strategy, Settings.Default.LoggingLevel);
-                            if (syncHistoryListt != null && syncHistoryListt.Any())
+                            var originalPaymentHistory = historyService.SearchBy(GlobalPM.Instance.PersistenceManager,
+                            historySearch, LoggingService.Instance, strategy, Settings.Default.LoggingLevel);
+                            if (originalPaymentHistory != null && originalPaymentHistory.Any())
                             {
                                 if (showMessages) XtraMessageBox.Show(type + " Already Synced");
                                 _count_alreadySynced++;
@@ -146,20 +145,20 @@ namespace RT_QbDesktopLink
 
                         if(showMessages) XtraMessageBox.Show(type + " already synced");
                         //add to history
-                        var st = QB_SyncHistory.Create(
+                        var syncHistory = QB_SyncHistory.Create(
                             pm, Instance.QbCredential.CompanyCode, LoggingService.Instance, level);
 
-                        st.PkId = transactionNumber;
-                        st.TxnID = NameValueUtils.GetValue(HelpClass.retMessage, "TxnID");
-                        st.SyncToken = null;
-                        st.Type = type;
-                        st.SyncAmount = dr.ArPayments ?? 0;
-                        st.StoreName = dr.StoreName;
-                        st.CustomerName = dr.CustomerFullName;
-                        st.VendorName = string.Empty;
-                        st.DocNumber = dr.TransactionNumber;
-                        st.SyncDate = dr.EndDate;
-                        eList.Add(st);
+                        syncHistory.PkId = transactionNumber;
+                        syncHistory.TxnID = NameValueUtils.GetValue(HelpClass.retMessage, "TxnID");
+                        syncHistory.SyncToken = null;
+                        syncHistory.Type = type;
+                        syncHistory.SyncAmount = dr.ArPayments ?? 0;
+                        syncHistory.StoreName = dr.StoreName;
+                        syncHistory.CustomerName = dr.CustomerFullName;
+                        syncHistory.VendorName = string.Empty;
+                        syncHistory.DocNumber = dr.TransactionNumber;
+                        syncHistory.SyncDate = dr.EndDate;
+                        eList.Add(syncHistory);
                     }
                     else if (!string.IsNullOrWhiteSpace(status) &&
                              status.StartsWith(QBDReceivePayments.ErrorPrefix) &&
@@ -190,7 +189,7 @@ namespace RT_QbDesktopLink
                     {
                         #region Get Invoice Details
                         //getting invoice details
-                        cp = "checked already synced";
+                        checkpoint = "checked already synced";
                         var message = string.Format(
                             "This {0} for amount {1} is not recorded as synced. Sync Now?", 
                             type, dr.ArPayments);
@@ -211,15 +210,15 @@ namespace RT_QbDesktopLink
                             // becomes CustomerRefID below and is also used by the bad-customer
                             // check on retry.
                             var customerInfo = new QB_ApiCustomerInfo(dr);
-                            var mc = Instance.CheckCustomer(customerInfo, 
+                            var customerResult = Instance.CheckCustomer(customerInfo, 
                                 ref CustomerRef, ref CustomerName, strategy, true);
                             // Customer log text builds up across retries, so the returned string
                             // can contain the text from both attempts.
-                            QbCustomerMessages = QbCustomerMessages + mc.LogString;
+                            QbCustomerMessages = QbCustomerMessages + customerResult.LogString;
 
-                            if (!mc.IsMatch)
+                            if (!customerResult.IsMatch)
                             {
-                                var errmsg = "Customer Error: " + mc.ErrorMsg;
+                                var errmsg = "Customer Error: " + customerResult.ErrorMsg;
                                 LogTrace("Sync Payment", "Transaction '" + transactionNumber + "' " + errmsg, Settings.Default.LoggingLevel);
 
                                 // For this error text, the company file path is added so the log
@@ -248,14 +247,14 @@ namespace RT_QbDesktopLink
                             else
                             {
                                 //Check if all Items In Invoice is existing in QBD
-                                cp = "checked customer";
+                                checkpoint = "checked customer";
                                 // Fills ItemInfo, which is serialized as ItemsInfo. Both retData
                                 // and ItemInfo are cleared before CheckCustomer, so nothing
                                 // carries over from an earlier attempt.
-                                var pr = Instance.BuildInvoiceInfo(dr, ref ItemInfo);
-                                if (!pr.IsMatch)
+                                var itemResult = Instance.BuildInvoiceInfo(dr, ref ItemInfo);
+                                if (!itemResult.IsMatch)
                                 {
-                                    var errmsg = "Item Error: " + pr.ErrorMsg;
+                                    var errmsg = "Item Error: " + itemResult.ErrorMsg;
                                     LogTrace("Sync Payment", "Transaction '" + transactionNumber + "' " + errmsg, Settings.Default.LoggingLevel);
 
                                     if (errmsg.Contains("The hostname could not be parsed"))
@@ -280,21 +279,21 @@ namespace RT_QbDesktopLink
                                 }
                                 else
                                 {
-                                    // Each cp value records the last step that finished. The catch
+                                    // Each checkpoint value records the last step that finished. The catch
                                     // block reports it so a failure can be placed between two
                                     // retData steps.
-                                    cp = "checked invoice info";
+                                    checkpoint = "checked invoice info";
                                     retData.Add("CustomerRefID", CustomerRef);
-                                    cp = "set CustomerRefID";
+                                    checkpoint = "set CustomerRefID";
                                     retData.Add("ItemsInfo", ItemInfo.ToString());
-                                    cp = "set ItemsInfo";
+                                    checkpoint = "set ItemsInfo";
 
                                     if (dr.EndDate != null)
                                     {
                                         retData.Add("TxnDate", clsCommon.ConvertDate_QBFormat(
                                             dr.EndDate.Value.ToString()));
 
-                                        cp = "Set TxnDate";
+                                        checkpoint = "Set TxnDate";
                                     }
 
                                     // DocNumber is taken from the store name and PrivateNote from
@@ -303,15 +302,15 @@ namespace RT_QbDesktopLink
                                     // payment.
                                     retData.Add("DocNumber", clsCommon.RemoveSpecialCharacters(
                                         dr.StoreName.Replace(" ", ""), "REFNUMBERSHORT"));
-                                    cp = "set DocNumber";
+                                    checkpoint = "set DocNumber";
 
                                     retData.Add("PrivateNote", clsCommon.RemoveSpecialCharacters(
                                         dr.TransactionNumber.Replace(" ", ""), "Memo"));
-                                    cp = "set PrivateNote";
+                                    checkpoint = "set PrivateNote";
 
                                     // A null payment amount is sent as 0.
                                     retData.Add("TotalAmt", (dr.ArPayments ?? 0).ToString());
-                                    cp = "set TotalAmt";
+                                    checkpoint = "set TotalAmt";
 
                                     // The deposit account is added only when both an ID is present
                                     // and the type is Bank or Other Current Asset. Otherwise the
@@ -329,31 +328,31 @@ namespace RT_QbDesktopLink
                                         retData.Add("ARAccountRefId", Instance.ConfigVM.ArAccountId);
                                     }
 
-                                    cp = "built retdata";
+                                    checkpoint = "built retdata";
                                     HelpClass.retMessage = QBDReceivePayments.Add_QBReceiptPayments(retData);
-                                    cp = "sent request";
-                                    var r = HelpClass.retMessage["Status"];
+                                    checkpoint = "sent request";
+                                    var addStatus = HelpClass.retMessage["Status"];
 
                                     //Add success
-                                    if (r == "Add ReceiptPayments")
+                                    if (addStatus == "Add ReceiptPayments")
                                     {
                                         LogTrace("Sync Payment", "Transaction '" + transactionNumber + "' Synced Successfuly", Settings.Default.LoggingLevel);
 
                                         //add to history
-                                        var st = QB_SyncHistory.Create(
+                                        var syncHistory = QB_SyncHistory.Create(
                                             pm, Instance.QbCredential.CompanyCode, LoggingService.Instance, level);
 
-                                        st.PkId = transactionNumber;
-                                        st.TxnID = NameValueUtils.GetValue(HelpClass.retMessage, "TxnID");
-                                        st.SyncToken = null;
-                                        st.Type = type;
-                                        st.SyncAmount = dr.ArPayments ?? 0;
-                                        st.StoreName = dr.StoreName;
-                                        st.CustomerName = dr.CustomerFullName;
-                                        st.VendorName = string.Empty;
-                                        st.DocNumber = dr.TransactionNumber;
-                                        st.SyncDate = dr.EndDate;
-                                        eList.Add(st);
+                                        syncHistory.PkId = transactionNumber;
+                                        syncHistory.TxnID = NameValueUtils.GetValue(HelpClass.retMessage, "TxnID");
+                                        syncHistory.SyncToken = null;
+                                        syncHistory.Type = type;
+                                        syncHistory.SyncAmount = dr.ArPayments ?? 0;
+                                        syncHistory.StoreName = dr.StoreName;
+                                        syncHistory.CustomerName = dr.CustomerFullName;
+                                        syncHistory.VendorName = string.Empty;
+                                        syncHistory.DocNumber = dr.TransactionNumber;
+                                        syncHistory.SyncDate = dr.EndDate;
+                                        eList.Add(syncHistory);
 
                                         // Records the EndDate of the most recent successful sync
                                         // on the credential. This is set only on success.
@@ -371,7 +370,7 @@ namespace RT_QbDesktopLink
                                         LoggingService.Instance.LogTrace("SyncPayment", "RAW REQUEST: " + QBDReceivePayments.QBRequest, Settings.Default.LoggingLevel);
                                         LoggingService.Instance.LogTrace("SyncPayment", "RAW RESPONSE: " + QBDReceivePayments.QBResponse, Settings.Default.LoggingLevel);
 
-                                        var msg = "Sync Error: " + r;
+                                        var msg = "Sync Error: " + addStatus;
                                         LogTrace("Sync Payment", "Transaction '" + transactionNumber + "' " + msg, Settings.Default.LoggingLevel);
 
                                         if (msg.Contains("The hostname could not be parsed"))
@@ -379,17 +378,17 @@ namespace RT_QbDesktopLink
                                             msg = msg + ", HostName: " + HelpClass.QBCompanyFile;
                                         }
 
-                                        var errr = QB_ErrorLog.Create(
+                                        var err = QB_ErrorLog.Create(
                                             pm, Instance.QbCredential.CompanyCode, LoggingService.Instance, level);
 
-                                        errr.PkId = transactionNumber;
-                                        errr.Operation = type;
-                                        errr.SetError(msg);
-                                        errr.Date = DateTime.Now;
-                                        errr.StoreName = dr.StoreName;
-                                        errr.CustomerName = dr.CustomerFullName;
-                                        errr.VendorName = string.Empty;
-                                        errr.DocNumber = dr.TransactionNumber;
+                                        err.PkId = transactionNumber;
+                                        err.Operation = type;
+                                        err.SetError(msg);
+                                        err.Date = DateTime.Now;
+                                        err.StoreName = dr.StoreName;
+                                        err.CustomerName = dr.CustomerFullName;
+                                        err.VendorName = string.Empty;
+                                        err.DocNumber = dr.TransactionNumber;
                                         if (showMessages) XtraMessageBox.Show(msg);
 
                                         //try again if bad qb customer error
@@ -401,14 +400,14 @@ namespace RT_QbDesktopLink
                                         }
 
                                         _count_SyncError++;
-                                        eList.Add(errr);
+                                        eList.Add(err);
                                     }
                                 }
                             }
                         }
                     }
                     //save errors
-                    cp = "checking save";
+                    checkpoint = "checking save";
                     // History and error entries are saved together once per pass. Nothing is saved
                     // on the already-synced break paths or on the retry continue.
                     if (eList.Count > 0)
@@ -423,7 +422,7 @@ namespace RT_QbDesktopLink
                     // Any failure, including a failed save, ends the attempt. The error log is
                     // saved on its own here, so entries still waiting in eList are not saved.
                     LoggingService.Instance.LogException(e, GlobalPM.Instance.ExCoreInfo, false);
-                    LogTrace("SyncPayment", "Exception Checkpoint: " + cp, Settings.Default.LoggingLevel);
+                    LogTrace("SyncPayment", "Exception Checkpoint: " + checkpoint, Settings.Default.LoggingLevel);
 
                     var err = QB_ErrorLog.Create(
                         pmLocal.PersistenceManager,
@@ -443,7 +442,7 @@ namespace RT_QbDesktopLink
                     pmLocal.SaveEntitesSafely(
                         new EntityList<Entity> { err }, LoggingService.Instance, Settings.Default.LoggingLevel);
 
-                    if (showMessages) XtraMessageBox.Show(err.Error + Environment.NewLine + "checkpoint: " + cp);
+                    if (showMessages) XtraMessageBox.Show(err.Error + Environment.NewLine + "checkpoint: " + checkpoint);
                     _count_Exception++;
                 }
 
