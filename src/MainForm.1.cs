@@ -129,7 +129,7 @@ namespace RT_QbDesktopLink
         /// </summary>
         private string SyncJournal(viewQuickBooksStoreDailySummaryViewModel dr)
         {
-            string functionReturnValue = "Start";
+            string checkpoint = "Start";
             GlobalPM instance = GlobalPM.Instance;
             string _loggingLevel = Settings.Default.LoggingLevel;
             EntityList<Entity> eList = new EntityList<Entity>();
@@ -152,7 +152,7 @@ namespace RT_QbDesktopLink
                     }
                 }
 
-                functionReturnValue = "Summary is unprocessed";
+                checkpoint = "Summary is unprocessed";
                 retData.Clear();
                 ItemInfo.Clear();
 
@@ -163,7 +163,7 @@ namespace RT_QbDesktopLink
                 }
                 else
                 {
-                    functionReturnValue = "Built Journal Lines";
+                    checkpoint = "Built Journal Lines";
                     LoggingService.Instance.LogTrace("Journal Lines: " + ItemInfo.ToString(), _loggingLevel);
 
                     retData.Add("TxnDate", clsCommon.ConvertDate_QBFormat(dr.EndDate.ToString()));
@@ -174,7 +174,7 @@ namespace RT_QbDesktopLink
                     HelpClass.retMessage = QBDJounralEntry.Add_QBJournalEntry(retData);
                     LoggingService.Instance.LogTrace("JOURNAL RAW REQUEST: " + QBDJounralEntry.QBRequest, _loggingLevel);
                     string msgStatus = HelpClass.retMessage["Status"];
-                    functionReturnValue = "Pushed To QB";
+                    checkpoint = "Pushed To QB";
 
                     if (msgStatus == "Add Journal")
                     {
@@ -205,7 +205,7 @@ namespace RT_QbDesktopLink
             catch (Exception ex)
             {
                 LoggingService.Instance.LogException(ex, instance.ExCoreInfo);
-                errorString = $"Checkpoint: {functionReturnValue}, Exception: {ex.Message}";
+                errorString = $"Checkpoint: {checkpoint}, Exception: {ex.Message}";
             }
 
             if (errorString != null)
@@ -238,7 +238,7 @@ namespace RT_QbDesktopLink
                 instance.SaveEntitesSafely(eList, LoggingService.Instance, _loggingLevel);
             }
 
-            return functionReturnValue;
+            return checkpoint;
         }
 
         /// <summary>
@@ -314,11 +314,11 @@ namespace RT_QbDesktopLink
         /// The credit twin of SyncBill: a receiving whose total is zero or less goes the same way as
         /// a bill, SyncBill sending it as a vendor credit. Returns the last step reached.
         /// </summary>
-        private string SyncBillCredit(ref string logString, GlobalPM instance, string _loggingLevel, ref string CustomerID, EntityList<Entity> eList,
+        private string SyncBillCredit(ref string logString, GlobalPM instance, string _loggingLevel, ref string vendorListId, EntityList<Entity> eList,
             QueryStrategy strategy, ref int count, ref int cExisting, ref int cSuccess, ref int cSyncFail, ref int cVendFail, ref int cItemFail,
             viewQuickBooksReceivingViewModel dr)
         {
-            return SyncBill(ref logString, instance, _loggingLevel, ref CustomerID, eList, strategy, ref count,
+            return SyncBill(ref logString, instance, _loggingLevel, ref vendorListId, eList, strategy, ref count,
                 ref cExisting, ref cSuccess, ref cSyncFail, ref cVendFail, ref cItemFail, dr);
         }
 

@@ -23,12 +23,12 @@ namespace RT_QbDesktopLink
     {
         /// <summary>
         /// Builds one journal entry per store and day from the daily summary view and the tender
-        /// view, then sends them all to QuickBooks in one session. It returns userName unchanged,
+        /// view, then sends them all to QuickBooks in one session. It returns logString unchanged,
         /// so callers always get an empty string; failures are logged rather than thrown.
         /// </summary>
         public string StartProcessJournal()
         {
-            string userName = string.Empty;
+            string logString = string.Empty;
 
             PersistenceManager pm = GlobalPM.Instance.PersistenceManager;
 
@@ -276,7 +276,7 @@ namespace RT_QbDesktopLink
                 GlobalPM.Instance.SaveEntitesSafely(errorLogs, LoggingService.Instance, Settings.Default.LoggingLevel);
             }
            
-            return userName;
+            return logString;
         }
     }
 }

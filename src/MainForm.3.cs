@@ -65,53 +65,53 @@ namespace RT_QbDesktopLink
                     GlobalQB.Instance.RetrieveQBCustomers(false);
                     GlobalPM.Instance.CheckIsConnected();
                     LogTrace("Sync AR", "QB AR Sync Start", Properties.Settings.Default.LoggingLevel);
-                    List<viewQuickBooksCustomerArViewModel> viewQuickBooksCustomerAr = new List<viewQuickBooksCustomerArViewModel>();
-                    using (viewQuickBooksCustomerArService vqbs = new viewQuickBooksCustomerArService())
+                    List<viewQuickBooksCustomerArViewModel> arViewModels = new List<viewQuickBooksCustomerArViewModel>();
+                    using (viewQuickBooksCustomerArService arService = new viewQuickBooksCustomerArService())
                     {
                         GlobalPM.Instance.CheckIsConnected();
-                        var barSearchParams = new viewQuickBooksCustomerArSearchDTO(0);
+                        var arSearch = new viewQuickBooksCustomerArSearchDTO(0);
                         // Each query reaches back 7 days before the start, so recent activity is
                         // re-read on every run. Avoiding duplicates depends on the Sync calls.
-                        barSearchParams.DateRangeStart = dateStart.AddDays(-7);
-                        var barResults = vqbs.SearchBy(pm, barSearchParams, LoggingService.Instance, QueryStrategy.DataSourceThenCache, logLevel);
-                        LogTrace("Sync AR", string.Format("QB AR On Sales Count: {0}", barResults.Count), Properties.Settings.Default.LoggingLevel);
-                        foreach (var bar in barResults)
+                        arSearch.DateRangeStart = dateStart.AddDays(-7);
+                        var arRows = arService.SearchBy(pm, arSearch, LoggingService.Instance, QueryStrategy.DataSourceThenCache, logLevel);
+                        LogTrace("Sync AR", string.Format("QB AR On Sales Count: {0}", arRows.Count), Properties.Settings.Default.LoggingLevel);
+                        foreach (var arRow in arRows)
                         {
-                            viewQuickBooksCustomerAr.Add(new viewQuickBooksCustomerArViewModel(bar));
+                            arViewModels.Add(new viewQuickBooksCustomerArViewModel(arRow));
                         }
                         // The fetched view rows are removed from the persistence manager's cache
                         // after being copied into view models, so repeated runs do not collect
                         // them.
-                        pm.RemoveEntities(barResults);
+                        pm.RemoveEntities(arRows);
                     }
-                    using (viewQuickBooksCustomerArSalesOrderService barso = new viewQuickBooksCustomerArSalesOrderService())
+                    using (viewQuickBooksCustomerArSalesOrderService salesOrderService = new viewQuickBooksCustomerArSalesOrderService())
                     {
                         GlobalPM.Instance.CheckIsConnected();
-                        var barSearchParams = new viewQuickBooksCustomerArSearchDTO(0);
-                        barSearchParams.DateRangeStart = dateStart.AddDays(-7);
-                        var barsoResults = barso.SearchBy(pm, barSearchParams, LoggingService.Instance, QueryStrategy.DataSourceThenCache, logLevel);
-                        LogTrace("Sync AR", string.Format("QB AR On Sales Order Count: {0}", barsoResults.Count), Properties.Settings.Default.LoggingLevel);
-                        foreach (var barso_result in barsoResults)
+                        var arSearch = new viewQuickBooksCustomerArSearchDTO(0);
+                        arSearch.DateRangeStart = dateStart.AddDays(-7);
+                        var salesOrderRows = salesOrderService.SearchBy(pm, arSearch, LoggingService.Instance, QueryStrategy.DataSourceThenCache, logLevel);
+                        LogTrace("Sync AR", string.Format("QB AR On Sales Order Count: {0}", salesOrderRows.Count), Properties.Settings.Default.LoggingLevel);
+                        foreach (var salesOrderRow in salesOrderRows)
                         {
-                            viewQuickBooksCustomerAr.Add(new viewQuickBooksCustomerArViewModel(barso_result));
+                            arViewModels.Add(new viewQuickBooksCustomerArViewModel(salesOrderRow));
                         }
-                        pm.RemoveEntities(barsoResults);
+                        pm.RemoveEntities(salesOrderRows);
                     }
-                    using (viewQuickBooksCustomerArVoidsService barv = new viewQuickBooksCustomerArVoidsService())
+                    using (viewQuickBooksCustomerArVoidsService voidsService = new viewQuickBooksCustomerArVoidsService())
                     {
                         GlobalPM.Instance.CheckIsConnected();
-                        var barSearchParams = new viewQuickBooksCustomerArVoidsSearchDTO(0);
-                        barSearchParams.DateRangeStart = dateStart.AddDays(-7);
-                        var barvResults = barv.SearchBy(pm, barSearchParams, LoggingService.Instance, QueryStrategy.DataSourceThenCache, logLevel);
-                        LogTrace("Sync AR", string.Format("QB AR Voids Count: {0}", barvResults.Count), Properties.Settings.Default.LoggingLevel);
-                        foreach (var barv_result in barvResults)
+                        var arSearch = new viewQuickBooksCustomerArVoidsSearchDTO(0);
+                        arSearch.DateRangeStart = dateStart.AddDays(-7);
+                        var voidRows = voidsService.SearchBy(pm, arSearch, LoggingService.Instance, QueryStrategy.DataSourceThenCache, logLevel);
+                        LogTrace("Sync AR", string.Format("QB AR Voids Count: {0}", voidRows.Count), Properties.Settings.Default.LoggingLevel);
+                        foreach (var voidRow in voidRows)
                         {
-                            viewQuickBooksCustomerAr.Add(new viewQuickBooksCustomerArViewModel(barv_result));
+                            arViewModels.Add(new viewQuickBooksCustomerArViewModel(voidRow));
                         }
-                        pm.RemoveEntities(barvResults);
+                        pm.RemoveEntities(voidRows);
                     }
-                    LogTrace("Sync AR", string.Format("QB AR Sync Record Count: {0}", viewQuickBooksCustomerAr.Count), Properties.Settings.Default.LoggingLevel);
-                    if (viewQuickBooksCustomerAr.Count > 0)
+                    LogTrace("Sync AR", string.Format("QB AR Sync Record Count: {0}", arViewModels.Count), Properties.Settings.Default.LoggingLevel);
+                    if (arViewModels.Count > 0)
                     {
                         Stopwatch sw = new Stopwatch();
                         // When the session fails to open, nothing is synced and the credential is
@@ -120,8 +120,8 @@ namespace RT_QbDesktopLink
                         {
                             sw.Restart();
                             int i = 0;
-                            int c = viewQuickBooksCustomerAr.Count;
-                            foreach (var ar in viewQuickBooksCustomerAr)
+                            int c = arViewModels.Count;
+                            foreach (var ar in arViewModels)
                             {
                                 i++;
                                 bgwQbSync.ReportProgress(0, $"Starting AR Sync {i} of {c}");
@@ -168,8 +168,7 @@ namespace RT_QbDesktopLink
                                 }
                             }
                             // The credential is saved only when its row is Modified. That state
-                            // comes from the Sync calls, which is presumably where the last AR
-                            // sync time is set.
+                            // comes from the Sync calls, which set the last AR sync time.
                             if (qbCredential.RowState == DataRowState.Modified)
                             {
                                 GlobalPM.Instance.CheckIsConnected();                           
@@ -180,27 +179,27 @@ namespace RT_QbDesktopLink
                         }
                         QBDCls.QBDConnection.Close_QBConnection();
                     }
-                    using (QB_CustomerMasterService totalsService = new QB_CustomerMasterService())
+                    using (QB_CustomerMasterService customerService = new QB_CustomerMasterService())
                     {
                         // This selects customer master rows with an empty customer Id and a
                         // QuickBook Id of 0. It runs whenever a sync was attempted, even when
                         // there were no AR rows.
-                        RdbQuery ttlsQry = new RdbQuery(typeof(QB_CustomerMaster));
-                        ttlsQry.AddClause(QB_CustomerMasterDataRow.CustomerDIdEntityColumn, EntityQueryOp.EQ, "");
-                        ttlsQry.AddClause(QB_CustomerMasterDataRow.QuickBookIdEntityColumn, EntityQueryOp.EQ, 0);
-                        EntityList<QB_CustomerMaster> ttls = GlobalPM.Instance.PersistenceManager.GetEntities<QB_CustomerMaster>(ttlsQry, QueryStrategy.DataSourceThenCache);
-                        if (ttls?.Count > 0)
+                        RdbQuery invalidCustomerQuery = new RdbQuery(typeof(QB_CustomerMaster));
+                        invalidCustomerQuery.AddClause(QB_CustomerMasterDataRow.CustomerDIdEntityColumn, EntityQueryOp.EQ, "");
+                        invalidCustomerQuery.AddClause(QB_CustomerMasterDataRow.QuickBookIdEntityColumn, EntityQueryOp.EQ, 0);
+                        EntityList<QB_CustomerMaster> invalidCustomers = GlobalPM.Instance.PersistenceManager.GetEntities<QB_CustomerMaster>(invalidCustomerQuery, QueryStrategy.DataSourceThenCache);
+                        if (invalidCustomers?.Count > 0)
                         {
                             // Rows are taken off the list before each delete, so the loop always
                             // shrinks the list and ends even if a delete fails.
-                            while (ttls.Count > 0)
+                            while (invalidCustomers.Count > 0)
                             {
-                                var ttl = ttls[0];
-                                ttls.RemoveAt(0);
-                                PmUtilities.DeleteEntity(ttl, "Deleting Invalid QB Customer From DB", LoggingService.Instance, GlobalPM.Instance.ExCoreInfo);
+                                var invalidCustomer = invalidCustomers[0];
+                                invalidCustomers.RemoveAt(0);
+                                PmUtilities.DeleteEntity(invalidCustomer, "Deleting Invalid QB Customer From DB", LoggingService.Instance, GlobalPM.Instance.ExCoreInfo);
                             }
-                            // All deletes are committed in one save. The argument 3 is passed
-                            // through unchanged, and only the Ok flag is logged.
+                            // All deletes are committed in one save of up to 3 attempts, and only
+                            // the Ok flag is logged.
                             var pmSaveResult = GlobalPM.Instance.SaveChanges(3);
                             LogTrace("Bad QB Customer Cleanup", $"Delete Bad Customers Save Result: {pmSaveResult?.Ok ?? false}", Properties.Settings.Default.LoggingLevel);
                         }
@@ -213,16 +212,16 @@ namespace RT_QbDesktopLink
                 // open before the error row is written.
                 QBDConnection.Close_QBConnection();
                 LoggingService.Instance.LogException(ex, GlobalPM.Instance.ExCoreInfo);
-                QB_ErrorLog newEL = QB_ErrorLog.Create(GlobalPM.Instance.PersistenceManager, qbCredential.CompanyCode, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
-                newEL.PkId = "Get AR";
-                newEL.Operation = "Get AR";
-                newEL.SetError("Exception: " + ex.Message);
-                newEL.Date = DateTime.Now;
-                newEL.StoreName = "Get AR";
-                newEL.CustomerName = "Get AR";
-                newEL.VendorName = string.Empty;
-                newEL.DocNumber = "Get AR";
-                GlobalPM.Instance.SaveEntitesSafely(new EntityList<Entity> { newEL }, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
+                QB_ErrorLog errorLog = QB_ErrorLog.Create(GlobalPM.Instance.PersistenceManager, qbCredential.CompanyCode, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
+                errorLog.PkId = "Get AR";
+                errorLog.Operation = "Get AR";
+                errorLog.SetError("Exception: " + ex.Message);
+                errorLog.Date = DateTime.Now;
+                errorLog.StoreName = "Get AR";
+                errorLog.CustomerName = "Get AR";
+                errorLog.VendorName = string.Empty;
+                errorLog.DocNumber = "Get AR";
+                GlobalPM.Instance.SaveEntitesSafely(new EntityList<Entity> { errorLog }, LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
             }
             return ret;
         }

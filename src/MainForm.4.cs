@@ -27,7 +27,7 @@ namespace RT_QbDesktopLink
 
 			GlobalPM instance = GlobalPM.Instance;
 			string _loggingLevel = Settings.Default.LoggingLevel;
-			string CustomerID = string.Empty;
+			string vendorListId = string.Empty;
 			string lastCheckPoint = "0";
 
 			try
@@ -53,14 +53,13 @@ namespace RT_QbDesktopLink
 
 				LogTrace("Sync Bill", $"QB Bill Sync startDate: {dateStart}, dateEnd: {dateEnd}", Settings.Default.LoggingLevel);
 
-				bool syncOK = false;
-				syncOK = true;
+				bool syncOK = true;
 				lastCheckPoint = "Start Run";
 
 				if (syncOK)
 				{
 					List<viewQuickBooksReceivingViewModel> receivingListNew = new List<viewQuickBooksReceivingViewModel>();
-					List<viewQuickBooksReceivingViewModel> receivingListUpate = new List<viewQuickBooksReceivingViewModel>();
+					List<viewQuickBooksReceivingViewModel> receivingListUpdate = new List<viewQuickBooksReceivingViewModel>();
 					using (var recService = new viewQuickBooksReceivingService())
 					{
 						instance.CheckIsConnected();
@@ -77,7 +76,7 @@ namespace RT_QbDesktopLink
 						EntityList<viewQuickBooksReceiving> recqbviewUpdate = recService.SearchBy(instance.PersistenceManager, searchDTOUpdate, LoggingService.Instance, strategy, _loggingLevel);
 						foreach (viewQuickBooksReceiving recqbUpdate in recqbviewUpdate)
 						{
-							receivingListUpate.Add(new viewQuickBooksReceivingViewModel(recqbUpdate));
+							receivingListUpdate.Add(new viewQuickBooksReceivingViewModel(recqbUpdate));
 						}
 					}
 
@@ -87,7 +86,7 @@ namespace RT_QbDesktopLink
 					// max adds both lists, and count keeps running across both loops. Progress
 					// therefore reads "n of max" over the whole run, e.g. 3 new and 2 updates show
 					// 1..5 of 5.
-					int max = receivingListNew.Count + (receivingListUpate?.Count ?? 0);
+					int max = receivingListNew.Count + (receivingListUpdate?.Count ?? 0);
 
 					LogTrace("Sync Bill", $"QB Bill Sync - Retrieved {receivingListNew.Count} Bills to sync", Settings.Default.LoggingLevel);
 					int cExisting = 0, cSuccess = 0, cSyncFail = 0, cVendFail = 0, cItemFail = 0;
@@ -102,14 +101,14 @@ namespace RT_QbDesktopLink
 								bgwQbSync.ReportProgress(0, "Starting Bill Sync " + count + " of " + max);
 								if (rec.TotalCost > 0)
 								{
-									// count is passed by ref, but the shown SyncBill body never
-									// changes it, so the progress number only moves here.
-									lastCheckPoint = SyncBill(ref logString, instance, _loggingLevel, ref CustomerID, eList, strategy, ref count,
+									// count is passed by ref, but SyncBill never changes it, so
+									// the progress number only moves here.
+									lastCheckPoint = SyncBill(ref logString, instance, _loggingLevel, ref vendorListId, eList, strategy, ref count,
 										   ref cExisting, ref cSuccess, ref cSyncFail, ref cVendFail, ref cItemFail, rec);
 								}
 								else
 								{
-									lastCheckPoint = SyncBillCredit(ref logString, instance, _loggingLevel, ref CustomerID, eList, strategy, ref count,
+									lastCheckPoint = SyncBillCredit(ref logString, instance, _loggingLevel, ref vendorListId, eList, strategy, ref count,
 										   ref cExisting, ref cSuccess, ref cSyncFail, ref cVendFail, ref cItemFail, rec);
 								}
 							}
@@ -140,11 +139,11 @@ namespace RT_QbDesktopLink
 					// Records whose invoice number changed since dateStart are pushed separately.
 					// A record can appear in both lists: it may be added above and updated here in
 					// the same run.
-					if (receivingListUpate?.Count > 0)
+					if (receivingListUpdate?.Count > 0)
 					{
 						if (GlobalQB.Instance.StartQbSession("UpdateBillStart"))
 						{
-							foreach (viewQuickBooksReceivingViewModel rec in receivingListUpate)
+							foreach (viewQuickBooksReceivingViewModel rec in receivingListUpdate)
 							{
 								count++;
 								bgwQbSync.ReportProgress(0, "Starting Bill Sync " + count + " of " + max);
@@ -205,11 +204,11 @@ namespace RT_QbDesktopLink
 		/// saved before returning. The return value is a checkpoint string, which the caller keeps
 		/// for the error log if an exception follows.
 		/// </summary>
-		private string SyncBill(ref string logString, GlobalPM instance, string _loggingLevel, ref string CustomerID, EntityList<Entity> eList,
+		private string SyncBill(ref string logString, GlobalPM instance, string _loggingLevel, ref string vendorListId, EntityList<Entity> eList,
 			QueryStrategy strategy, ref int count, ref int cExisting, ref int cSuccess, ref int cSyncFail, ref int cVendFail, ref int cItemFail,
 			viewQuickBooksReceivingViewModel dr)
 		{
-			string functionReturnValue = "Start new loop";
+			string checkpoint = "Start new loop";
 
 			string type = "Bill";
 			string pkId = dr.Id.ToString();
@@ -233,17 +232,17 @@ namespace RT_QbDesktopLink
 						instance.SaveEntitesSafely(eList, LoggingService.Instance, Settings.Default.LoggingLevel);
 					}
 
-					return functionReturnValue;
+					return checkpoint;
 				}
 			}
 
-			functionReturnValue = "Bill is unprocessed";
+			checkpoint = "Bill is unprocessed";
 			//Call the function to Create Bill in QBD
 			retData.Clear();
 			ItemInfo.Clear();
 
 			// Make sure the Vendor is configured in QB
-			QbCheckResult vendorResult = GlobalQB.Instance.CheckVendor((dr.Vendor?.ToUpper()?.Trim() ?? string.Empty), ref CustomerID);
+			QbCheckResult vendorResult = GlobalQB.Instance.CheckVendor((dr.Vendor?.ToUpper()?.Trim() ?? string.Empty), ref vendorListId);
 			logString += vendorResult.LogString;
 			if (!vendorResult.IsMatch)
 			{
@@ -273,7 +272,7 @@ namespace RT_QbDesktopLink
 			}
 			else
 			{
-				functionReturnValue = "Checked Vendor";
+				checkpoint = "Checked Vendor";
 				// ItemBillInfo fills ItemInfo with the bill lines. It is only reached once the
 				// vendor has matched.
 				QbCheckResult result = GlobalQB.Instance.ItemBillInfo(dr, ref ItemInfo, qbCredential.ReceivingItemId);
@@ -302,19 +301,19 @@ namespace RT_QbDesktopLink
 				}
 				else //everything went okay, so continue processing the bill...
 				{
-					functionReturnValue = "Built Bill Info";
+					checkpoint = "Built Bill Info";
 					LoggingService.Instance.LogTrace("ItemInfo Data: " + ItemInfo.ToString(), Settings.Default.LoggingLevel);
 
 					retData.Add("VendorRefID", dr.Vendor);
-					retData.Add("VendorListId", CustomerID);
+					retData.Add("VendorListId", vendorListId);
 					retData.Add("ItemsInfo", ItemInfo.ToString());
 
 					// With Bill_PushInvoiceAsRefNum on and an invoice number present, the invoice
 					// number becomes RefNumber and the receiving number becomes the Memo.
 					// Otherwise the two swap. Spaces are stripped from RefNumber only.
 					string refNum = !string.IsNullOrWhiteSpace(dr.InvoiceNum) && Settings.Default.Bill_PushInvoiceAsRefNum ? dr.InvoiceNum : dr.ReceivingNum;
-					retData.Add("RefNumber", clsCommon.RemoveSpecialCharacters(refNum.Replace(" ", "").ToString(), "REFNUMBER"));
-					functionReturnValue = "Added RefNumber";
+					retData.Add("RefNumber", clsCommon.RemoveSpecialCharacters(refNum.Replace(" ", ""), "REFNUMBER"));
+					checkpoint = "Added RefNumber";
 
 					string memoText = !string.IsNullOrWhiteSpace(dr.InvoiceNum) && !Settings.Default.Bill_PushInvoiceAsRefNum ? dr.InvoiceNum : dr.ReceivingNum;
 					retData.Add("Memo", clsCommon.RemoveSpecialCharacters(memoText, "Memo"));
@@ -323,7 +322,7 @@ namespace RT_QbDesktopLink
 					if (dr.ReceiveDateTime.HasValue)
 						retData.Add("TxnDate", clsCommon.ConvertDate_QBFormat(dr.ReceiveDateTime.Value.ToString()));
 
-					functionReturnValue = "Finished retData";
+					checkpoint = "Finished retData";
 					//Now Send the Bill to QBD
 					// A receiving with no positive cost goes as a vendor credit (SyncBillCredit).
 					HelpClass.retMessage = dr.TotalCost > 0 ? QBClass.QBDBill.Add_QBBill(retData) : QBClass.QBDVendorCredit.Add_QBBillCredit(retData);
@@ -331,7 +330,7 @@ namespace RT_QbDesktopLink
 					LoggingService.Instance.LogTrace("BILL RAW REQUEST: " + (dr.TotalCost > 0 ? QBClass.QBDBill.QBRequest : QBClass.QBDVendorCredit.QBRequest), Settings.Default.LoggingLevel);
 					string msgStatus = HelpClass.retMessage["Status"];
 
-					functionReturnValue = "Pushed To QB";
+					checkpoint = "Pushed To QB";
 
 					// Only the status "Add Bill" counts as success. Any other text is treated as
 					// an error message and logged.
@@ -382,7 +381,7 @@ namespace RT_QbDesktopLink
 						cSyncFail++;
 					}
 
-					functionReturnValue = "Processed QB Response";
+					checkpoint = "Processed QB Response";
 				}
 			}
 
@@ -393,7 +392,7 @@ namespace RT_QbDesktopLink
 				instance.SaveEntitesSafely(eList, LoggingService.Instance, Settings.Default.LoggingLevel);
 			}
 
-			return functionReturnValue;
+			return checkpoint;
 		}
 
 

@@ -67,8 +67,7 @@ namespace RT_QbDesktopLink
             // ReportProgress marshals the text to bgwQbSync_ProgressChanged on the UI thread. This
             // is the only way this thread may touch the label.
             bgwQbSync.ReportProgress(0, "Starting QB Sync Check");
-            GlobalPM pm = GlobalPM.Instance;
-            string rvmsg = "Starting QB Sync Check";
+            string syncLog = "Starting QB Sync Check";
             try
             {
                 //Perform the QuickBooks sync if enabled
@@ -77,34 +76,32 @@ namespace RT_QbDesktopLink
                     // the message is logged.
                     if (qbCredential != null && !qbCredential.IsNullEntity)
                     {
-                        TimeSpan ts1 = new TimeSpan(15, 0, 0, 0);
-                        TimeSpan ts2 = new TimeSpan(100, 00, 00, 00);
                         {
                             bgwQbSync.ReportProgress(0, "Starting Journal Sync");
                             LogTrace(methodName: "StartSync", message: "Starting Journal Sync", setting: Settings.Default.LoggingLevel);
-                            rvmsg += StartProcessJournal();
+                            syncLog += StartProcessJournal();
                             bgwQbSync.ReportProgress(0, "Starting AR Sync");
                             LogTrace(methodName: "StartSync", message: "Starting AR Sync", setting: Settings.Default.LoggingLevel);
-                            rvmsg += SyncPaymentsProcessStart();
+                            syncLog += SyncPaymentsProcessStart();
                             bgwQbSync.ReportProgress(0, "Starting Bill Sync");
                             LogTrace(methodName: "StartSync", message: "Starting Bill Sync", setting: Settings.Default.LoggingLevel);
-                            rvmsg += SyncBillStart();
+                            syncLog += SyncBillStart();
                             bgwQbSync.ReportProgress(0, "Starting AR Payment Pull");
                             LogTrace(methodName: "StartSync", message: "Starting AR Payment Pull", setting: Settings.Default.LoggingLevel);
-                            rvmsg += SyncGetPayments();
+                            syncLog += SyncGetPayments();
                             bgwQbSync.ReportProgress(0, "Starting AR Unpaid Invoice Pull");
                             LogTrace(methodName: "StartSync", message: "Starting AR Unpaid Invoice Pull", setting: Settings.Default.LoggingLevel);
-                            rvmsg += SyncGetUnpaidInvoices();
+                            syncLog += SyncGetUnpaidInvoices();
                             bgwQbSync.ReportProgress(0, "Starting Bill Payments Pull");
                             LogTrace(methodName: "StartSync", message: "Starting Bill Payments Pull", setting: Settings.Default.LoggingLevel);
-                            rvmsg += SyncPushQbBillPayments();
+                            syncLog += SyncPushQbBillPayments();
                             bgwQbSync.ReportProgress(0, "Sync Complete");
                             LogTrace(methodName: "StartSync", message: "Sync Complete", setting: Settings.Default.LoggingLevel);
                         }
                     }
                     else
                     {
-                        rvmsg += Environment.NewLine + "No QB Config Found";
+                        syncLog += Environment.NewLine + "No QB Config Found";
                         LogTrace(methodName: "StartSync", message: "No QB Config Found", setting: Settings.Default.LoggingLevel);
                     }
                 }
@@ -120,7 +117,7 @@ namespace RT_QbDesktopLink
                 // run starts without open sessions.
                 HelpClass.CloseAllSessions();
             }
-            LoggingService.Instance.LogTrace(rvmsg, setting: Settings.Default.LoggingLevel);
+            LoggingService.Instance.LogTrace(syncLog, setting: Settings.Default.LoggingLevel);
             GlobalQB.Instance.SendMessage -= MainMessagePump;
         }
 
@@ -135,16 +132,15 @@ namespace RT_QbDesktopLink
         {
             try
             {
-                decimal sVal = spinInterval.Value;
-                int sTrunk = Convert.ToInt32(Math.Truncate(sVal));
+                int intervalMinutes = Convert.ToInt32(Math.Truncate(spinInterval.Value));
                 // Truncation drops fractions before scaling. Example: 5.7 becomes 5, 5 * 60 = 300,
                 // 300 * 1000 = 300000 ms, a five-minute interval.
-                int minutes = (sTrunk * 60);
-                int seconds = minutes * 1000;
+                int intervalSeconds = (intervalMinutes * 60);
+                int intervalMilliseconds = intervalSeconds * 1000;
                 // If setting Interval throws, the catch logs it and the setting below is not
                 // saved, so the stored minutes keep their last accepted value.
-                timerSync.Interval = seconds;
-                Properties.Settings.Default.SyncIntervalMinutes = sTrunk;
+                timerSync.Interval = intervalMilliseconds;
+                Properties.Settings.Default.SyncIntervalMinutes = intervalMinutes;
                 Properties.Settings.Default.Save();
             }
             catch (Exception ex)
@@ -392,19 +388,17 @@ namespace RT_QbDesktopLink
         }
 
         /// <summary>
-        /// Apart from LogStartupDone's try: a runtime without ClickOnce (Mono) fails to compile this
-        /// method when it is called, and that failure is then caught there.
+        /// Kept apart from LogStartupDone's try: a runtime without ClickOnce (Mono) fails to compile
+        /// this method when it is called, and that failure is then caught there.
         /// </summary>
         private void LogDeployedVersion()
         {
             // CurrentDeployment throws when the app was not launched through ClickOnce, so it
             // is read only when IsNetworkDeployed is true.
-            bool embd = System.Deployment.Application.ApplicationDeployment.IsNetworkDeployed;
-            System.Deployment.Application.ApplicationDeployment cdeploy = null;
-            if (embd)
+            if (System.Deployment.Application.ApplicationDeployment.IsNetworkDeployed)
             {
-                cdeploy = System.Deployment.Application.ApplicationDeployment.CurrentDeployment;
-                LogTrace(methodName:"Link General", message:$"Startup Done, Current Version: {cdeploy.CurrentVersion}", setting: Settings.Default.LoggingLevel);
+                var deployment = System.Deployment.Application.ApplicationDeployment.CurrentDeployment;
+                LogTrace(methodName:"Link General", message:$"Startup Done, Current Version: {deployment.CurrentVersion}", setting: Settings.Default.LoggingLevel);
             }
         }
 

@@ -12,7 +12,7 @@ namespace RT_QbDesktopLink
         {
             // The same stopwatch is passed by ref to every Timing call below, so each log line
             // covers one startup step.
-            var js = System.Diagnostics.Stopwatch.StartNew();
+            var startupTimer = System.Diagnostics.Stopwatch.StartNew();
             try
             {
                 //Setup
@@ -40,7 +40,7 @@ namespace RT_QbDesktopLink
                     Properties.Settings.Default.Save();
                 }
 
-                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("StartupProcess", ref js, true));
+                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("StartupProcess", ref startupTimer, true));
 
                 this._license = this._startUpResult.License;
                 this._companyResponse = this._startUpResult.CompanyResponse;
@@ -54,7 +54,7 @@ namespace RT_QbDesktopLink
                     return;
                 }
 
-                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("PM Initialized", ref js, true));
+                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("PM Initialized", ref startupTimer, true));
 
                 var companyInfo = default(RT2_5.Models.CompanyInfo);
                 var gpm = GlobalPM.Instance;
@@ -100,7 +100,7 @@ namespace RT_QbDesktopLink
                     }
                 }
                 
-                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("Retrieve CompanyInfo", ref js, true));
+                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("Retrieve CompanyInfo", ref startupTimer, true));
 
                 GlobalPM.Instance.CompanyInfo = companyInfo;
                 
@@ -149,7 +149,7 @@ namespace RT_QbDesktopLink
                 
                 GlobalPM.Instance.InvGroup = invGroup;
                 
-                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("Retrieve InvGroups", ref js, true));
+                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("Retrieve InvGroups", ref startupTimer, true));
 
 
                 // The returned list is discarded. The query runs to load permissions, with their
@@ -163,7 +163,7 @@ namespace RT_QbDesktopLink
                     svc.ToEntityList(pm, logger, q, strat, Properties.Settings.Default.LoggingLevel);
                 }
 
-                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("Retrieve AppPermissions", ref js, true));
+                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("Retrieve AppPermissions", ref startupTimer, true));
 
                 // The controls are filled from saved settings before SetSyncInterval runs, so it
                 // sees the restored values.
@@ -174,15 +174,15 @@ namespace RT_QbDesktopLink
 
                 this.SetSyncInterval();
 
-                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("SyncInterval Loaded", ref js, true));
+                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("SyncInterval Loaded", ref startupTimer, true));
 
                 this.LoadQBDConfig();
 
-                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("QBDConfig Loaded", ref js, true));
+                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("QBDConfig Loaded", ref startupTimer, true));
 
                 this.LogStartupDone();
 
-                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("LogStartupDone", ref js, true));
+                QBDCls.HelpClass.WriteErrorLogs(EntityServices.LogLineUtil.Timing("LogStartupDone", ref startupTimer, true));
 
                 // This is set only when every step above has completed without an exception.
                 this._loadDone = true;
