@@ -269,15 +269,15 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         {
             // A null NewValue throws here; the lookup is expected to always hold a value during
             // the change.
-            string stringVal = e.NewValue.ToString();
+            string yearText = e.NewValue.ToString();
 
             // Picking a year sets the version from that year's IdString; a display text with no
             // match leaves the version unchanged.
-            GeneralLookupViewModel gvl = _years.FirstOrDefault(f => f.Display.Equals(stringVal));
-            if (gvl != null)
+            GeneralLookupViewModel year = _years.FirstOrDefault(f => f.Display.Equals(yearText));
+            if (year != null)
             {
-                txtVersion.Text = gvl.IdString;
-                _qbConfig.Version = gvl.IdString;
+                txtVersion.Text = year.IdString;
+                _qbConfig.Version = year.IdString;
             }
         }
 
@@ -301,7 +301,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
         }
         private bool CheckValidation()
         {
-            bool flag = true;
+            bool isValid = true;
 
             try
             {
@@ -309,7 +309,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 // year has been selected.
                 if (lookupYear.Text.Equals(this.lookupYear.Properties.NullText))
                 {
-                    flag = false;
+                    isValid = false;
                     SetMessage("Please Select Year", QBDMessageModeEnum.Error);
                     lookupYear.Focus();
                 }
@@ -319,9 +319,9 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 // Any error during validation is traced and counts as failed validation, never as
                 // passed.
                 TraceFns.WriteLineIf(true, ex.Message);
-                flag = false;
+                isValid = false;
             }
-            return flag;
+            return isValid;
         }
 
         private void btnGetAccess_Click(object sender, System.EventArgs e)
@@ -378,23 +378,23 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                         var saveResult = GlobalPM.Instance.SaveEntitesSafely(theList, EntityServices.Services.LoggingService.Instance, Properties.Settings.Default.LoggingLevel);
                         if (saveResult?.SaveResult?.Ok == true)
                         {
-                            string comp = "Save Successful";
-                            result += comp;
-                            EntityServices.Services.LoggingService.Instance.LogWarning(comp, Properties.Settings.Default.LoggingLevel);
+                            string outcome = "Save Successful";
+                            result += outcome;
+                            EntityServices.Services.LoggingService.Instance.LogWarning(outcome, Properties.Settings.Default.LoggingLevel);
                         }
                         else
                         {
                             if (saveResult?.SaveResult?.Exception != null)
                             {
-                                string comp = "Save Failed. Exception: " + saveResult.SaveResult.Exception.Message;
-                                result += comp; 
-                                EntityServices.Services.LoggingService.Instance.LogWarning(comp, Properties.Settings.Default.LoggingLevel);
+                                string outcome = "Save Failed. Exception: " + saveResult.SaveResult.Exception.Message;
+                                result += outcome; 
+                                EntityServices.Services.LoggingService.Instance.LogWarning(outcome, Properties.Settings.Default.LoggingLevel);
                             }
                             else
                             {
-                                string comp = "Save Failed";
-                                result += comp;
-                                EntityServices.Services.LoggingService.Instance.LogWarning(comp, Properties.Settings.Default.LoggingLevel);
+                                string outcome = "Save Failed";
+                                result += outcome;
+                                EntityServices.Services.LoggingService.Instance.LogWarning(outcome, Properties.Settings.Default.LoggingLevel);
                             }
                         }
 
@@ -446,8 +446,6 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
                     SetMessage("Start Process GetAccount", QBDMessageModeEnum.Done);
 
-                    QBDCls.Models.Account account = new QBDCls.Models.Account();
-                    BALQBAccount accountService = new BALQBAccount();
                    
 
                     retData.Clear();

@@ -45,8 +45,6 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 }
 
                 this.SetMessage("Start Process GetCustomers", QBDMessageModeEnum.Done);
-                var Customer = new Customer();
-                var bal_QBCustomer = new BALQBCustomer();
 
                 this.retData.Clear();
 
@@ -97,22 +95,21 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     // Loads the current company's QB_CustomerMaster records through a paged query
                     // of 10000 rows per page, so matching below is done against that company's
                     // local set.
-                    using (var s = new QB_CustomerMasterService())
+                    using (var service = new QB_CustomerMasterService())
                     {
-                        var q = new RdbQuery(typeof(QB_CustomerMaster));
-                        q.AddClause(QB_CustomerMaster.CompanyCodeEntityColumn, EntityQueryOp.EQ, gPM.CompanyCode);
+                        var query = new RdbQuery(typeof(QB_CustomerMaster));
+                        query.AddClause(QB_CustomerMaster.CompanyCodeEntityColumn, EntityQueryOp.EQ, gPM.CompanyCode);
                         // With PagesShouldOverlap set, consecutive pages may return some of the
                         // same rows again.
-                        var pagedQuery = new PagedRdbQuery(q) { PageSize = 10000, PagesShouldOverlap = true };
+                        var pagedQuery = new PagedRdbQuery(query) { PageSize = 10000, PagesShouldOverlap = true };
 
-                        var t = s.ToEntityListPaged(
+                        qList.AddRange(service.ToEntityListPaged(
                             GlobalPM.Instance.PersistenceManager,
                             LoggingService.Instance,
                             pagedQuery,
                             GlobalPM.Instance.GetQueryStrategy(),
-                            Settings.Default.LoggingLevel);
-                        qList.AddRange(t);
-                        foreach (var qB_CustomerMaster in qList) vmList.Add(new QB_CustomerMasterViewModel(qB_CustomerMaster));
+                            Settings.Default.LoggingLevel));
+                        foreach (var customer in qList) vmList.Add(new QB_CustomerMasterViewModel(customer));
                     }
 
                     // Each row is matched by a linear search over vmList, so the work grows with
@@ -126,7 +123,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                             $"Processing {i} of {length} Customers",
                             QBDMessageModeEnum.Normal);
                         // The accounting ListID is the matching key and is stored in CustomerDId.
-                        var Id = HelpClass.dtCustomer.Rows[i]["ListID"].ToString();
+                        var listId = HelpClass.dtCustomer.Rows[i]["ListID"].ToString();
                         var title = this.RowGetValue(row, "Title") ?? string.Empty;
                         var givenName = HelpClass.dtCustomer.Rows[i]["Name"].ToString();
                         var familyName = HelpClass.dtCustomer.Rows[i]["LastName"].ToString();
@@ -166,7 +163,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                         // vmList is built from qList in the same order. It is only used to decide
                         // between create and update; the entity itself is fetched from qList again
                         // below.
-                        var customerVM = vmList.Find(x => x.CustomerDId == Id);
+                        var customerVM = vmList.Find(x => x.CustomerDId == listId);
 
                         if (customerVM == null)
                         {
@@ -174,7 +171,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                             // is passed for every new customer.
                             var newCustomer = QB_CustomerMaster.Create(gPM.PersistenceManager, gPM.CompanyCode, 0, LoggingService.Instance, Settings.Default.LoggingLevel);
 
-                            newCustomer.CustomerDId = Id;
+                            newCustomer.CustomerDId = listId;
                             newCustomer.Title = title;
                             newCustomer.GivenName = givenName;
                             newCustomer.FamilyName = familyName;
@@ -283,27 +280,27 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 
             if (eList.Count > 0)
             {
-                var rslt = GlobalPM.Instance.SaveEntitesSafely(
+                var saveResult = GlobalPM.Instance.SaveEntitesSafely(
                     eList,
                     LoggingService.Instance,
                     Settings.Default.LoggingLevel);
 
                 // The outcome is logged here; a failed save ends in a failure message instead of
                 // the summary below.
-                if (rslt != null && rslt.SaveResult != null && rslt.SaveResult.Ok)
+                if (saveResult != null && saveResult.SaveResult != null && saveResult.SaveResult.Ok)
                     LoggingService.Instance.LogWarning(
                         "Save Entities Success",
                         Settings.Default.LoggingLevel);
-                else if (rslt?.SaveResult?.Exception != null)
+                else if (saveResult?.SaveResult?.Exception != null)
                     LoggingService.Instance.LogWarning(
-                        "Save Exception: " + rslt.SaveResult.Exception.Message,
+                        "Save Exception: " + saveResult.SaveResult.Exception.Message,
                         Settings.Default.LoggingLevel);
                 else
                     LoggingService.Instance.LogWarning(
                         "SAve Failed, Unknown Error",
                         Settings.Default.LoggingLevel);
 
-                if (rslt?.SaveResult?.Ok != true)
+                if (saveResult?.SaveResult?.Ok != true)
                 {
                     this.SetMessage("Save Failed", QBDMessageModeEnum.Error);
                     return;
@@ -341,7 +338,6 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 }
 
                 this.SetMessage("Start Process GetVendors", QBDMessageModeEnum.Done);
-                var bal_Vendor = new BALQBVendor();
                 this.retData.Clear();
 
                 // RetriveVendor fills HelpClass.dtVendor. When it yields no rows nothing is saved
@@ -357,15 +353,15 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     var qbVendor = new EntityList<QB_VendorMaster>();
                     var vmList = new List<QB_VendorMasterViewModel>();
 
-                    using (var s = new QB_VendorMasterService())
+                    using (var service = new QB_VendorMasterService())
                     {
                         GlobalPM.Instance.CheckIsConnected();
 
-                        QB_VendorMasterSearchDTO Search = new QB_VendorMasterSearchDTO(gPM.CompanyCode);
+                        QB_VendorMasterSearchDTO searchDto = new QB_VendorMasterSearchDTO(gPM.CompanyCode);
 
-                        qbVendor = s.SearchBy(
+                        qbVendor = service.SearchBy(
                             gPM.PersistenceManager,
-                            Search,
+                            searchDto,
                             LoggingService.Instance,
                             gPM.GetQueryStrategy(),
                             Settings.Default.LoggingLevel);
@@ -471,7 +467,6 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                 }
 
                 this.SetMessage("Start Process GetClass", QBDMessageModeEnum.Done);
-                BALQBClass bal_Class = new BALQBClass();
                 this.retData.Clear();
 
                 HelpClass.retMessage = QBSyncData.QBClass.QBDClass.Retrieve_QBClass_Full(this.retData);
@@ -485,20 +480,20 @@ namespace RT_QbDesktopLink.QBDesktopClasses
                     var qbClasses = new EntityList<QB_ClassMaster>();
                     var vmList = new List<QB_ClassMasterViewModel>();
 
-                    using (var s = new QB_ClassMasterService())
+                    using (var service = new QB_ClassMasterService())
                     {
                         GlobalPM.Instance.CheckIsConnected();
 
-                        QB_ClassMasterSearchDTO Search = new QB_ClassMasterSearchDTO(GlobalPM.Instance.CompanyCode);
+                        QB_ClassMasterSearchDTO searchDto = new QB_ClassMasterSearchDTO(GlobalPM.Instance.CompanyCode);
 
-                        qbClasses = s.SearchBy(
+                        qbClasses = service.SearchBy(
                             gPM.PersistenceManager,
-                            Search,
+                            searchDto,
                             LoggingService.Instance,
                             gPM.GetQueryStrategy(),
                             Settings.Default.LoggingLevel);
 
-                        foreach (var row in qbClasses) vmList.Add(new QB_ClassMasterViewModel(row));
+                        foreach (var qbClass in qbClasses) vmList.Add(new QB_ClassMasterViewModel(qbClass));
                     }
 
                     for (var i = 0; i < HelpClass.dtClass.Rows.Count; i++)

@@ -218,7 +218,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
             // These values are shared by every lookup popup below. Each popup's minimum size is
             // half the screen width and one fifth of the screen height.
             decimal minWidthScreenPercent = .5M;
-            decimal maxHeightScreenPercent = .2M;
+            decimal minHeightScreenPercent = .2M;
            
 
 
@@ -237,91 +237,91 @@ namespace RT_QbDesktopLink.QBDesktopClasses
             lookupSalesItem.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.ItemId));
             // Each lookup is bound to one ID property of _qbConfig and given the same popup
             // minimum size. A new lookup should follow this pair so it behaves the same way.
-            lookupSalesItem.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupSalesItem.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupReceivingItem.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.ReceivingItemId));
-            lookupReceivingItem.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupReceivingItem.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupDiscountItem.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.DiscountId));
-            lookupDiscountItem.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupDiscountItem.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupTaxCode.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.TaxId));
-            lookupTaxCode.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupTaxCode.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupTaxVendorId.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.TaxVendorId));
-            lookupTaxVendorId.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupTaxVendorId.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupArDeposit.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.DepositId));
-            lookupArDeposit.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupArDeposit.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupArAccountId.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.ARAccountId));
-            lookupArAccountId.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupArAccountId.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupCOGSAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.CogsAccountId));
-            lookupCOGSAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupCOGSAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupInvAsset.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.InventoryAssetAccountId));
-            lookupInvAsset.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupInvAsset.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupSubTotal.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.SubTotalAccountId));
-            lookupSubTotal.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupSubTotal.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupTaxCollected.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.TaxCollectedAccountId));
-            lookupTaxCollected.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupTaxCollected.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupMerchSales.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.MerchandiseSalesAccountId));
-            lookupMerchSales.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupMerchSales.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             //task# 66812955 [Query Books] Add tender configuration
             lookupTenderAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.TendersAccountId));
-            lookupTenderAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupTenderAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupTenderCounterAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.TendersCounterAccountId));
-            lookupTenderCounterAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupTenderCounterAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             // Each tender type (cash, EPS, check, store credit, gift card, AR charge, custom) has
             // its own credit and debit account pair.
             lookupCashCreditAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.CashCreditAccountId));
-            lookupCashCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupCashCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupCashDebitAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.CashDebitAccountId));
-            lookupCashDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupCashDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupEpsCreditAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.EpsCreditAccountId));
-            lookupEpsCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupEpsCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupEpsDebitAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.EpsDebitAccountId));
-            lookupEpsDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupEpsDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupCheckCreditAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.CheckCreditAccountId));
-            lookupCheckCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupCheckCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupCheckDebitAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.CheckDebitAccountId));
-            lookupCheckDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupCheckDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupStoreCreditCreditAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.StoreCreditCreditAccountId));
-            lookupStoreCreditCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupStoreCreditCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupStoreCreditDebitAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.StoreCreditDebitAccountId));
-            lookupStoreCreditDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupStoreCreditDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupGiftCardCreditAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.GiftCardCreditAccountId));
-            lookupGiftCardCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupGiftCardCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupGiftCardDebitAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.GiftCardDebitAccountId));
-            lookupGiftCardDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupGiftCardDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupArChargeCreditAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.ArChargeCreditAccountId));
-            lookupArChargeCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupArChargeCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupArChargeDebitAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.ArChargeDebitAccountId));
-            lookupArChargeDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupArChargeDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupCustomTenderCreditAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.CustomTenderCreditAccountId));
-            lookupCustomTenderCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupCustomTenderCreditAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             lookupCustomTenderDebitAccount.DataBindings.Add(EntityTools.NewDataBinding<QBD_Config, string>("EditValue", _qbConfig, c => c.CustomTenderDebitAccountId));
-            lookupCustomTenderDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, maxHeightScreenPercent);
+            lookupCustomTenderDebitAccount.Properties.PopupFormMinSize = PopupFormUtilities.GetPopupFormScreenSize(minWidthScreenPercent, minHeightScreenPercent);
 
             //task# 66812955 [Query Books] Add tender configuration
             
