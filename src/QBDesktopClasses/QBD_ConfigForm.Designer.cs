@@ -7,7 +7,7 @@ namespace RT_QbDesktopLink.QBDesktopClasses
 {
     partial class QBD_ConfigForm
     {
-        // The older lookups of QBD_ConfigForm.4.cs: plain list boxes read through SelectedValue.
+        // The older lookups of QBD_ConfigForm.OlderLookups.cs: plain list boxes read through SelectedValue.
         private System.Windows.Forms.ComboBox sboChartofAcc;
         private System.Windows.Forms.ComboBox sboCustomer;
         private System.Windows.Forms.ComboBox sboVendor;

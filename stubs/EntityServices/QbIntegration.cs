@@ -1,5 +1,5 @@
 // Stand-in for the maker's EntityServices integration container: the QuickBooks lists as model rows
-// and as view models, as the older configuration screen (QBD_ConfigForm.4.cs) reads them.
+// and as view models, as the older configuration screen (QBD_ConfigForm.OlderLookups.cs) reads them.
 using System.Collections.Generic;
 using RT2_5.Models;
 
