@@ -377,7 +377,7 @@ namespace RT_QbDesktopLink
                     nvc.Add("TxnId", pushed.TxnID);
                     HelpClass.retMessage = credit ? QBDVendorCredit.Query_QBBillCredit(nvc) : QBDBill.Query_QBBill(nvc);
                     string status = HelpClass.retMessage["Status"];
-                    LoggingService.Instance.LogTrace($"Query Bill Status: " + status, _loggingLevel);
+                    LoggingService.Instance.LogTrace("Query Bill Status: " + status, _loggingLevel);
 
                     if (status == "Get Bill")
                     {
