@@ -415,6 +415,9 @@ namespace QBDCls
             }).ToList();
         }
 
+        /// <summary>The lines key of an invoice or credit memo modify; none when ItemsInfo holds no line, which leaves the lines as they are.</summary>
+        internal static string SalesLinesKey(NameValueCollection req) => Split(req["ItemsInfo"]).Any() ? "ItemsInfo" : null;
+
         /// <summary>Journal lines "Debit|Credit=Account=Memo=Amount"; QuickBooks refuses an entry out of balance.</summary>
         internal static List<NameValueCollection> JournalLines(string text)
         {
@@ -531,7 +534,7 @@ namespace QBDCls
 
         /// <summary>
         /// Modifies a transaction found by TxnId whose EditSequence matches: the header keys given, and the
-        /// lines when linesKey is in the request (line i takes existing TxnLineID i).
+        /// lines when linesKey is given and in the request (line i takes existing TxnLineID i).
         /// </summary>
         internal static NameValueCollection Modify(NameValueCollection req, string type, string entity, string linesKey,
             Func<DataRow, List<NameValueCollection>> lines, List<string> keepIds, string status, decimal? total = null)
@@ -540,7 +543,7 @@ namespace QBDCls
             CheckEdit(t, req);
             Post(t, -1);
             Head(t, req, entity);
-            if (req[linesKey] != null) SetLines(t, lines(t), keepIds);
+            if (linesKey != null && req[linesKey] != null) SetLines(t, lines(t), keepIds);
             Finish(t, total);
             return TxnResult(t, status);
         }

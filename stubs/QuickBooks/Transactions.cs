@@ -33,7 +33,7 @@ namespace QBDCls
             Run("InvoiceAdd", request, req => Add(req, "Invoice", "Customer", t => ItemLines(req["ItemsInfo"], true), "Add Invoice"));
 
         public static NameValueCollection Mod_Invoice(NameValueCollection request, List<string> existingTxnLineIds) =>
-            Run("InvoiceMod", request, req => Modify(req, "Invoice", "Customer", "ItemsInfo", t => ItemLines(req["ItemsInfo"], true),
+            Run("InvoiceMod", request, req => Modify(req, "Invoice", "Customer", SalesLinesKey(req), t => ItemLines(req["ItemsInfo"], true),
                 existingTxnLineIds, Success_Mod));
 
         /// <summary>Fills HelpClass.dtQBMaster with the invoices still open that were modified in the window.</summary>
@@ -66,7 +66,7 @@ namespace QBDCls
             Run("CreditMemoAdd", request, req => Add(req, "CreditMemo", "Customer", t => ItemLines(req["ItemsInfo"], true), "Add CreditMemo"));
 
         public static NameValueCollection Mod_CreditMemo(NameValueCollection request, List<string> existingTxnLineIds) =>
-            Run("CreditMemoMod", request, req => Modify(req, "CreditMemo", "Customer", "ItemsInfo", t => ItemLines(req["ItemsInfo"], true),
+            Run("CreditMemoMod", request, req => Modify(req, "CreditMemo", "Customer", SalesLinesKey(req), t => ItemLines(req["ItemsInfo"], true),
                 existingTxnLineIds, Success_Mod));
     }
 }

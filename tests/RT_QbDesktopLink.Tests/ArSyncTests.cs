@@ -232,6 +232,8 @@ namespace RT_QbDesktopLink.Tests
                 Assert.Equal(new[] { "Invoice INV3001 8000000B-1001", "CreditMemo RET3002 8000000B-1001", "ReceivePayment PAY3003 8000000B-1001", "ReceivePayment PAY3004 8000000B-1001" },
                     company.Tables["Txn"].Rows.Cast<DataRow>().Select(t => $"{t["TxnType"]} {t["Memo"]} {t["AccountRef"]}"));
                 Assert.Equal("0.00", company.Tables["Txn"].Select("Memo = 'PAY3004'").Single()["TotalAmount"]);
+                // INV3001 has no line blob: pushed again, it keeps its lines and total.
+                Assert.Equal("30.00", company.Tables["Txn"].Select("Memo = 'INV3001'").Single()["TotalAmount"]);
             }
         }
 
